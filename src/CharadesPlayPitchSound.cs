@@ -1,0 +1,43 @@
+using UnityEngine;
+
+public class CharadesPlayPitchSound : GameViewBase
+{
+    public UIPlaySound playSound;
+
+    public float pitchChange = .05f;
+
+    public int minValueForIncrease = 3;
+
+    void Awake()
+    {
+        Init();
+
+        if (null == playSound)
+        {
+            playSound = GetComponent<UIPlaySound>();
+        }
+    }
+
+    protected override void Cleanup()
+    {
+        base.Cleanup();
+
+        playSound = null;
+    }
+
+    protected override void OnIntChange(int value)
+    {
+        base.OnIntChange(value);
+
+        if (value >= minValueForIncrease)
+        {
+            value -= minValueForIncrease;
+
+            // At the minimum and the step above it, the pitch is 1 + pitchChange. From there each
+            // step adds pitchChange. For example, with a minimum of 3 and a change of 0.05, value
+            // 6 gives 1.1.
+            float p = 1f + (value > 0 ? (value - 1) : 1) * pitchChange;
+            playSound.pitch = p;
+        }
+    }
+}

@@ -1,0 +1,28 @@
+using UnityEngine;
+
+public class CharadesSplineWalker : GameViewBase
+{
+    public SplineWalker splineWalker;
+    public bool reverse;
+
+    void Awake()
+    {
+        if (null == splineWalker)
+        {
+            splineWalker = GetComponent<SplineWalker>();
+        }
+
+        base.Init();
+    }
+
+    protected override void OnFloatChange(float value)
+    {
+        // The round length is multiplied by 1f so the division stays in floating point even if
+        // timePerRound is an integer.
+        float percentage = value / (RoundSetting.instance.timePerRound * 1f);
+        base.OnFloatChange(value);
+        // With reverse set, the walker runs from the end of the spline back toward the start as
+        // the value grows.
+        splineWalker.SetToPercent(reverse ? 1f - percentage : percentage);
+    }
+}
