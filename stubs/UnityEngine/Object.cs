@@ -1,0 +1,2 @@
+// Stands in for Unity engine.
+namespace UnityEngine { public class Object {} }
