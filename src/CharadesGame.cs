@@ -462,8 +462,8 @@ public class CharadesGame : MonoBehaviour
         ChangeCard();
 
         // The game timer, and with it the tilt input and EndGame, runs only for Combo and
-        // Accumulative timer types.
-        if (RoundSetting.instance.timerType == RoundSetting.TimerType.Combo || RoundSetting.instance.timerType == RoundSetting.TimerType.Accumulative)
+        // Round timer types.
+        if (RoundSetting.instance.timerType == RoundSetting.TimerType.Combo || RoundSetting.instance.timerType == RoundSetting.TimerType.Round)
         {
             StartCoroutine(DoGameTimer());
         }

@@ -329,6 +329,7 @@ public class CharadesGameView : MonoBehaviour
         {
             return;
         }
+        uprightWarningBox.SetActive(value);
     }
 
     void OnCardAction(bool value)

@@ -134,6 +134,9 @@ public class DeckSpotlightManager : M8.SingletonBehaviour<DeckSpotlightManager>
 
                     time += addedTime;
                     TimeSpan span = (time - UnbiasedTime.Instance.Now());
+                    int id = UM_NotificationController.Instance.ScheduleLocalNotification("What's Hot", messageString, (int)span.TotalSeconds, hourGroupString);
+                    queuedNotifs += (string.IsNullOrEmpty(queuedNotifs) ? string.Empty : ",") + id;
+                    dateDict.Add(dateString, row);
                 }
             }
             yield return null;

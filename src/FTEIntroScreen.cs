@@ -45,12 +45,6 @@ public class FTEIntroScreen : UIScreenManager.UIScreen {
     public Animation logoAnim;
     public Animation letsPlayAnim;
 
-    void Start()
-    {
-        // Show starts the same sequence, so a first Show can run it twice at once.
-        StartCoroutine(DoAdvanceNewFTE());
-    }
-
     public override void Show()
     {
         base.Show();

@@ -101,8 +101,7 @@ public class FollowTargetPosition : MonoBehaviour
             }
             else
             {
-                // Writes this object's transform even when transformToMove points elsewhere.
-                transform.position = pos + offset;
+                transformToMove.position = pos + offset;
             }
         }
     }

@@ -123,6 +123,7 @@ public class LootSystemTimer
 
         if (difference.Days > 1)
         {
+            UM_NotificationController.Instance.ScheduleLocalNotification("Free deck ready", "Your next free deck is ready to unlock. Play a round to claim it!", (int)difference.TotalSeconds, notificationGroup);
         }
     }
 }

@@ -1,0 +1,4 @@
+// SlotMachineBehaviour and SlotUnlockPopup name this namespace and use nothing from it.
+namespace MelveRiaMobile.Framework
+{
+}

@@ -1,0 +1,35 @@
+using System;
+using UnityEngine;
+
+/// <summary>
+/// Buys decks from the store. A paid purchase unlocks the deck's storeId in PlayerPrefs, where
+/// DeckManager and CategoryDescriptionScreen read it, and raises OnPurchaseEvent with the deck's id.
+/// </summary>
+public class Purchaser : M8.SingletonBehaviour<Purchaser>
+{
+    public event Action<string> OnPurchaseEvent;
+
+    /// <summary>
+    /// The store's price for the product, or an empty string while it has none.
+    /// </summary>
+    public string GetPriceStringForId(string p_storeId)
+    {
+        return AppStore.GetPrice(p_storeId) ?? string.Empty;
+    }
+
+    public void BuyProductID(string p_storeId)
+    {
+        if (string.IsNullOrEmpty(p_storeId) || !AppStore.Purchase(p_storeId))
+        {
+            return;
+        }
+        PlayerPrefsUtil.SetBool(p_storeId, true);
+        PlayerPrefs.Save();
+
+        CharadesSetData deck = DeckManager.instance.GetDeckByStoreId(p_storeId);
+        if (null != deck && null != OnPurchaseEvent)
+        {
+            OnPurchaseEvent(deck.categoryId);
+        }
+    }
+}

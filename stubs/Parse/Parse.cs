@@ -1,0 +1,7 @@
+// Replaces the Parse SDK: DeckSpotlightManager names its namespace and uses nothing from it.
+namespace Parse
+{
+    internal static class ParsePlaceholder
+    {
+    }
+}

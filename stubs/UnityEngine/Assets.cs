@@ -1,0 +1,310 @@
+// Stands in for Unity's engine: textures, sprites, materials, renderers, fonts, text assets,
+// particles, the camera and a physics API with no physics world.
+using System;
+using System.Collections.Generic;
+using System.Text;
+
+namespace UnityEngine
+{
+    public class Texture : Object
+    {
+        public virtual int width { get; set; }
+        public virtual int height { get; set; }
+    }
+
+    public class Texture2D : Texture
+    {
+        public Texture2D(int width, int height)
+        {
+            this.width = width;
+            this.height = height;
+        }
+
+        /// <summary>Takes the size from a PNG or JPEG header; false (size kept) for anything else.</summary>
+        public bool LoadImage(byte[] data)
+        {
+            int w, h;
+            if (!ImageSize(data, out w, out h))
+            {
+                return false;
+            }
+            width = w;
+            height = h;
+            return true;
+        }
+
+        static bool ImageSize(byte[] d, out int w, out int h)
+        {
+            w = h = 0;
+            if (d == null || d.Length < 24)
+            {
+                return false;
+            }
+            if (d[0] == 0x89 && d[1] == (byte)'P' && d[2] == (byte)'N' && d[3] == (byte)'G')
+            {
+                w = (d[16] << 24) | (d[17] << 16) | (d[18] << 8) | d[19];
+                h = (d[20] << 24) | (d[21] << 16) | (d[22] << 8) | d[23];
+                return true;
+            }
+            if (d[0] != 0xFF || d[1] != 0xD8)
+            {
+                return false;
+            }
+            for (int i = 2; i + 9 < d.Length;)
+            {
+                if (d[i] != 0xFF)
+                {
+                    return false;
+                }
+                byte marker = d[i + 1];
+                int length = (d[i + 2] << 8) | d[i + 3];
+                if (marker >= 0xC0 && marker <= 0xCF && marker != 0xC4 && marker != 0xC8 && marker != 0xCC)
+                {
+                    h = (d[i + 5] << 8) | d[i + 6];
+                    w = (d[i + 7] << 8) | d[i + 8];
+                    return true;
+                }
+                i += 2 + length;
+            }
+            return false;
+        }
+    }
+
+    public sealed class WebCamDevice
+    {
+        public string name { get; internal set; }
+        public bool isFrontFacing { get; internal set; }
+    }
+
+    /// <summary>A device camera: no frames arrive, but it plays, stops and has a size.</summary>
+    public class WebCamTexture : Texture
+    {
+        /// <summary>The device's cameras; the host may replace them.</summary>
+        public static WebCamDevice[] devices = new WebCamDevice[]
+        {
+            new WebCamDevice { name = "Back Camera", isFrontFacing = false },
+            new WebCamDevice { name = "Front Camera", isFrontFacing = true },
+        };
+
+        public string deviceName;
+        public bool isPlaying { get; private set; }
+
+        public WebCamTexture(string deviceName)
+        {
+            this.deviceName = deviceName;
+            width = 1280;
+            height = 720;
+        }
+
+        public void Play() { isPlaying = true; }
+        public void Stop() { isPlaying = false; }
+    }
+
+    public sealed class Sprite : Object
+    {
+        public Texture2D texture { get; private set; }
+        public Rect rect { get; private set; }
+        public Vector2 pivot { get; private set; }
+
+        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit = 100f)
+        {
+            return new Sprite { texture = texture, rect = rect, pivot = pivot, name = texture != null ? texture.name : "" };
+        }
+    }
+
+    public sealed class Shader : Object
+    {
+        public static Shader Find(string name) { return new Shader { name = name }; }
+    }
+
+    /// <summary>Holds the color properties set on it; "_Color" (color) is there from the start.</summary>
+    public class Material : Object
+    {
+        [Serializable]
+        struct ColorProperty
+        {
+            public string name;
+            public Color value;
+        }
+
+        List<ColorProperty> m_colors = new List<ColorProperty>();
+
+        public Shader shader;
+
+        public Material(Shader shader)
+        {
+            this.shader = shader;
+            name = shader != null ? shader.name : "Material";
+            SetColor("_Color", Color.white);
+        }
+
+        public Material(Material source)
+        {
+            shader = source.shader;
+            name = source.name;
+            m_colors.AddRange(source.m_colors);
+        }
+
+        public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
+
+        public bool HasProperty(string propertyName) { return m_colors.FindIndex(p => p.name == propertyName) >= 0; }
+
+        public Color GetColor(string propertyName)
+        {
+            int i = m_colors.FindIndex(p => p.name == propertyName);
+            return i >= 0 ? m_colors[i].value : Color.clear;
+        }
+
+        public void SetColor(string propertyName, Color value)
+        {
+            m_colors.RemoveAll(p => p.name == propertyName);
+            m_colors.Add(new ColorProperty { name = propertyName, value = value });
+        }
+    }
+
+    public class Renderer : Component
+    {
+        bool m_enabled = true;
+        Material m_sharedMaterial;
+        Material m_material;
+
+        public bool enabled { get { return m_enabled; } set { m_enabled = value; } }
+
+        public Material sharedMaterial { get { return m_sharedMaterial; } set { m_sharedMaterial = value; m_material = null; } }
+
+        /// <summary>This renderer's own copy of its shared material, made on first use, as in Unity.</summary>
+        public Material material
+        {
+            get
+            {
+                if (m_material == null)
+                {
+                    m_material = m_sharedMaterial != null ? new Material(m_sharedMaterial) : new Material(Shader.Find("Standard"));
+                    m_sharedMaterial = m_material;
+                }
+                return m_material;
+            }
+            set { m_sharedMaterial = m_material = value; }
+        }
+
+        public Material[] materials { get { return new Material[] { material }; } set { material = value.Length > 0 ? value[0] : null; } }
+    }
+
+    public class MeshRenderer : Renderer { }
+
+    public sealed class Font : Object
+    {
+        public Font() { }
+        public Font(string name) { this.name = name; }
+    }
+
+    public class TextAsset : Object
+    {
+        readonly byte[] m_bytes;
+
+        public TextAsset() : this("") { }
+        public TextAsset(string text) { m_bytes = Encoding.UTF8.GetBytes(text ?? ""); }
+        internal TextAsset(byte[] bytes) { m_bytes = bytes; }
+
+        public string text { get { return Encoding.UTF8.GetString(m_bytes); } }
+        public byte[] bytes { get { return m_bytes; } }
+        public override string ToString() { return text; }
+    }
+
+    /// <summary>Plays for duration seconds of game time (startLifetime more for its last particles), or on while loop.</summary>
+    public sealed class ParticleSystem : Component
+    {
+        public float duration = 5f;
+        public float startLifetime = 5f;
+        public bool loop = true;
+        public bool playOnAwake = true;
+        double m_startTime = double.NaN;
+        double m_stopTime = double.NaN;
+
+        void OnEnable()
+        {
+            if (playOnAwake)
+            {
+                Play();
+            }
+        }
+
+        public void Play()
+        {
+            m_startTime = Time.time;
+            m_stopTime = double.NaN;
+        }
+
+        public void Stop() { m_stopTime = Math.Min(Time.time, emitEnd); }
+
+        double emitEnd { get { return loop ? double.MaxValue : m_startTime + duration; } }
+
+        public bool isPlaying { get { return !double.IsNaN(m_startTime) && double.IsNaN(m_stopTime) && Time.time < emitEnd; } }
+
+        public bool IsAlive()
+        {
+            if (double.IsNaN(m_startTime) || !gameObject.activeInHierarchy)
+            {
+                return false;
+            }
+            double end = double.IsNaN(m_stopTime) ? emitEnd : m_stopTime;
+            return Time.time < end + startLifetime;
+        }
+    }
+
+    public class Rigidbody : Component
+    {
+        /// <summary>No physics world: the body is at pos at once.</summary>
+        public void MovePosition(Vector3 pos) { transform.position = pos; }
+    }
+
+    public class Collider : Component { }
+
+    public class Camera : Behaviour
+    {
+        /// <summary>The first enabled Camera on an active object.</summary>
+        public static Camera main
+        {
+            get
+            {
+                foreach (Camera c in FindObjectsOfType<Camera>())
+                {
+                    if (c.enabled)
+                    {
+                        return c;
+                    }
+                }
+                return null;
+            }
+        }
+    }
+
+    public struct LayerMask
+    {
+        public int value;
+
+        public static implicit operator int(LayerMask mask) { return mask.value; }
+        public static implicit operator LayerMask(int value) { return new LayerMask { value = value }; }
+    }
+
+    public struct RaycastHit
+    {
+        public Vector3 point;
+        public Collider collider;
+    }
+
+    /// <summary>There is no physics world, so nothing is ever hit.</summary>
+    public static class Physics
+    {
+        public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance = float.PositiveInfinity, int layerMask = -1)
+        {
+            return false;
+        }
+
+        public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance = float.PositiveInfinity, int layerMask = -1)
+        {
+            hitInfo = default(RaycastHit);
+            return false;
+        }
+    }
+}

@@ -1,0 +1,166 @@
+// Stands in for Unity's engine: device input and platform state, set by the host (the start or a test).
+using System;
+using System.Collections.Generic;
+using System.IO;
+
+namespace UnityEngine
+{
+    /// <summary>What EngineHost.Reset calls: device state back to defaults, PlayerPrefs reloaded.</summary>
+    internal static class Peripherals
+    {
+        internal static void Reset()
+        {
+            Input.ResetState();
+            Screen.ResetState();
+            Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
+            SystemInfo.supportsGyroscope = false;
+            PlayerPrefs.Reload();
+        }
+    }
+
+    public enum KeyCode
+    {
+        None = 0, Backspace = 8, Tab = 9, Return = 13, Escape = 27, Space = 32,
+        Alpha0 = 48, Alpha1, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, Alpha7, Alpha8, Alpha9,
+        A = 97, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
+        UpArrow = 273, DownArrow, RightArrow, LeftArrow,
+        Mouse0 = 323, Mouse1, Mouse2,
+    }
+
+    public class Gyroscope
+    {
+        public bool enabled;
+        /// <summary>The device's attitude; the host sets it.</summary>
+        public Quaternion attitude = Quaternion.identity;
+    }
+
+    public static class Input
+    {
+        /// <summary>The accelerometer, in g; the host sets it. Default: the device lying flat, face up.</summary>
+        public static Vector3 acceleration = new Vector3(0f, 0f, -1f);
+        public static Gyroscope gyro = new Gyroscope();
+
+        static readonly Dictionary<KeyCode, int> s_keyDownFrames = new Dictionary<KeyCode, int>();
+        static readonly Dictionary<string, float> s_axes = new Dictionary<string, float>();
+
+        /// <summary>Presses the key: GetKeyDown and GetKey are true during the next frame only.</summary>
+        public static void SimulateKeyDown(KeyCode key)
+        {
+            s_keyDownFrames[key] = Time.frameCount + 1;
+        }
+
+        public static bool GetKeyDown(KeyCode key)
+        {
+            int frame;
+            return s_keyDownFrames.TryGetValue(key, out frame) && frame == Time.frameCount;
+        }
+
+        public static bool GetKey(KeyCode key) { return GetKeyDown(key); }
+
+        /// <summary>Sets a named axis (e.g. "Mouse ScrollWheel") until the host sets it again.</summary>
+        public static void SetAxis(string axisName, float value) { s_axes[axisName] = value; }
+
+        public static float GetAxis(string axisName)
+        {
+            float v;
+            return s_axes.TryGetValue(axisName, out v) ? v : 0f;
+        }
+
+        internal static void ResetState()
+        {
+            acceleration = new Vector3(0f, 0f, -1f);
+            gyro = new Gyroscope();
+            s_keyDownFrames.Clear();
+            s_axes.Clear();
+        }
+    }
+
+    public static class SystemInfo
+    {
+        /// <summary>Whether the device has a gyroscope; the host sets it.</summary>
+        public static bool supportsGyroscope;
+    }
+
+    public enum ScreenOrientation
+    {
+        Unknown = 0, Portrait = 1, PortraitUpsideDown = 2, LandscapeLeft = 3, LandscapeRight = 4, AutoRotation = 5,
+    }
+
+    public static class SleepTimeout
+    {
+        public const int NeverSleep = -1;
+        public const int SystemSetting = -2;
+    }
+
+    public static class Screen
+    {
+        public static int width = 1920;
+        public static int height = 1080;
+        public static ScreenOrientation orientation = ScreenOrientation.LandscapeLeft;
+        public static bool autorotateToLandscapeLeft = true;
+        public static bool autorotateToLandscapeRight = true;
+        public static int sleepTimeout = SleepTimeout.SystemSetting;
+
+        internal static void ResetState()
+        {
+            orientation = ScreenOrientation.LandscapeLeft;
+            autorotateToLandscapeLeft = true;
+            autorotateToLandscapeRight = true;
+            sleepTimeout = SleepTimeout.SystemSetting;
+        }
+    }
+
+    public enum NetworkReachability
+    {
+        NotReachable = 0, ReachableViaCarrierDataNetwork = 1, ReachableViaLocalAreaNetwork = 2,
+    }
+
+    public enum RuntimePlatform
+    {
+        OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13,
+    }
+
+    public static class Application
+    {
+        /// <summary>The network state; the host sets it.</summary>
+        public static NetworkReachability internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
+        public static int targetFrameRate = -1;
+        public static RuntimePlatform platform = RuntimePlatform.Android;
+        public static string version = "1.0";
+
+        public static string persistentDataPath
+        {
+            get
+            {
+                string path = Environment.GetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH");
+                if (string.IsNullOrEmpty(path))
+                {
+                    path = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "UnityStandIn");
+                }
+                Directory.CreateDirectory(path);
+                return path;
+            }
+        }
+
+        public static string streamingAssetsPath { get { return Path.Combine(AppContext.BaseDirectory, "StreamingAssets"); } }
+
+        public static void OpenURL(string url) { EngineHost.output("OpenURL: " + url); }
+        public static void Quit() { EngineHost.output("Quit"); }
+    }
+
+    public static class Handheld
+    {
+        public static void Vibrate() { EngineHost.output("Vibrate"); }
+    }
+
+    public enum CursorLockMode
+    {
+        None = 0, Locked = 1, Confined = 2,
+    }
+
+    public static class Cursor
+    {
+        public static bool visible = true;
+        public static CursorLockMode lockState = CursorLockMode.None;
+    }
+}

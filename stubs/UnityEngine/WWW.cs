@@ -1,0 +1,159 @@
+// Stands in for Unity's engine: WWW, a real HTTP request run in the background. The environment
+// variable WWW_HOSTS (host=address pairs, comma-separated, e.g. cdn.contentful.com=127.0.0.1:5055)
+// sends a named host's requests to that address over http, keeping path and query.
+using System;
+using System.IO;
+using System.Net.Http;
+using System.Text;
+using System.Threading;
+using System.Threading.Tasks;
+
+namespace UnityEngine
+{
+    public class WWW : CustomYieldInstruction, IDisposable
+    {
+        static readonly HttpClient s_client = new HttpClient { Timeout = TimeSpan.FromSeconds(30) };
+
+        readonly CancellationTokenSource m_cancel = new CancellationTokenSource();
+        volatile bool m_done;
+        byte[] m_bytes;
+        string m_error;
+        AssetBundle m_assetBundle;
+
+        public string url { get; private set; }
+
+        public WWW(string url) : this(url, null, -1) { }
+
+        WWW(string url, byte[] postData, int cacheVersion)
+        {
+            this.url = url;
+            if (Application.internetReachability == NetworkReachability.NotReachable && !IsCached(cacheVersion))
+            {
+                Finish(null, "Cannot resolve destination host");
+                return;
+            }
+            if (IsCached(cacheVersion))
+            {
+                Finish(File.ReadAllBytes(Caching.PathFor(url, cacheVersion)), null);
+                return;
+            }
+            Task.Run(() => Fetch(postData, cacheVersion));
+        }
+
+        /// <summary>Reads the bundle from the cache when that URL's version is there, else downloads and keeps it.</summary>
+        public static WWW LoadFromCacheOrDownload(string url, int version, uint crc = 0)
+        {
+            return new WWW(url, null, version);
+        }
+
+        public override bool keepWaiting { get { return !m_done; } }
+        public bool isDone { get { return m_done; } }
+        public float progress { get { return m_done ? 1f : 0f; } }
+
+        /// <summary>Null on success; otherwise what went wrong, e.g. "404 Not Found".</summary>
+        public string error { get { return m_done ? m_error : null; } }
+
+        public byte[] bytes { get { return m_done && m_bytes != null ? m_bytes : new byte[0]; } }
+
+        public string text
+        {
+            get
+            {
+                byte[] b = bytes;
+                int bom = b.Length >= 3 && b[0] == 0xEF && b[1] == 0xBB && b[2] == 0xBF ? 3 : 0;
+                return Encoding.UTF8.GetString(b, bom, b.Length - bom);
+            }
+        }
+
+        /// <summary>A new texture of the downloaded image each time, as in Unity.</summary>
+        public Texture2D texture
+        {
+            get
+            {
+                Texture2D t = new Texture2D(2, 2);
+                t.LoadImage(bytes);
+                return t;
+            }
+        }
+
+        public AssetBundle assetBundle
+        {
+            get
+            {
+                if (m_assetBundle == null && m_done && m_bytes != null)
+                {
+                    m_assetBundle = AssetBundle.LoadFromMemory(m_bytes);
+                }
+                return m_assetBundle;
+            }
+        }
+
+        public void Dispose()
+        {
+            m_cancel.Cancel();
+        }
+
+        bool IsCached(int cacheVersion) { return cacheVersion >= 0 && Caching.IsVersionCached(url, cacheVersion); }
+
+        async Task Fetch(byte[] postData, int cacheVersion)
+        {
+            try
+            {
+                Uri target = Rewrite(new Uri(url));
+                HttpRequestMessage request = new HttpRequestMessage(postData != null ? HttpMethod.Post : HttpMethod.Get, target);
+                if (postData != null)
+                {
+                    request.Content = new ByteArrayContent(postData);
+                }
+                using (HttpResponseMessage response = await s_client.SendAsync(request, m_cancel.Token))
+                {
+                    byte[] body = await response.Content.ReadAsByteArrayAsync(m_cancel.Token);
+                    if (!response.IsSuccessStatusCode)
+                    {
+                        Finish(body, (int)response.StatusCode + " " + response.ReasonPhrase);
+                        return;
+                    }
+                    if (cacheVersion >= 0)
+                    {
+                        string path = Caching.PathFor(url, cacheVersion);
+                        Directory.CreateDirectory(Path.GetDirectoryName(path));
+                        File.WriteAllBytes(path, body);
+                    }
+                    Finish(body, null);
+                }
+            }
+            catch (Exception e)
+            {
+                Finish(null, e is OperationCanceledException ? "Request aborted" : e.Message);
+            }
+        }
+
+        void Finish(byte[] body, string error)
+        {
+            m_bytes = body;
+            m_error = error;
+            m_done = true;
+        }
+
+        /// <summary>The address WWW_HOSTS gives the URL's host, if any, over http; else the URL as it is.</summary>
+        static Uri Rewrite(Uri uri)
+        {
+            string hosts = Environment.GetEnvironmentVariable("WWW_HOSTS");
+            if (string.IsNullOrEmpty(hosts))
+            {
+                return uri;
+            }
+            foreach (string pair in hosts.Split(',', StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries))
+            {
+                string[] parts = pair.Split('=', 2);
+                if (parts.Length == 2 && string.Equals(parts[0].Trim(), uri.Host, StringComparison.OrdinalIgnoreCase))
+                {
+                    Uri address = new Uri("http://" + parts[1].Trim());
+                    UriBuilder b = new UriBuilder(uri) { Scheme = "http", Host = address.Host, Port = address.Port };
+                    return b.Uri;
+                }
+            }
+            return uri;
+        }
+    }
+}
