@@ -44,7 +44,7 @@ public class GameHost
         Hold("level");
         EngineHost.sceneLoader = Scenes.Build;
         Scenes.Build(Scenes.MAIN);
-        Step();
+        EngineHost.Step();
     }
 
     public string Execute(string p_line)
@@ -59,7 +59,7 @@ public class GameHost
                 case "":
                     return string.Empty;
                 case "wait":
-                    Run(float.Parse(arg, CultureInfo.InvariantCulture));
+                    EngineHost.Run(float.Parse(arg, CultureInfo.InvariantCulture));
                     return m_last.ToString();
                 case "tilt":
                     Hold(arg);
@@ -79,7 +79,6 @@ public class GameHost
                     break;
                 case "back":
                     Input.SimulateKeyDown(KeyCode.Escape);
-                    Step();
                     break;
                 case "scene":
                     SceneManager.LoadScene(arg);
@@ -94,30 +93,13 @@ public class GameHost
                     Print("unknown command: " + words[0]);
                     return m_last.ToString();
             }
-            Step();
+            EngineHost.Step();
         }
         catch (Exception e)
         {
             Print("error: " + (e is TargetInvocationException && null != e.InnerException ? e.InnerException : e));
         }
         return m_last.ToString();
-    }
-
-    /// <summary>
-    /// Runs p_seconds of game time a frame at a time.
-    /// </summary>
-    public void Run(float p_seconds)
-    {
-        float end = Time.time + p_seconds;
-        while (Time.time < end - 0.0001f)
-        {
-            Step();
-        }
-    }
-
-    private void Step()
-    {
-        EngineHost.Step();
     }
 
     private void Print(string p_line)
@@ -242,6 +224,14 @@ public class GameHost
         {
             Print("  " + text.name + ": " + text.text.Replace("\n", " / "));
         }
+        foreach (Slider slider in active.GetComponentsInChildren<Slider>())
+        {
+            Print("  " + slider.name + ": " + slider.value.ToString(CultureInfo.InvariantCulture));
+        }
+        foreach (Dropdown dropdown in active.GetComponentsInChildren<Dropdown>())
+        {
+            Print("  " + dropdown.name + ": " + dropdown.options[dropdown.value].text);
+        }
         SelectCategoryScreen decks = manager.GetComponentsInChildren<SelectCategoryScreen>().FirstOrDefault();
         if (null != decks)
         {
@@ -249,7 +239,7 @@ public class GameHost
             Print("  grid: " + Decks(decks.gridParent));
             Print("  divider: " + Decks(decks.divider));
         }
-        else
+        else if (null != active.GetComponentInChildren<PickCategoryButton>())
         {
             Print("  decks: " + string.Join(", ", active.GetComponentsInChildren<PickCategoryButton>().Select(b => b.file)));
         }

@@ -6,7 +6,6 @@ using System.Linq;
 using System.Reflection;
 using UnityEngine;
 using UnityEngine.Events;
-using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using MelveRiaMobile.Photobooth;
@@ -61,8 +60,9 @@ public static class Scenes
 
         GameCore core = Add<GameCore>(go);
         core.defaultCategoryAsset = Constants.POST_V3_FREE_DECKS[0];
-        core.announcerData = Announcer();
+        core.defaultAnnouncerData = Announcer();
 
+        Add<CDSManager>(go);
         DeckManager decks = Add<DeckManager>(go);
         decks.defaultDeckIcon = Art("DeckIcon_Default");
         // The sheet's decks that ship no asset bundle carry their icon and music in the build.
@@ -75,7 +75,6 @@ public static class Scenes
         }).ToArray();
 
         Add<DeckSpotlightManager>(go);
-        Add<CDSManager>(go);
         Add<GoogleAnalyticsV4>(Ui("GoogleAnalytics", go.transform));
         AnalyticsManager analytics = Add<AnalyticsManager>(go);
         analytics.flurryAndroidId_DEV = "FLURRY_ANDROID_DEV_KEY";
@@ -84,10 +83,10 @@ public static class Scenes
         analytics.flurryIosId_PRODUCTION = "FLURRY_IOS_KEY";
 
         SoundManager sound = Add<SoundManager>(go);
-        sound.musicSource = Source("Music", go.transform, ManagedAudioSource.SoundType.Music);
+        sound.musicSource = Source("MusicSource", go.transform, ManagedAudioSource.SoundType.Music);
         sound.defaultMusic = Clip("Music_Main", 120f);
         sound.defaultStinger = Clip("Stinger_Default", 3f);
-        Source("SFX", go.transform, ManagedAudioSource.SoundType.SFX);
+        Source("SFXSource", go.transform, ManagedAudioSource.SoundType.SFX);
 
         Ui<UIScreenTransition>("ScreenTransition", go.transform).image = Add<Image>(go.transform.GetChild(go.transform.childCount - 1).gameObject);
 
@@ -267,12 +266,15 @@ public static class Scenes
         fitter.target = content;
         fitter.extraPadding = 40f;
 
-        // The store's banner stays among the locked decks until the sheet's store deck is bought.
-        CheckStoreUnlocked badge = Ui<CheckStoreUnlocked>("StoreBanner", t);
-        badge.storeKey = SheetRows().Select(r => Row(r)._StoreId).First(id => !string.IsNullOrEmpty(id));
-        badge.targetParent = Ui("LockedBanners", t).transform;
-        badge.unlockedParent = Ui("UnlockedBanners", t).transform;
-        Label("Text", badge.transform, "More decks in the store!");
+        // The store deck's banner sits among the locked decks until it is bought.
+        string storeDeck = SheetRows().First(r => !string.IsNullOrEmpty(Row(r)._StoreId));
+        PickCategoryButton banner = Tile("StoreBanner", divider.transform);
+        banner.file = storeDeck;
+        Wire(Add<Button>(banner.gameObject).onClick, Do(banner, "setFile"), Do(s, "ShowDescription"));
+        CheckStoreUnlocked check = Add<CheckStoreUnlocked>(banner.gameObject);
+        check.storeKey = Row(storeDeck)._StoreId;
+        check.targetParent = divider.transform;
+        check.unlockedParent = grid.transform;
 
         DownloadDataAnimBar bar = Ui<DownloadDataAnimBar>("DownloadBar", t);
         bar.rootAnim = Anim(bar.gameObject, ("FadeCanvasIn", 0.3f), ("FadeCanvasOut", 0.3f));
@@ -719,6 +721,9 @@ public static class Scenes
         s.cameraController.camImage = canvas.cameraFeed;
         s.screenshot = Ui<Screenshot>("Screenshot", t);
         s.screenshot.previewRoot = Img("Preview", s.screenshot.transform).gameObject;
+        FadeMusicOnEnable fade = Add<FadeMusicOnEnable>(s.gameObject);
+        fade.doResumeMusic = true;
+        fade.usePreviousClip = true;
         Btn("Share", t, Do(s, "OnViralShare"), Do(s, "StartCoroutine", "DoCongrat"));
         Btn("Close", t, Do(s, "OnBack"));
         DebugFlipScale flip = Ui<DebugFlipScale>("DebugFlip", t);
@@ -829,8 +834,9 @@ public static class Scenes
         ARBaseScreen ar = NewScreen<ARBaseScreen>("ARBaseScreen");
         Transform t = ar.transform;
         ar.showScreen = Ui<UIShowScreen>("ShowScreen", t);
-        Btn("Back", t, Do(ar, "BackScreen"));
+        Btn("Back", t, Do(ar, "OnBack"));
         GameObject hint = Label("FindFloor", t, "Point your phone at the floor").gameObject;
+        hint.SetActive(false);
 
         ARUnlockScreen unlock = Transition<ARUnlockScreen>("ARUnlockScreen");
         unlock.buttonSetup = Tile("Deck", unlock.transform);
@@ -864,15 +870,20 @@ public static class Scenes
         fireworks.randomSounds = new[] { Clip("Firework1", 1.5f), Clip("Firework2", 1.5f) };
 
         // Tapping the chest finds the scene's deck: the sheet's AR deck.
-        PickCategoryButton open = TileButton("OpenChest", t, "ARUnlockScreen");
-        open.file = SheetRows().First(r => Row(r)._DeckType == "AR");
-        open.GetComponent<Button>().onClick.AddListener(() =>
+        Button open = Btn("OpenChest", t);
+        PickCategoryButton pick = Add<PickCategoryButton>(open.gameObject);
+        pick.file = SheetRows().First(r => Row(r)._DeckType == "AR");
+        Wire(open.onClick, Do(pick, "setFile"), Show("ARUnlockScreen"));
+        open.onClick.AddListener(() =>
         {
             ar.hasUnlock = true;
             fireworks.Play();
-            GameObject sparkles = new GameObject("Sparkles");
-            sparkles.AddComponent<ParticleSystem>().Play();
-            sparkles.AddComponent<DestroyParticleOnFinish>();
+            ParticleSystem sparkles = new GameObject("Sparkles").AddComponent<ParticleSystem>();
+            sparkles.loop = false;
+            sparkles.duration = 1f;
+            sparkles.startLifetime = 1f;
+            sparkles.Play();
+            sparkles.gameObject.AddComponent<DestroyParticleOnFinish>();
             AudioSource chime = new GameObject("ChestOpenSound").AddComponent<AudioSource>();
             chime.clip = Clip("ChestOpen", 1.2f);
             chime.Play();
@@ -983,6 +994,8 @@ public static class Scenes
         Add<Image>(button.gameObject);
         Label("Label", button.transform, p_name);
         Wire(button.onClick, p_onClick);
+        // Every button clicks with the next of the shared button sounds.
+        button.onClick.AddListener(() => SoundManager.instance.PlaySound(ButtonSounds.instance.GetClip()));
         return button;
     }
 
@@ -1127,7 +1140,7 @@ public static class Scenes
         {
             foreach (FieldInfo field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
             {
-                if ((!field.IsPublic && !field.IsDefined(typeof(SerializeField))) || field.IsNotSerialized || field.IsInitOnly)
+                if ((!field.IsPublic && !field.IsDefined(typeof(SerializeField))) || field.IsInitOnly)
                 {
                     continue;
                 }

@@ -256,6 +256,7 @@ public class CDSManager : M8.SingletonBehaviour<CDSManager>
                     if (deckObj.AssetBundleNeedsUpdate())
                     {
                         assetBundleVersion++;
+                        UnloadAndRemoveAssetBundle(deckObj.fields.assetBundle_Android); // else the old version still loaded is used
                     }
 
                     // if a deck is not leet, not hidden, and it is on the free type, unlock it

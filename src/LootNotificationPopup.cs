@@ -50,6 +50,7 @@ public class LootNotificationPopup : UITransitionScreen
         }
 
         DeckSpotlightManager.instance.SetupLocalNotifications();
+        LootSystemTimer.SetNotificationForNextUnlock();
     }
 
     /// <summary>

@@ -3,7 +3,8 @@ using UnityEngine;
 
 /// <summary>
 /// Buys decks from the store. A paid purchase unlocks the deck's storeId in PlayerPrefs, where
-/// DeckManager and CategoryDescriptionScreen read it, and raises OnPurchaseEvent with the deck's id.
+/// DeckManager and CategoryDescriptionScreen read it, unlocks the deck and raises OnPurchaseEvent
+/// with the deck's id.
 /// </summary>
 public class Purchaser : M8.SingletonBehaviour<Purchaser>
 {
@@ -27,7 +28,13 @@ public class Purchaser : M8.SingletonBehaviour<Purchaser>
         PlayerPrefs.Save();
 
         CharadesSetData deck = DeckManager.instance.GetDeckByStoreId(p_storeId);
-        if (null != deck && null != OnPurchaseEvent)
+        if (null == deck)
+        {
+            return;
+        }
+        // The deck list places decks by their own id, so the bought deck is unlocked under it too.
+        DeckManager.instance.UnlockDeck(deck.categoryId);
+        if (null != OnPurchaseEvent)
         {
             OnPurchaseEvent(deck.categoryId);
         }

@@ -38,8 +38,11 @@ public class ContentfulServer
 
     public int port { get; private set; }
 
-    /// <summary>A port of 0 picks a free one, readable from port after Start.</summary>
-    public ContentfulServer(string p_dataDir, int p_port = 0, int p_pageSize = 2)
+    /// <summary>
+    /// A port of 0 picks a free one, readable from port after Start. Pages hold 100 items by default,
+    /// as the real service's do.
+    /// </summary>
+    public ContentfulServer(string p_dataDir, int p_port = 0, int p_pageSize = 100)
     {
         m_dataDir = Path.GetFullPath(p_dataDir);
         port = p_port;
@@ -49,7 +52,7 @@ public class ContentfulServer
     public static void Main(string[] p_args)
     {
         int listenPort = 5055;
-        int pageSize = 2;
+        int pageSize = 100;
         string dataDir = Path.Combine(AppContext.BaseDirectory, "ContentfulData");
         for (int i = 0; i + 1 < p_args.Length; i += 2)
         {

@@ -18,8 +18,9 @@ namespace M8
         {
             get
             {
-                // A subclass with an Awake of its own hides this one, so it is looked up instead.
-                if (s_instance == null)
+                // A subclass with an Awake of its own hides this one, so once the scene has woken
+                // it is looked up instead.
+                if (s_instance == null && !EngineHost.isLoadingScene)
                 {
                     s_instance = FindObjectOfType<T>();
                 }

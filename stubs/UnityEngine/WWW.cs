@@ -1,6 +1,8 @@
 // Stands in for Unity's engine: WWW, a real HTTP request run in the background. The environment
 // variable WWW_HOSTS (host=address pairs, comma-separated, e.g. cdn.contentful.com=127.0.0.1:5055)
-// sends a named host's requests to that address over http, keeping path and query.
+// sends a named host's requests to that address over http, keeping path and query. Game time is
+// simulated, so a request counts as done in the frame that first asks (isDone, or a yield of it):
+// that frame waits for the reply.
 using System;
 using System.IO;
 using System.Net.Http;
@@ -16,6 +18,7 @@ namespace UnityEngine
 
         readonly CancellationTokenSource m_cancel = new CancellationTokenSource();
         volatile bool m_done;
+        Task m_fetch;
         byte[] m_bytes;
         string m_error;
         AssetBundle m_assetBundle;
@@ -37,7 +40,7 @@ namespace UnityEngine
                 Finish(File.ReadAllBytes(Caching.PathFor(url, cacheVersion)), null);
                 return;
             }
-            Task.Run(() => Fetch(postData, cacheVersion));
+            m_fetch = Task.Run(() => Fetch(postData, cacheVersion));
         }
 
         /// <summary>Reads the bundle from the cache when that URL's version is there, else downloads and keeps it.</summary>
@@ -46,8 +49,9 @@ namespace UnityEngine
             return new WWW(url, null, version);
         }
 
-        public override bool keepWaiting { get { return !m_done; } }
-        public bool isDone { get { return m_done; } }
+        public override bool keepWaiting { get { return !isDone; } }
+
+        public bool isDone { get { m_fetch?.Wait(); return m_done; } }
         public float progress { get { return m_done ? 1f : 0f; } }
 
         /// <summary>Null on success; otherwise what went wrong, e.g. "404 Not Found".</summary>
