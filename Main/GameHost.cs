@@ -39,6 +39,8 @@ public class GameHost
             m_last.AppendLine(p_line);
             Console.WriteLine(p_line);
         };
+        // The game's quit ends the start, as it closes the app on a phone.
+        Application.quitting += () => quit = true;
         SystemInfo.supportsGyroscope = p_gyro;
         Application.internetReachability = p_offline ? NetworkReachability.NotReachable : NetworkReachability.ReachableViaLocalAreaNetwork;
         Hold("level");
@@ -222,7 +224,10 @@ public class GameHost
         Print("active: " + active.name);
         foreach (Text text in active.GetComponentsInChildren<Text>().Where(t => !string.IsNullOrEmpty(t.text)))
         {
-            Print("  " + text.name + ": " + text.text.Replace("\n", " / "));
+            // A button's label is shown under the button's name, the name click takes.
+            Button button = text.GetComponentInParent<Button>();
+            string name = null != button && text.name == "Label" ? "[" + button.name + "]" : text.name;
+            Print("  " + name + ": " + text.text.Replace("\n", " / "));
         }
         foreach (Slider slider in active.GetComponentsInChildren<Slider>())
         {
@@ -231,6 +236,11 @@ public class GameHost
         foreach (Dropdown dropdown in active.GetComponentsInChildren<Dropdown>())
         {
             Print("  " + dropdown.name + ": " + dropdown.options[dropdown.value].text);
+        }
+        // The on-screen debug log shows over the round while its debug panel is open.
+        if (null != active.GetComponentInChildren<DebugGameAngles>() && null != ScrollingTextArea.instance)
+        {
+            Print("  " + ScrollingTextArea.instance.name + ": " + ScrollingTextArea.instance.text.text.Replace("\n", " / "));
         }
         SelectCategoryScreen decks = manager.GetComponentsInChildren<SelectCategoryScreen>().FirstOrDefault();
         if (null != decks)
@@ -251,7 +261,7 @@ public class GameHost
         for (int i = 0; i < p_section.childCount; i++)
         {
             PickCategoryButton button = p_section.GetChild(i).GetComponent<PickCategoryButton>();
-            if (null != button && button.gameObject.activeSelf)
+            if (null != button && button.gameObject.activeInHierarchy)
             {
                 ids.Add(button.file);
             }

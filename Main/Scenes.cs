@@ -47,6 +47,11 @@ public static class Scenes
             BuildAR();
         }
         EngineHost.EndScene();
+        // The editor applies each loot style to its target, and the scene file keeps the result.
+        foreach (LootUIStyleTarget target in s_manager.GetComponentsInChildren<LootUIStyleTarget>(true))
+        {
+            target.ApplyStyle();
+        }
     }
 
     /// <summary>
@@ -253,6 +258,18 @@ public static class Scenes
             Btn("VersusToggle", t, Do(s, "ToggleVersusMode")).gameObject,
             Btn("Settings", t, Do(s, "ShowPopupScreen", "Settings")).gameObject,
         };
+        // A typed unlock code unlocks its deck, and the code unlock event places the deck's button.
+        InputField unlockCode = Field("UnlockCode", t);
+        ((Text)unlockCode.placeholder).text = "Have a code? Type it here";
+        unlockCode.onEndEdit.AddListener(code =>
+        {
+            string deck = DeckManager.instance.GetDeckByCode(code.Trim().ToLowerInvariant());
+            if (!string.IsNullOrEmpty(deck))
+            {
+                DeckManager.instance.UnlockDeck(deck);
+                GameCore.instance.CodeUnlock(deck);
+            }
+        });
 
         CategorySelectScrollFitter fitter = Add<CategorySelectScrollFitter>(scroll.gameObject);
         fitter.fitData = new[]
@@ -266,13 +283,15 @@ public static class Scenes
         fitter.target = content;
         fitter.extraPadding = 40f;
 
-        // The store deck's banner sits among the locked decks until it is bought.
+        // The store deck's banner sits among the locked decks until the deck is owned (bought, or
+        // won now that it is a loot deck); it is the deck's only button, the list spawns none.
         string storeDeck = SheetRows().First(r => !string.IsNullOrEmpty(Row(r)._StoreId));
+        s.ignoreDecks = new[] { storeDeck };
         PickCategoryButton banner = Tile("StoreBanner", divider.transform);
         banner.file = storeDeck;
         Wire(Add<Button>(banner.gameObject).onClick, Do(banner, "setFile"), Do(s, "ShowDescription"));
         CheckStoreUnlocked check = Add<CheckStoreUnlocked>(banner.gameObject);
-        check.storeKey = Row(storeDeck)._StoreId;
+        check.storeKey = storeDeck;
         check.targetParent = divider.transform;
         check.unlockedParent = grid.transform;
 
@@ -329,7 +348,9 @@ public static class Scenes
 
     private static void CategoryDescription()
     {
-        CategoryDescriptionScreen s = Transition<CategoryDescriptionScreen>("CategoryDescriptionScreen");
+        // A popup over the deck list: the list stays active below it, so a purchase here re-places
+        // the list's buttons (ReorgSelectScreen, the purchase event) while it is shown.
+        CategoryDescriptionScreen s = Transition<CategoryDescriptionScreen>("CategoryDescriptionScreen", true);
         Transform t = s.transform;
         s.tileSetter = Tile("Deck", t);
         s.description = Label("Description", t);
@@ -548,9 +569,10 @@ public static class Scenes
     {
         ScoreScreen s = NewScreen<ScoreScreen>("ScoreScreen", false, true);
         Transform t = s.transform;
-        s.countingText = Ui<CountingNumberText>("Count", t);
-        s.countingText.text = Add<Text>(s.countingText.gameObject);
+        // The score counts up on the one label that flashes as each word is added.
         s.scoreText = Label("Score", t);
+        s.countingText = Add<CountingNumberText>(s.scoreText.gameObject);
+        s.countingText.text = s.scoreText;
         s.wordText = Label("Word", t);
         s.wordOutline = Add<Outline>(s.wordText.gameObject);
         s.scorePopAnim = Anim(Ui("ScorePop", t), ("ScorePop", 0.4f));
@@ -644,7 +666,7 @@ public static class Scenes
 
         LootUIStyleTarget style = Add<LootUIStyleTarget>(title.gameObject);
         style.key = "Gold";
-        Btn("Spin", t, Do(slots, "StartAnim"), Do(style, "ApplyStyle"));
+        Btn("Spin", t, Do(slots, "StartAnim"));
 
         LootUnlockTimer timer = Ui<LootUnlockTimer>("NextLoot", t);
         timer.targetText = Add<Text>(timer.gameObject);

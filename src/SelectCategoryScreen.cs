@@ -396,8 +396,7 @@ public class SelectCategoryScreen : UITransitionScreen
             helper.delayOut = (siblingId / 2 % 2 == 0 ? .1f : 0) + Random.Range(0, .4f);
 
             Button but = button.gameObject.GetComponentInChildren<Button>();
-            // A listener is added every time the button is set up, so a reused button can get more
-            // than one.
+            but.onClick.RemoveListener(this.ShowDescription);
             but.onClick.AddListener(this.ShowDescription);
 
             if (!m_spawnedDecks.ContainsKey(rowName))

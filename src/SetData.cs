@@ -3,8 +3,8 @@ using System.Collections.Generic;
 namespace Google2u
 {
     /// <summary>
-    /// One deck of the built-in sheet. Icon, music, stinger and bundle are left empty, so these
-    /// decks use the default icon and music.
+    /// One deck of the built-in sheet. Icon, music, stinger and bundle are left empty unless set, so
+    /// those decks use the default icon, music and stinger.
     /// </summary>
     public class SetDataRow
     {
@@ -62,7 +62,11 @@ namespace Google2u
             Add("category_movies", new SetDataRow("Movies", "Movies", "Big screen favourites, no spoilers.", "Free", "", 1f, 60,
                 "Casablanca", "Jaws", "Titanic", "Rocky", "Psycho", "King Kong"));
             Add("category_videogames", new SetDataRow("VideoGames", "Video Games", "Press start to play.", "Free", "", 0.8f, 60,
-                "Boss fight", "Extra life", "High score", "Joystick", "Power-up", "Save point"));
+                "Boss fight", "Extra life", "High score", "Joystick", "Power-up", "Save point")
+            {
+                _MusicOverride = "Music_VideoGames",
+                _StingerOverride = "Stinger_VideoGames",
+            });
             Add("category_superheroes", new SetDataRow("Superheroes", "Superheroes", "Capes, masks and secret lairs.", "Free", "", 1f, 60,
                 "Flying", "Invisibility", "Super strength", "Secret identity", "Sidekick", "Laser vision"));
             Add("category_cdstest", new SetDataRow("CDSTest", "Test Deck", "A small deck for checking downloads.", "Free", "", 1f, 60,

@@ -33,9 +33,9 @@ public class SlotUnlockPopup : UITransitionScreen
         CharadesSetData set = DeckManager.instance.GetDeckByName(GameCore.instance.GetCategoryAsset());
         buttonSetup.file = GameCore.instance.GetCategoryAsset();
         buttonSetup.Init();
-        // Both branches unlock the same deck, so storeId does not change the result here.
         if(!string.IsNullOrEmpty(set.storeId))
         {
+            DeckManager.instance.UnlockDeck(set.storeId);
             DeckManager.instance.UnlockDeck(GameCore.instance.categoryAsset);
         }
         else

@@ -145,7 +145,14 @@ namespace UnityEngine
         public static string streamingAssetsPath { get { return Path.Combine(AppContext.BaseDirectory, "StreamingAssets"); } }
 
         public static void OpenURL(string url) { EngineHost.output("OpenURL: " + url); }
-        public static void Quit() { EngineHost.output("Quit"); }
+        /// <summary>Raised when the player quits; the host ends then.</summary>
+        public static event Action quitting;
+
+        public static void Quit()
+        {
+            EngineHost.output("Quit");
+            quitting?.Invoke();
+        }
     }
 
     public static class Handheld

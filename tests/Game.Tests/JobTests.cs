@@ -191,12 +191,14 @@ public partial class JobTests
         Do("back", "wait 1", "click Play", "wait 1");
         Assert.Equal("CategorySelectScreen", Active);
 
-        // Unlocked by code and bought, without a restart.
+        // Unlocked by code, and bought on its description over the list, without a restart.
         decks.UnlockDeck(locked[1]);
         GameCore.instance.CodeUnlock(locked[1]);
         AppStore.ApproveNextPurchase("deck_space");
-        Purchaser.instance.BuyProductID("deck_space");
-        Do("wait 1");
+        Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
+        string log = Do("click deck_space", "wait 1", "click Buy", "wait 1");
+        Assert.DoesNotContain("error:", log, StringComparison.OrdinalIgnoreCase);
+        Assert.True(Screen<CategoryDescriptionScreen>().unlockedObject.activeSelf);
         Assert.Contains(locked[1], Section(list.gridParent));
         Assert.Contains("deck_space", Section(list.gridParent));
         Assert.DoesNotContain("deck_space", Section(list.divider));
@@ -229,7 +231,9 @@ public partial class JobTests
         Do("back", "wait 1", "click MysteryDeckDummy", "wait 1");
         Assert.Equal(description.viralCooldownString, description.description.text);
         Assert.Matches("^23:59:5[0-9]$", description.viralTime.text);
-        Do("back", "wait 1", "click category_movies", "wait 1");
+        // Each visit to the list sets its buttons up again: a tap still opens the description once.
+        string log = Do("back", "wait 1", "click category_movies", "wait 1");
+        Assert.Single(log.Split('\n'), l => l.Trim() == "Screen: CategoryDescriptionScreen");
         Assert.True(description.unlockedObject.activeSelf);
         Do("click Play", "wait 1");
         Assert.Equal("GameScreen", Active);
@@ -290,7 +294,7 @@ public partial class JobTests
         Assert.Contains(SoundManager.instance.GetComponents<AudioSource>(), s => s.isPlaying && s.clip.name.StartsWith("VO_Correct"));
         WaitFor("LootSystem");
         // The two accepts score 100 and 200, the pass -75; the unplayed last card counts nothing.
-        Assert.Equal("225", tally.countingText.text.text);
+        Assert.Equal("225", tally.scoreText.text);
 
         Do("click Slot0", "wait 1", "click Continue", "wait 1", "click No", "wait 1", "click PlayAgain", "wait 1");
         PlayRound(1, 0, 0);

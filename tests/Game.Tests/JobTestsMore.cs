@@ -22,7 +22,6 @@ public partial class JobTests
     public void Job08_LootReward()
     {
         StartVeteran();
-        Assert.Equal(1, PlayerPrefsUtil.GetInt("_LOOT_NOTIF_MAYBE_COUNT", 0));
         Pick("category_movies");
         PlayRound(1, 0, 0);
         WaitFor("LootSystem", 70);
@@ -30,23 +29,38 @@ public partial class JobTests
         PickCategoryButton[] slots = Screen<SlotMachineBehaviour>().buttons;
         Assert.All(slots, b => Assert.False(DeckManager.instance.IsDeckAvailable(b.file)));
         Assert.Equal(3, slots.Select(b => b.file).Distinct().Count());
-        // A coming event of a deck that stays locked, for the notifications.
-        string upcoming = Enumerable.Range(0, 5).Select(i => LockedLootDeck(i)).First(d => slots.All(b => b.file != d));
-        DeckSpotlightManager.instance.AddSpotlight(upcoming, DateTime.Now.AddDays(3), DateTime.Now.AddDays(10));
+        // The title wears the "Gold" loot style, with an outline in the "Brown" one.
+        Assert.Equal(new Color(1f, 0.8f, 0.2f), Find("Title").GetComponent<Text>().color);
+        Assert.Equal(new Color(0.4f, 0.25f, 0.1f), Find("Title").GetComponent<Outline>().effectColor);
         Do("click Spin", "wait 0.5");
         Assert.True(Find("Machine").GetComponent<Animation>().isPlaying);
-        Assert.Equal(new Color(1f, 0.8f, 0.2f), Find("Title").GetComponent<Text>().color);
-        Assert.NotNull(Find("Title").GetComponent<Outline>());
 
         int looted = PlayerPrefsUtil.GetInt("LOOT_NUMLOOTED", 0);
+        long wait = Constants.LOOT_REWARD_TIMING[looted + 1];
         Do("click " + slots[0].file, "wait 1");
         Assert.Equal("SlotUnlockPopup", Active);
         Assert.True(DeckManager.instance.GetDeckUnlocked(slots[0].file));
         Assert.Equal(looted + 1, PlayerPrefsUtil.GetInt("LOOT_NUMLOOTED", 0));
-        Assert.InRange(LootSystemTimer.GetTicksUntilNextUnlock(), 1, Constants.LOOT_REWARD_TIMING[looted + 1]);
+        Assert.InRange(LootSystemTimer.GetTicksUntilNextUnlock(), 1, wait);
+        int maybes = PlayerPrefsUtil.GetInt("_LOOT_NOTIF_MAYBE_COUNT", 0);
+        Do("click Continue", "wait 1", "click Maybe", "wait 1");
+        Assert.Equal(maybes + 1, PlayerPrefsUtil.GetInt("_LOOT_NOTIF_MAYBE_COUNT", 0));
 
-        Do("click Continue", "wait 1");
+        // The next loot screen counts down, by the clock, to the next unlock.
+        Do("click PlayAgain", "wait 1");
+        PlayRound(1, 0, 0);
+        WaitFor("LootSystem", 70);
+        Do("wait 0.1");
+        TimeSpan left = TimeSpan.Parse(Text("NextLoot"));
+        Assert.InRange(left.Ticks, 1, wait);
+        System.Threading.Thread.Sleep(1100);
+        Do("wait 0.1");
+        Assert.True(TimeSpan.Parse(Text("NextLoot")) < left);
+
+        Do("click " + Screen<SlotMachineBehaviour>().buttons[0].file, "wait 1", "click Continue", "wait 1");
         Assert.Equal("LootNotificationPopup", Active);
+        // A coming event of a deck that stays locked, for the notifications.
+        DeckSpotlightManager.instance.AddSpotlight(LockedLootDeck(), DateTime.Now.AddDays(3), DateTime.Now.AddDays(10));
         string log = Do("click Yes", "wait 2");
         Assert.Contains("Push registered for notifications", log);
         Assert.Contains("Notification scheduled", log);
@@ -88,7 +102,8 @@ public partial class JobTests
         Assert.Contains("OpenURL: http://studio.example/privacy-policy/", log);
         Assert.Contains("OpenURL: http://studio.example/terms-of-service/", log);
         Assert.Equal("MelveRiaMobile.Review.FeedbackController", Active);
-        Assert.Contains("Quit", Do("click OK", "wait 1", "click Quit"));
+        Do("click OK", "wait 1", "click Quit");
+        Assert.True(m_host.quit);
         Assert.Contains("DidChangeMusic=True, DidChangeSFX=True, DidChangeVO=True, SFX=0.5, Music=0.3, VO=0.7, Vibrate=False", Do("click Close", "wait 1"));
 
         Start();
@@ -104,12 +119,12 @@ public partial class JobTests
         StartVeteran();
         Do("click Settings", "wait 1", "click RoundSettings", "wait 1", "set TimerType 1");
         Assert.Null(Find("RoundTime"));
-        Do("set AcceptScore 50", "set PassScore abc", "set RoundTime ", "set TimerType 2", "click Accept", "wait 1");
+        Assert.DoesNotContain("no field", Do("set CardTime 15", "set AcceptScore 50", "set PassScore abc", "set TimerType 2", "set RoundTime ", "click Accept", "wait 1"));
         Assert.Equal("Settings", Active);
 
         Start();
         RoundSetting setting = RoundSetting.instance;
-        Assert.Equal((50, -75, 60, RoundSetting.TimerType.Combo), (setting.acceptScore, setting.passScore, setting.timePerRound, setting.timerType));
+        Assert.Equal((15, 50, -75, 60, RoundSetting.TimerType.Combo), (setting.timePerCard, setting.acceptScore, setting.passScore, setting.timePerRound, setting.timerType));
         Do("show RoundSettingScreen", "wait 1");
         Assert.Equal("50", Find("AcceptScore").GetComponent<InputField>().text);
         Do("back", "wait 1");
@@ -190,11 +205,8 @@ public partial class JobTests
         decks.UnlockDeck("deck_qa");
         Do("click Play", "wait 1");
         Assert.DoesNotContain("deck_qa", Section(Screen<SelectCategoryScreen>().gridParent));
-        string found = decks.GetDeckByCode("whisk");
-        Assert.Equal("deck_whisk", found);
-        decks.UnlockDeck(found);
-        GameCore.instance.CodeUnlock(found);
-        Do("wait 1");
+        Do("set UnlockCode Whisk", "wait 1");
+        Assert.True(decks.GetDeckUnlocked("deck_whisk"));
         Assert.Contains("deck_whisk", Section(Screen<SelectCategoryScreen>().gridParent));
 
         decks.ResetDatabase();
@@ -254,10 +266,11 @@ public partial class JobTests
         StartVeteran();
         SoundManager sound = SoundManager.instance;
         Assert.Contains("ButtonSound", Do("click Play", "wait 0.1") + string.Join(",", sound.GetComponents<AudioSource>().Select(s => s.clip?.name)));
-        Do("wait 1", "click category_movies", "wait 1", "click Play", "wait 2");
-        Assert.Equal(sound.defaultMusic, sound.musicSource.clip);
+        // The deck's own music, at its share of the volume, muffled under the round.
+        Do("wait 1", "click category_videogames", "wait 1", "click Play", "wait 2");
+        Assert.Equal("Music_VideoGames", sound.musicSource.clip.name);
         Assert.True(sound.musicSource.isPlaying);
-        Assert.Equal(0.5f, sound.musicSource.volume, 2);
+        Assert.Equal(0.8f * 0.5f, sound.musicSource.volume, 2);
         Do("tilt level", "wait 8");
         string[] lines = new string[4];
         for (int i = 0; i < lines.Length; i++)
@@ -280,7 +293,7 @@ public partial class JobTests
         Assert.Equal(1.2f, sound.musicSource.pitch, 3);
         Assert.True(Playing("Countdown15Seconds"));
         WaitFor("ScoreScreen");
-        Assert.True(Playing("Stinger_Default"));
+        Assert.True(Playing("Stinger_VideoGames"));
         Assert.Equal(1f, sound.musicSource.pitch);
         // The camera fades the music out, and it comes back after.
         Do("show CameraScreen", "wait 1");
@@ -300,6 +313,8 @@ public partial class JobTests
         Do("click RestoreSavedAngles");
         Assert.Equal((0.6f, -0.9f), (game.acceptAngles, game.passAngles));
         Assert.StartsWith("Pitch: 0", Text("Accelerometer"));
+        Do("tilt level", "wait 8");
+        Assert.Contains("DebugLog: Last pass/accept angle: (0.0, 0.0, 0.0) / Pitch: 0", Do("screen"));
 
         ContentfulServer server = new ContentfulServer(Path.Combine(AppContext.BaseDirectory, "ContentfulData"));
         server.Start();
@@ -315,6 +330,8 @@ public partial class JobTests
         Do("click NewUser");
         Assert.False(GameCore.instance.isFTEFinished);
         Assert.True(DeckManager.instance.GetDeckUnlocked(Constants.POST_V3_FREE_DECKS[0]));
+        Do("show CameraScreen", "wait 1", "click FlipHoriz", "wait 0.1");
+        Assert.Contains("scale: (-1.0, 1.0, 1.0)", Text("DebugFlip"));
     }
 
     [Fact]
