@@ -38,7 +38,6 @@ public static class Scenes
         s_manager = Ui<UIScreenManager>("Canvas", null);
         if (p_name == MAIN)
         {
-            s_manager.firstScreen = "MainMenu";
             BuildMain();
         }
         else
@@ -93,7 +92,8 @@ public static class Scenes
         sound.defaultStinger = Clip("Stinger_Default", 3f);
         Source("SFXSource", go.transform, ManagedAudioSource.SoundType.SFX);
 
-        Ui<UIScreenTransition>("ScreenTransition", go.transform).image = Add<Image>(go.transform.GetChild(go.transform.childCount - 1).gameObject);
+        Image flash = Img("ScreenTransition", go.transform);
+        Add<UIScreenTransition>(flash.gameObject).image = flash;
 
         StreakPopupData popups = Add<StreakPopupData>(go);
         popups.defaultGroup = new StreakPopupData.PopupGroup { deckId = "default", happyPopups = Popups("Happy"), sadPopups = Popups("Sad") };
@@ -106,7 +106,8 @@ public static class Scenes
 
         Add<Purchaser>(go);
         Add<PushBehaviour>(go);
-        Ui<ScrollingTextArea>("DebugLog", go.transform).text = Add<Text>(go.transform.GetChild(go.transform.childCount - 1).gameObject);
+        Text log = Label("DebugLog", go.transform);
+        Add<ScrollingTextArea>(log.gameObject).text = log;
     }
 
     private static void BuildMain()
@@ -248,7 +249,6 @@ public static class Scenes
         s.divider = divider.transform;
         s.whatsHotSingleSize = new Vector2(300f, 300f);
         s.whatsHotMultipleSize = new Vector2(200f, 200f);
-        s.scrollRect = scroll;
         s.dookieGO = Label("FTEArrow", t, "Pick a deck to play!").gameObject;
         s.dookieGO.SetActive(false);
         s.turnOffOnRegainActive = new[] { s.dookieGO };
@@ -278,7 +278,6 @@ public static class Scenes
             new CategorySelectScrollFitter.GridFitData { parent = grid, numExtraChildren = 1 },
         };
         fitter.parent = grid;
-        fitter.subParent = divider;
         fitter.divider = divider.GetComponent<RectTransform>();
         fitter.target = content;
         fitter.extraPadding = 40f;
@@ -332,7 +331,6 @@ public static class Scenes
         pick.text = Label("Name", pick.transform);
         pick.tab = Img("LeetTab", pick.transform, "LeetTab");
         pick.tab.gameObject.SetActive(false);
-        pick.alphaSprite = Art("DeckAlpha");
         return pick;
     }
 
@@ -424,6 +422,7 @@ public static class Scenes
 
         view.endGameSoundPlayer = Ui<UIPlaySound>("EndGameSound", t);
         view.endGameSoundPlayer.clip = Clip("GameOverSFX", 2f);
+        Wire(Widget<CharadesCustomEvent>("EndGameSoundTrigger", t, game, GameViewBase.GameEventType.GameEnd).onTrigger, Do(view.endGameSoundPlayer, "PlayRandomSound"));
         view.thirtySecondMusic = Clip("Music_30Seconds", 30f);
         view.tenSecondMusic = Clip("Music_10Seconds", 10f);
         view.fifteenSecondCountdown = Clip("Countdown15Seconds", 15f);
@@ -480,6 +479,10 @@ public static class Scenes
         CharadesPlayPitchSound ding = Widget<CharadesPlayPitchSound>("StreakDing", p_parent, p_game, GameViewBase.GameEventType.StreakChange);
         ding.playSound = Add<UIPlaySound>(ding.gameObject);
         ding.playSound.clip = Clip("StreakDing", 0.5f);
+        // Each accept of a run dings, at the pitch the streak has reached.
+        CharadesCustomEvent dingTrigger = Widget<CharadesCustomEvent>("StreakDingTrigger", p_parent, p_game, GameViewBase.GameEventType.StreakChange);
+        dingTrigger.triggerType = CharadesCustomEvent.TriggerType.GreaterThan;
+        Wire(dingTrigger.onTrigger, Do(ding.playSound, "PlayRandomSound"));
 
         // A streak of three or more either way brings on a character.
         StreakPopup("HotStreak", p_parent, p_game, true, CharadesCustomEvent.TriggerType.GreaterThan, 2);
@@ -529,7 +532,7 @@ public static class Scenes
         CharadesCustomEvent trigger = Widget<CharadesCustomEvent>(p_name, p_parent, p_game, GameViewBase.GameEventType.StreakChange);
         trigger.triggerType = p_type;
         trigger.intValue = p_value;
-        Wire(trigger.onTrigger, Do(popup, "PlayPopup"));
+        Wire(trigger.onTrigger, Do(popup, "PlayPopup"), Do(popup.playSound, "PlayRandomSound"));
     }
 
     /// <summary>
@@ -543,14 +546,14 @@ public static class Scenes
         angles.game = p_game;
         angles.acceptField = Field("AcceptAngle", t, Do(angles, "OnAcceptChange"));
         angles.passField = Field("PassAngle", t, Do(angles, "OnPassChange"));
-        angles.accelerometerShowText = Label("Angles", t);
         Btn("RestoreDefaultAngles", t, Do(angles, "RestoreDefaultAngles"));
         Btn("RestoreSavedAngles", t, Do(angles, "RestoreSavedAngles"));
         Btn("CloseDebug", t, Do(panel, "SetActive", false));
         DebugAccelerometer accel = Ui<DebugAccelerometer>("Accelerometer", t);
         accel.text = Add<Text>(accel.gameObject);
         accel.game = p_game;
-        Ui<DebugGyroscope>("Gyroscope", t).target = Add<Text>(t.GetChild(t.childCount - 1).gameObject);
+        Text gyro = Label("Gyroscope", t);
+        Add<DebugGyroscope>(gyro.gameObject).target = gyro;
         panel.SetActive(false);
         Btn("OpenDebug", p_parent, Do(panel, "SetActive", true));
     }
@@ -650,8 +653,6 @@ public static class Scenes
         Transform t = s.transform;
         SlotMachineBehaviour slots = Add<SlotMachineBehaviour>(s.gameObject);
         slots.audioSource = Add<AudioSource>(s.gameObject);
-        slots.playClip = Clip("SlotSpin", 2f);
-        slots.allFinishedClip = Clip("SlotFinished", 1f);
         slots.fteSFX = Clip("SlotFTE", 1.5f);
         slots.anim = Anim(Ui("Machine", t), ("SlotSpin", 2f));
         Text title = Label("Title", t, "Free deck!");
@@ -660,7 +661,6 @@ public static class Scenes
         slots.buttons = Enumerable.Range(0, 3).Select(i => TileButton("Slot" + i, column.transform, "SlotUnlockPopup")).ToArray();
         column.cells = slots.buttons.Select(b => b.GetComponent<RectTransform>()).ToArray();
         column.winningCell = slots.buttons[1].GetComponent<Button>();
-        column.onFinishClip = Clip("SlotStop", 0.5f);
         // A first game wins one of the sheet's loot decks.
         slots.fteUnlockableDecks = SheetRows().Where(r => Row(r)._DeckType == "Loot").ToArray();
 
@@ -960,13 +960,12 @@ public static class Scenes
         return screen;
     }
 
-    private static UITransitionHelper TransitionHelper(GameObject p_go)
+    private static void TransitionHelper(GameObject p_go)
     {
         UITransitionHelper helper = Add<UITransitionHelper>(p_go);
         Anim(p_go, ("SlideIn", 0.3f), ("SlideOut", 0.3f));
         helper.animIn = "SlideIn";
         helper.animOut = "SlideOut";
-        return helper;
     }
 
     private static GameObject Ui(string p_name, Transform p_parent)

@@ -2,13 +2,14 @@ using UnityEngine;
 using UnityEngine.UI;
 
 /// <summary>
-/// Counts its Text from the number shown to the target number over countTime seconds; it starts
+/// Counts its Text from the number shown to the target number over half a second; it starts
 /// at 0 each time it is enabled.
 /// </summary>
 public class CountingNumberText : MonoBehaviour
 {
+    const float COUNT_TIME = 0.5f;
+
     public Text text;
-    public float countTime = 0.5f;
 
     private float m_from;
     private float m_current;
@@ -17,10 +18,6 @@ public class CountingNumberText : MonoBehaviour
 
     void OnEnable()
     {
-        if (null == text)
-        {
-            text = GetComponent<Text>();
-        }
         m_from = m_current = m_target = 0;
         text.text = "0";
     }
@@ -40,7 +37,7 @@ public class CountingNumberText : MonoBehaviour
         }
 
         m_elapsed += Time.deltaTime;
-        m_current = m_elapsed >= countTime ? m_target : Mathf.Lerp(m_from, m_target, m_elapsed / countTime);
+        m_current = m_elapsed >= COUNT_TIME ? m_target : Mathf.Lerp(m_from, m_target, m_elapsed / COUNT_TIME);
         text.text = Mathf.RoundToInt(m_current).ToString();
     }
 }

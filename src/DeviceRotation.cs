@@ -8,8 +8,6 @@ using UnityEngine;
 /// </summary>
 public static class DeviceRotation
 {
-    private static bool s_gyroInitialized;
-
     public static bool HasGyroscope
     {
         get { return SystemInfo.supportsGyroscope; }
@@ -21,11 +19,7 @@ public static class DeviceRotation
         {
             return Quaternion.identity;
         }
-        if (!s_gyroInitialized)
-        {
-            Input.gyro.enabled = true;
-            s_gyroInitialized = true;
-        }
+        Input.gyro.enabled = true;
         // The attitude is right-handed, in the device's portrait frame: swap the handedness and
         // turn to landscape on the left, then turn the result to face out of the back.
         return new Quaternion(0.5f, 0.5f, -0.5f, 0.5f) * Input.gyro.attitude * new Quaternion(0f, 0f, 1f, 0f);

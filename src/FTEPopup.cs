@@ -12,11 +12,8 @@ public class FTEPopup : UITransitionScreen
 
     public void Init()
     {
-        if (null != tileSetter)
-        {
-            tileSetter.file = GameCore.instance.GetCategoryAsset();
-            tileSetter.Init();
-        }
+        tileSetter.file = GameCore.instance.GetCategoryAsset();
+        tileSetter.Init();
 
         for (int i = 0; i < fteObjects.Length; i++)
         {

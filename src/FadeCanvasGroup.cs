@@ -2,39 +2,26 @@ using UnityEngine;
 using System.Collections;
 
 /// <summary>
-/// Fades its CanvasGroup's alpha from fromAlpha to toAlpha over duration, after delay, each time it
-/// is enabled.
+/// Fades its CanvasGroup in over half a second each time it is enabled.
 /// </summary>
 public class FadeCanvasGroup : MonoBehaviour
 {
+    const float FADE_TIME = 0.5f;
+
     public CanvasGroup canvasGroup;
-    public float fromAlpha = 0f;
-    public float toAlpha = 1f;
-    public float duration = 0.5f;
-    public float delay;
 
     void OnEnable()
     {
-        if (null == canvasGroup)
-        {
-            canvasGroup = GetComponent<CanvasGroup>();
-        }
         StartCoroutine(DoFade());
     }
 
     IEnumerator DoFade()
     {
-        canvasGroup.alpha = fromAlpha;
-        if (delay > 0f)
+        for (float t = 0f; t < FADE_TIME; t += Time.deltaTime)
         {
-            yield return new WaitForSeconds(delay);
-        }
-
-        for (float t = 0f; t < duration; t += Time.deltaTime)
-        {
-            canvasGroup.alpha = Mathf.Lerp(fromAlpha, toAlpha, t / duration);
+            canvasGroup.alpha = t / FADE_TIME;
             yield return null;
         }
-        canvasGroup.alpha = toAlpha;
+        canvasGroup.alpha = 1f;
     }
 }

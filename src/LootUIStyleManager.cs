@@ -27,11 +27,11 @@ public class LootUIStyleManager : SingletonBehaviour<LootUIStyleManager>
         public string key;
         public Sprite spriteImage;
         public Font textFont;
-        public Color color = Color.white;
-        public LootUIStyleAddon[] addons = new LootUIStyleAddon[0];
+        public Color color;
+        public LootUIStyleAddon[] addons;
     }
 
-    public LootUIStyle[] styles = new LootUIStyle[0];
+    public LootUIStyle[] styles;
 
     /// <summary>
     /// The style of that key, or null.

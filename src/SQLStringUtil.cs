@@ -39,10 +39,6 @@ public static class SQLStringUtil
         {
             return false;
         }
-        if (p_value is bool)
-        {
-            return (bool)p_value;
-        }
         string text = Convert.ToString(p_value, CultureInfo.InvariantCulture).Trim();
         double number;
         if (double.TryParse(text, NumberStyles.Float, CultureInfo.InvariantCulture, out number))

@@ -4,12 +4,13 @@ using System.Collections.Generic;
 using M8;
 
 /// <summary>
-/// On-screen log of debug readouts; the oldest lines scroll off past maxLines.
+/// On-screen log of debug readouts, its last 20 lines.
 /// </summary>
 public class ScrollingTextArea : SingletonBehaviour<ScrollingTextArea>
 {
+    const int MAX_LINES = 20;
+
     public Text text;
-    public int maxLines = 20;
 
     private List<string> m_lines = new List<string>();
 
@@ -27,7 +28,7 @@ public class ScrollingTextArea : SingletonBehaviour<ScrollingTextArea>
             m_lines[m_lines.Count - 1] += line;
         }
 
-        while (m_lines.Count > maxLines)
+        while (m_lines.Count > MAX_LINES)
         {
             m_lines.RemoveAt(0);
         }

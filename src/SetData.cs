@@ -43,12 +43,7 @@ namespace Google2u
     /// </summary>
     public sealed class SetData
     {
-        private static readonly SetData s_instance = new SetData();
-
-        public static SetData Instance
-        {
-            get { return s_instance; }
-        }
+        public static SetData Instance { get; } = new SetData();
 
         public string[] rowNames;
 

@@ -5,22 +5,18 @@ using System.Collections.Generic;
 /// <summary>
 /// Plays the music and the sound effects. The music, effects and voice-over volumes are kept in
 /// PlayerPrefs. The music's volume follows the music volume times the deck ratio, the muffle and
-/// the fade, and moves toward that level over fadeTime.
+/// the fade, and moves toward that level over FADE_TIME unless told otherwise.
 /// </summary>
 public class SoundManager : SingletonBehaviour<SoundManager>
 {
     const string KEY_MUSIC_VOLUME = "_MUSIC_VOLUME";
     const string KEY_SFX_VOLUME = "_SFX_VOLUME";
     const string KEY_VO_VOLUME = "_VO_VOLUME";
+    const float FADE_TIME = 0.25f;
 
     public AudioSource musicSource;
     public AudioClip defaultMusic;
     public AudioClip defaultStinger;
-
-    /// <summary>
-    /// Seconds a fade or a muffle takes when the caller gives none.
-    /// </summary>
-    public float fadeTime = 0.25f;
 
     /// <summary>
     /// The deck's share of the music volume.
@@ -31,13 +27,9 @@ public class SoundManager : SingletonBehaviour<SoundManager>
     public event System.Action<float> onMusicVolumeChange;
     public event System.Action<float> onSFXVolumeChange;
 
-    private float m_musicVolume;
-    private float m_sfxVolume;
-    private float m_voVolume;
-
     private float m_muffle = 1f;
     private float m_fade = 1f;
-    private float m_moveTime;
+    private float m_moveTime = FADE_TIME;
 
     private List<AudioSource> m_sources = new List<AudioSource>();
     private AudioSource m_cutoffSource;
@@ -45,48 +37,29 @@ public class SoundManager : SingletonBehaviour<SoundManager>
 
     public float musicVolume
     {
-        get { return m_musicVolume; }
-        set
-        {
-            m_musicVolume = value;
-            PlayerPrefsUtil.SetFloat(KEY_MUSIC_VOLUME, value);
-            if (null != onMusicVolumeChange)
-            {
-                onMusicVolumeChange(value);
-            }
-        }
+        get { return PlayerPrefsUtil.GetFloat(KEY_MUSIC_VOLUME, 1f); }
+        set { SetVolume(KEY_MUSIC_VOLUME, value, onMusicVolumeChange); }
     }
 
     public float sfxVolume
     {
-        get { return m_sfxVolume; }
-        set
-        {
-            m_sfxVolume = value;
-            PlayerPrefsUtil.SetFloat(KEY_SFX_VOLUME, value);
-            if (null != onSFXVolumeChange)
-            {
-                onSFXVolumeChange(value);
-            }
-        }
+        get { return PlayerPrefsUtil.GetFloat(KEY_SFX_VOLUME, 1f); }
+        set { SetVolume(KEY_SFX_VOLUME, value, onSFXVolumeChange); }
     }
 
     public float voVolume
     {
-        get { return m_voVolume; }
-        set
-        {
-            m_voVolume = value;
-            PlayerPrefsUtil.SetFloat(KEY_VO_VOLUME, value);
-        }
+        get { return PlayerPrefsUtil.GetFloat(KEY_VO_VOLUME, 1f); }
+        set { SetVolume(KEY_VO_VOLUME, value, null); }
     }
 
-    protected override void OnInstanceInit()
+    static void SetVolume(string key, float value, System.Action<float> changed)
     {
-        m_musicVolume = PlayerPrefsUtil.GetFloat(KEY_MUSIC_VOLUME, 1f);
-        m_sfxVolume = PlayerPrefsUtil.GetFloat(KEY_SFX_VOLUME, 1f);
-        m_voVolume = PlayerPrefsUtil.GetFloat(KEY_VO_VOLUME, 1f);
-        m_moveTime = fadeTime;
+        PlayerPrefsUtil.SetFloat(key, value);
+        if (null != changed)
+        {
+            changed(value);
+        }
     }
 
     void Update()
@@ -96,7 +69,7 @@ public class SoundManager : SingletonBehaviour<SoundManager>
             return;
         }
 
-        float target = m_musicVolume * categoryMusicVolume * m_muffle * Mathf.Max(m_fade, 0f);
+        float target = musicVolume * categoryMusicVolume * m_muffle * Mathf.Max(m_fade, 0f);
         float step = m_moveTime > 0f ? Time.deltaTime / m_moveTime : 1f;
         musicSource.volume = Mathf.MoveTowards(musicSource.volume, target, step);
 
@@ -108,13 +81,13 @@ public class SoundManager : SingletonBehaviour<SoundManager>
     }
 
     /// <summary>
-    /// Plays the clip as looping music, fading in over fadeInTime (below zero: fadeTime). The clip
+    /// Plays the clip as looping music, fading in over fadeInTime (below zero: FADE_TIME). The clip
     /// already playing goes on and only fades back in.
     /// </summary>
     public void PlayMusic(AudioClip clip, float fadeInTime)
     {
         m_fade = 1f;
-        m_moveTime = fadeInTime < 0f ? fadeTime : fadeInTime;
+        m_moveTime = fadeInTime < 0f ? FADE_TIME : fadeInTime;
         if (null == clip || (musicSource.clip == clip && musicSource.isPlaying))
         {
             return;
@@ -127,22 +100,22 @@ public class SoundManager : SingletonBehaviour<SoundManager>
     }
 
     /// <summary>
-    /// Fades the music to target (a share of its volume) over duration (below zero: fadeTime); at
+    /// Fades the music to target (a share of its volume) over duration (below zero: FADE_TIME); at
     /// zero or below the music stops once silent.
     /// </summary>
     public void fadeMusic(float duration, float target)
     {
         m_fade = target;
-        m_moveTime = duration < 0f ? fadeTime : duration;
+        m_moveTime = duration < 0f ? FADE_TIME : duration;
     }
 
     /// <summary>
-    /// Lowers the music to ratio of its volume over fadeTime.
+    /// Lowers the music to ratio of its volume over FADE_TIME.
     /// </summary>
     public void muffleMusic(float ratio)
     {
         m_muffle = ratio;
-        m_moveTime = fadeTime;
+        m_moveTime = FADE_TIME;
     }
 
     public void unmuffleMusic()
@@ -176,7 +149,7 @@ public class SoundManager : SingletonBehaviour<SoundManager>
         source.clip = clip;
         source.loop = false;
         source.pitch = 1f;
-        source.volume = m_sfxVolume;
+        source.volume = sfxVolume;
         if (null != clip)
         {
             source.Play();
@@ -208,7 +181,7 @@ public class SoundManager : SingletonBehaviour<SoundManager>
         m_cutoffPriority = priority;
         m_cutoffSource.Stop();
         m_cutoffSource.clip = clip;
-        m_cutoffSource.volume = m_voVolume;
+        m_cutoffSource.volume = voVolume;
         m_cutoffSource.Play();
     }
 }

@@ -1,7 +1,8 @@
 using UnityEngine;
 
 /// <summary>
-/// Plays its clip, or one of its random sounds, through the SoundManager at its pitch.
+/// Plays one of its random sounds, or its clip when it has none, through the SoundManager at its
+/// pitch.
 /// </summary>
 public class UIPlaySound : MonoBehaviour
 {
@@ -9,31 +10,12 @@ public class UIPlaySound : MonoBehaviour
     public AudioClip[] randomSounds;
     public float pitch = 1f;
 
-    public void Play()
-    {
-        PlayClip(clip);
-    }
-
-    /// <summary>
-    /// One of randomSounds, or the clip when there are none.
-    /// </summary>
     public void PlayRandomSound()
     {
-        if (null != randomSounds && randomSounds.Length > 0)
+        AudioClip sound = null != randomSounds && randomSounds.Length > 0 ? randomSounds[Random.Range(0, randomSounds.Length)] : clip;
+        if (null != sound)
         {
-            PlayClip(randomSounds[Random.Range(0, randomSounds.Length)]);
-        }
-        else
-        {
-            PlayClip(clip);
-        }
-    }
-
-    void PlayClip(AudioClip p_clip)
-    {
-        if (null != p_clip)
-        {
-            SoundManager.instance.PlaySound(p_clip).pitch = pitch;
+            SoundManager.instance.PlaySound(sound).pitch = pitch;
         }
     }
 }

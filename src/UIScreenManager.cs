@@ -91,10 +91,7 @@ public class UIScreenManager : MonoBehaviour
 
     void Start()
     {
-        if (!string.IsNullOrEmpty(firstScreen))
-        {
-            Show(firstScreen);
-        }
+        Show(firstScreen);
     }
 
     void OnDestroy()
@@ -178,19 +175,7 @@ public class UIScreenManager : MonoBehaviour
     /// </summary>
     public T GetActiveScreenComponent<T>() where T : Component
     {
-        for (int i = m_stack.Count - 1; i >= 0; i--)
-        {
-            T component = m_stack[i].GetComponent<T>();
-            if (null != component)
-            {
-                return component;
-            }
-            if (!m_stack[i].isPopup)
-            {
-                break;
-            }
-        }
-        return null;
+        return FindComponent<T>(true);
     }
 
     /// <summary>
@@ -198,20 +183,25 @@ public class UIScreenManager : MonoBehaviour
     /// </summary>
     public T GetScreenComponent<T>() where T : Component
     {
-        for (int i = m_stack.Count - 1; i >= 0; i--)
-        {
-            T component = m_stack[i].GetComponent<T>();
-            if (null != component)
-            {
-                return component;
-            }
-        }
-        return null;
+        return FindComponent<T>(false);
     }
 
     public bool ScreenExistsInStack(string screenName)
     {
         return null != FindInStack(screenName);
+    }
+
+    T FindComponent<T>(bool activeOnly) where T : Component
+    {
+        for (int i = m_stack.Count - 1; i >= 0; i--)
+        {
+            T component = m_stack[i].GetComponent<T>();
+            if (null != component || (activeOnly && !m_stack[i].isPopup))
+            {
+                return component;
+            }
+        }
+        return null;
     }
 
     UIScreen GetTop()

@@ -4,23 +4,19 @@ using System.Collections;
 using M8;
 
 /// <summary>
-/// Full-screen flash between screens: the image fades in, holds, then fades out and is hidden.
+/// Full-screen flash between screens: the image fades in, holds, then fades out and is hidden, a
+/// quarter second each.
 /// </summary>
 public class UIScreenTransition : SingletonBehaviour<UIScreenTransition>
 {
+    const float STEP_TIME = 0.25f;
+
     public Image image;
-    public float fadeInTime = 0.25f;
-    public float holdTime = 0.25f;
-    public float fadeOutTime = 0.25f;
 
     private Color m_defaultColor;
 
     protected override void OnInstanceInit()
     {
-        if (null == image)
-        {
-            image = GetComponent<Image>();
-        }
         m_defaultColor = image.color;
         image.enabled = false;
     }
@@ -37,17 +33,17 @@ public class UIScreenTransition : SingletonBehaviour<UIScreenTransition>
     IEnumerator DoPlay(Color color)
     {
         image.enabled = true;
-        yield return StartCoroutine(Fade(color, 0f, 1f, fadeInTime));
-        yield return new WaitForSeconds(holdTime);
-        yield return StartCoroutine(Fade(color, 1f, 0f, fadeOutTime));
+        yield return StartCoroutine(Fade(color, 0f, 1f));
+        yield return new WaitForSeconds(STEP_TIME);
+        yield return StartCoroutine(Fade(color, 1f, 0f));
         image.enabled = false;
     }
 
-    IEnumerator Fade(Color color, float from, float to, float time)
+    IEnumerator Fade(Color color, float from, float to)
     {
-        for (float t = 0f; t < time; t += Time.deltaTime)
+        for (float t = 0f; t < STEP_TIME; t += Time.deltaTime)
         {
-            color.a = Mathf.Lerp(from, to, t / time);
+            color.a = Mathf.Lerp(from, to, t / STEP_TIME);
             image.color = color;
             yield return null;
         }

@@ -12,16 +12,11 @@ public class UITransitionHelper : MonoBehaviour
     public float delayIn;
     public float delayOut;
 
-    private bool m_transitionOver = true;
-
-    public bool transitionOver
-    {
-        get { return m_transitionOver; }
-    }
+    public bool transitionOver { get; private set; } = true;
 
     void OnDisable()
     {
-        m_transitionOver = true;
+        transitionOver = true;
     }
 
     public void TransitionIn()
@@ -45,8 +40,8 @@ public class UITransitionHelper : MonoBehaviour
     void Begin(string clip, float delay)
     {
         StopAllCoroutines();
-        m_transitionOver = !gameObject.activeInHierarchy;
-        if (!m_transitionOver)
+        transitionOver = !gameObject.activeInHierarchy;
+        if (!transitionOver)
         {
             StartCoroutine(DoTransition(clip, delay));
         }
@@ -68,6 +63,6 @@ public class UITransitionHelper : MonoBehaviour
                 yield return null;
             }
         }
-        m_transitionOver = true;
+        transitionOver = true;
     }
 }

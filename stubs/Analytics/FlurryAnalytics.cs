@@ -1,5 +1,4 @@
-// Replaces Prime31's Flurry Analytics plugin (FlurryAnalytics, Android calls): each call is printed
-// and kept in calls.
+// Replaces Prime31's Flurry Analytics plugin (FlurryAnalytics, Android calls): each call is printed.
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
@@ -8,11 +7,6 @@ namespace Prime31
 {
     public static class FlurryAnalytics
     {
-        /// <summary>
-        /// Every call made, as printed, oldest first.
-        /// </summary>
-        public static List<string> calls = new List<string>();
-
         public static void startSession(string p_apiKey, bool p_captureUncaughtExceptions)
         {
             Record("startSession " + p_apiKey);
@@ -49,7 +43,6 @@ namespace Prime31
 
         private static void Record(string p_call)
         {
-            calls.Add(p_call);
             Debug.Log("Flurry " + p_call);
         }
     }

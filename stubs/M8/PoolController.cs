@@ -73,11 +73,27 @@ namespace M8
         public static Transform Spawn(string p_pool, string p_type, string p_name, Transform p_parent)
         {
             PoolController pool = GetPool(p_pool);
-            if (null == pool)
+            PoolType type;
+            if (null == pool || !pool.m_types.TryGetValue(p_type, out type))
             {
-                throw new KeyNotFoundException("No pool named " + p_pool);
+                throw new KeyNotFoundException("No pool " + p_pool + " with type " + p_type);
             }
-            return pool.Spawn(p_type, p_name, p_parent);
+            Transform spawned = null;
+            while (null == spawned && type.free.Count > 0)
+            {
+                // Instances destroyed along with the objects they were placed under are dropped.
+                spawned = type.free[type.free.Count - 1];
+                type.free.RemoveAt(type.free.Count - 1);
+            }
+            if (null == spawned)
+            {
+                spawned = pool.MakeInstance(type);
+            }
+            spawned.name = p_name;
+            spawned.SetParent(p_parent, false);
+            spawned.gameObject.SetActive(true);
+            pool.m_spawned[spawned] = type;
+            return spawned;
         }
 
         public void ReleaseAll()
@@ -104,35 +120,10 @@ namespace M8
             Destroy(p_transform.gameObject);
         }
 
-        private Transform Spawn(string p_type, string p_name, Transform p_parent)
-        {
-            PoolType type;
-            if (!m_types.TryGetValue(p_type, out type))
-            {
-                throw new KeyNotFoundException("Pool " + name + " has no type " + p_type);
-            }
-            Transform spawned = null;
-            while (null == spawned && type.free.Count > 0)
-            {
-                // Instances destroyed along with the objects they were placed under are dropped.
-                spawned = type.free[type.free.Count - 1];
-                type.free.RemoveAt(type.free.Count - 1);
-            }
-            if (null == spawned)
-            {
-                spawned = MakeInstance(type);
-            }
-            spawned.name = p_name;
-            spawned.SetParent(p_parent, false);
-            spawned.gameObject.SetActive(true);
-            m_spawned[spawned] = type;
-            return spawned;
-        }
-
         private void Release(Transform p_spawned)
         {
-            PoolType type = m_spawned[p_spawned];
-            m_spawned.Remove(p_spawned);
+            PoolType type;
+            m_spawned.Remove(p_spawned, out type);
             if (null == p_spawned)
             {
                 return;

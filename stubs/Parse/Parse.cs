@@ -1,7 +1,4 @@
 // Replaces the Parse SDK: DeckSpotlightManager names its namespace and uses nothing from it.
 namespace Parse
 {
-    internal static class ParsePlaceholder
-    {
-    }
 }

@@ -34,51 +34,32 @@ public class SqliteDatabase
     /// </summary>
     public DataTable ExecuteQuery(string p_query)
     {
-        DataTable table = new DataTable();
-        try
+        return Run(p_query, command =>
         {
-            using (SqliteCommand command = Open().CreateCommand())
+            DataTable table = new DataTable();
+            using (SqliteDataReader reader = command.ExecuteReader())
             {
-                command.CommandText = p_query;
-                using (SqliteDataReader reader = command.ExecuteReader())
+                for (int i = 0; i < reader.FieldCount; i++)
                 {
-                    for (int i = 0; i < reader.FieldCount; i++)
+                    table.Columns.Add(reader.GetName(i));
+                }
+                object[] values = new object[reader.FieldCount];
+                while (reader.Read())
+                {
+                    for (int i = 0; i < values.Length; i++)
                     {
-                        table.Columns.Add(reader.GetName(i));
+                        values[i] = ToValue(reader.GetValue(i));
                     }
-                    object[] values = new object[reader.FieldCount];
-                    while (reader.Read())
-                    {
-                        for (int i = 0; i < values.Length; i++)
-                        {
-                            values[i] = ToValue(reader.GetValue(i));
-                        }
-                        table.AddRow(values);
-                    }
+                    table.AddRow(values);
                 }
             }
-        }
-        catch (Microsoft.Data.Sqlite.SqliteException e)
-        {
-            throw new global::SqliteException(e.Message + " in: " + p_query);
-        }
-        return table;
+            return table;
+        });
     }
 
     public void ExecuteNonQuery(string p_query)
     {
-        try
-        {
-            using (SqliteCommand command = Open().CreateCommand())
-            {
-                command.CommandText = p_query;
-                command.ExecuteNonQuery();
-            }
-        }
-        catch (Microsoft.Data.Sqlite.SqliteException e)
-        {
-            throw new global::SqliteException(e.Message + " in: " + p_query);
-        }
+        Run(p_query, command => command.ExecuteNonQuery());
     }
 
     /// <summary>
@@ -90,6 +71,22 @@ public class SqliteDatabase
         {
             m_connection.Dispose();
             m_connection = null;
+        }
+    }
+
+    private T Run<T>(string p_query, Func<SqliteCommand, T> p_run)
+    {
+        try
+        {
+            using (SqliteCommand command = Open().CreateCommand())
+            {
+                command.CommandText = p_query;
+                return p_run(command);
+            }
+        }
+        catch (Microsoft.Data.Sqlite.SqliteException e)
+        {
+            throw new global::SqliteException(e.Message + " in: " + p_query);
         }
     }
 

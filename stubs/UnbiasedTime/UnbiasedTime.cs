@@ -3,12 +3,7 @@ using System;
 
 public class UnbiasedTime
 {
-    private static readonly UnbiasedTime s_instance = new UnbiasedTime();
-
-    public static UnbiasedTime Instance
-    {
-        get { return s_instance; }
-    }
+    public static UnbiasedTime Instance { get; } = new UnbiasedTime();
 
     public DateTime Now()
     {

@@ -1,23 +1,19 @@
 // Stands in for Unity's engine: legacy Animation with named states, AnimationClip and Animator.
 // Nothing is posed; a state's time is worked out on demand from the game time since it played.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public enum WrapMode { Default = 0, Once = 1, Clamp = 1, Loop = 2, PingPong = 4, ClampForever = 8 }
-
     public sealed class AnimationClip : Object
     {
         /// <summary>Seconds; the scene sets it.</summary>
         public float length;
-        public WrapMode wrapMode;
     }
 
     /// <summary>
     /// A clip's playback in an Animation. While enabled, time runs at speed with the Animation's
-    /// clock; a state that does not loop stops and rewinds when it reaches its end, as in Unity.
+    /// clock; the state stops and rewinds when it reaches its end, as a clip that does not loop does in Unity.
     /// </summary>
     [Serializable]
     public sealed class AnimationState
@@ -31,19 +27,8 @@ namespace UnityEngine
         public AnimationClip clip;
         public string name;
         public float weight;
-        public WrapMode wrapMode;
 
         public float length { get { return clip != null ? clip.length : 0f; } }
-
-        WrapMode wrap
-        {
-            get
-            {
-                WrapMode w = wrapMode != WrapMode.Default ? wrapMode : (clip != null ? clip.wrapMode : WrapMode.Default);
-                w = w != WrapMode.Default ? w : m_owner.wrapMode;
-                return w == WrapMode.Default ? WrapMode.Once : w;
-            }
-        }
 
         public float time
         {
@@ -54,12 +39,12 @@ namespace UnityEngine
                     return m_time;
                 }
                 float t = m_time + (float)(m_owner.clock - m_anchor) * m_speed;
-                if (wrap == WrapMode.Once && ((m_speed > 0f && t >= length) || (m_speed < 0f && t <= 0f)))
+                if ((m_speed > 0f && t >= length) || (m_speed < 0f && t <= 0f))
                 {
                     Stop();
                     return 0f;
                 }
-                return wrap == WrapMode.ClampForever ? Mathf.Clamp(t, 0f, length) : t;
+                return t;
             }
             set
             {
@@ -105,15 +90,13 @@ namespace UnityEngine
         }
     }
 
-    public sealed class Animation : Behaviour, IEnumerable
+    /// <summary>Plays its clip when enabled, unless a state is playing already.</summary>
+    public sealed class Animation : Behaviour
     {
         List<AnimationState> m_states = new List<AnimationState>();
         AnimationClip m_clip;
         double m_clockBase;
         double m_clockAnchor = double.NaN;
-
-        public bool playAutomatically = true;
-        public WrapMode wrapMode;
 
         /// <summary>Game time that runs while the component is active and enabled.</summary>
         internal double clock { get { return m_clockBase + (double.IsNaN(m_clockAnchor) ? 0.0 : Time.time - m_clockAnchor); } }
@@ -141,8 +124,6 @@ namespace UnityEngine
             AnimationState s = this[name];
             return s != null && s.enabled;
         }
-
-        public int GetClipCount() { return m_states.Count; }
 
         public AnimationClip GetClip(string name)
         {
@@ -178,26 +159,13 @@ namespace UnityEngine
             return true;
         }
 
-        public void Stop() { m_states.ForEach(s => s.Stop()); }
-
-        public void Stop(string name)
-        {
-            AnimationState s = this[name];
-            if (s != null)
-            {
-                s.Stop();
-            }
-        }
-
         /// <summary>Would pose the object at the states' current times; there are no poses here.</summary>
         public void Sample() { }
-
-        public IEnumerator GetEnumerator() { return m_states.GetEnumerator(); }
 
         void OnEnable()
         {
             m_clockAnchor = Time.time;
-            if (playAutomatically && !isPlaying)
+            if (!isPlaying)
             {
                 Play();
             }
@@ -220,11 +188,5 @@ namespace UnityEngine
         public RuntimeAnimatorController runtimeAnimatorController;
 
         public void SetInteger(string name, int value) { m_parameters[name] = value; }
-
-        public int GetInteger(string name)
-        {
-            int v;
-            return m_parameters.TryGetValue(name, out v) ? v : 0;
-        }
     }
 }

@@ -52,11 +52,6 @@ namespace UnityEngine
             }
         }
 
-        public static AssetBundle LoadFromFile(string path)
-        {
-            return File.Exists(path) ? LoadFromMemory(File.ReadAllBytes(path)) : null;
-        }
-
         /// <summary>The assets' paths in lower case, as Unity gives them.</summary>
         public string[] GetAllAssetNames()
         {
@@ -69,9 +64,6 @@ namespace UnityEngine
         }
 
         public bool Contains(string name) { return Find(name).Count > 0; }
-
-        public Object LoadAsset(string name) { return LoadAsset(name, typeof(Object)); }
-        public T LoadAsset<T>(string name) where T : Object { return LoadAsset(name, typeof(T)) as T; }
 
         /// <summary>The first asset of that name that is of the type.</summary>
         public Object LoadAsset(string name, Type type)
@@ -99,12 +91,7 @@ namespace UnityEngine
         /// <summary>Done at once: the archive is already in memory.</summary>
         public AssetBundleRequest LoadAssetAsync(string name, Type type)
         {
-            Object asset = LoadAsset(name, type);
-            AssetBundleRequest request = new AssetBundleRequest();
-            request.asset = asset;
-            request.allAssets = asset != null ? new Object[] { asset } : new Object[0];
-            request.m_isDone = true;
-            return request;
+            return new AssetBundleRequest { asset = LoadAsset(name, type), isDone = true };
         }
 
         /// <summary>The bundle becomes null; with true, the assets loaded from it too.</summary>
@@ -137,23 +124,20 @@ namespace UnityEngine
             {
                 string file = Path.GetFileName(path);
                 if (string.Equals(path, name, StringComparison.OrdinalIgnoreCase)
-                    || string.Equals(WithoutExtension(path), name, StringComparison.OrdinalIgnoreCase)
+                    || string.Equals(Path.ChangeExtension(path, null), name, StringComparison.OrdinalIgnoreCase)
                     || string.Equals(file, name, StringComparison.OrdinalIgnoreCase)
-                    || string.Equals(WithoutExtension(file), name, StringComparison.OrdinalIgnoreCase))
+                    || string.Equals(Path.GetFileNameWithoutExtension(file), name, StringComparison.OrdinalIgnoreCase))
                 {
                     found.Add(path);
                 }
             }
             return found;
         }
-
-        static string WithoutExtension(string path) { return path.Substring(0, path.Length - Path.GetExtension(path).Length); }
     }
 
     public class AssetBundleRequest : AsyncOperation
     {
         public Object asset { get; internal set; }
-        public Object[] allAssets { get; internal set; }
     }
 
     /// <summary>Bundles downloaded by WWW.LoadFromCacheOrDownload, kept under persistentDataPath by URL and version.</summary>
@@ -163,22 +147,11 @@ namespace UnityEngine
 
         public static bool IsVersionCached(string url, int version) { return File.Exists(PathFor(url, version)); }
 
-        public static bool ClearCache()
-        {
-            if (Directory.Exists(folder))
-            {
-                Directory.Delete(folder, true);
-            }
-            return true;
-        }
-
-        static string folder { get { return Path.Combine(Application.persistentDataPath, "AssetBundleCache"); } }
-
         /// <summary>The cache file of a URL's version: the URL's hash, then the version.</summary>
         internal static string PathFor(string url, int version)
         {
             string hash = Convert.ToHexString(SHA1.HashData(Encoding.UTF8.GetBytes(url ?? "")));
-            return Path.Combine(folder, hash + "_" + version + ".bundle");
+            return Path.Combine(Application.persistentDataPath, "AssetBundleCache", hash + "_" + version + ".bundle");
         }
     }
 }

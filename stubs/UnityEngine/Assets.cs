@@ -8,8 +8,8 @@ namespace UnityEngine
 {
     public class Texture : Object
     {
-        public virtual int width { get; set; }
-        public virtual int height { get; set; }
+        public int width { get; internal set; }
+        public int height { get; internal set; }
     }
 
     public class Texture2D : Texture
@@ -76,7 +76,7 @@ namespace UnityEngine
         public bool isFrontFacing { get; internal set; }
     }
 
-    /// <summary>A device camera: no frames arrive, but it plays, stops and has a size.</summary>
+    /// <summary>A device camera with a size; no frames arrive, so Play and Stop have nothing to start or stop.</summary>
     public class WebCamTexture : Texture
     {
         /// <summary>The device's cameras; the host may replace them.</summary>
@@ -86,30 +86,19 @@ namespace UnityEngine
             new WebCamDevice { name = "Front Camera", isFrontFacing = true },
         };
 
-        public string deviceName;
-        public bool isPlaying { get; private set; }
-
         public WebCamTexture(string deviceName)
         {
-            this.deviceName = deviceName;
             width = 1280;
             height = 720;
         }
 
-        public void Play() { isPlaying = true; }
-        public void Stop() { isPlaying = false; }
+        public void Play() { }
+        public void Stop() { }
     }
 
     public sealed class Sprite : Object
     {
-        public Texture2D texture { get; private set; }
-        public Rect rect { get; private set; }
-        public Vector2 pivot { get; private set; }
-
-        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit = 100f)
-        {
-            return new Sprite { texture = texture, rect = rect, pivot = pivot, name = texture != null ? texture.name : "" };
-        }
+        public Texture2D texture { get; internal set; }
     }
 
     public sealed class Shader : Object
@@ -129,20 +118,10 @@ namespace UnityEngine
 
         List<ColorProperty> m_colors = new List<ColorProperty>();
 
-        public Shader shader;
-
         public Material(Shader shader)
         {
-            this.shader = shader;
             name = shader != null ? shader.name : "Material";
             SetColor("_Color", Color.white);
-        }
-
-        public Material(Material source)
-        {
-            shader = source.shader;
-            name = source.name;
-            m_colors.AddRange(source.m_colors);
         }
 
         public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
@@ -164,91 +143,38 @@ namespace UnityEngine
 
     public class Renderer : Component
     {
-        bool m_enabled = true;
-        Material m_sharedMaterial;
         Material m_material;
 
-        public bool enabled { get { return m_enabled; } set { m_enabled = value; } }
-
-        public Material sharedMaterial { get { return m_sharedMaterial; } set { m_sharedMaterial = value; m_material = null; } }
-
-        /// <summary>This renderer's own copy of its shared material, made on first use, as in Unity.</summary>
-        public Material material
-        {
-            get
-            {
-                if (m_material == null)
-                {
-                    m_material = m_sharedMaterial != null ? new Material(m_sharedMaterial) : new Material(Shader.Find("Standard"));
-                    m_sharedMaterial = m_material;
-                }
-                return m_material;
-            }
-            set { m_sharedMaterial = m_material = value; }
-        }
-
-        public Material[] materials { get { return new Material[] { material }; } set { material = value.Length > 0 ? value[0] : null; } }
+        /// <summary>This renderer's own material, made on first use, as in Unity.</summary>
+        public Material material { get { return m_material ?? (m_material = new Material(Shader.Find("Standard"))); } }
     }
 
-    public class MeshRenderer : Renderer { }
-
-    public sealed class Font : Object
-    {
-        public Font() { }
-        public Font(string name) { this.name = name; }
-    }
+    public sealed class Font : Object { }
 
     public class TextAsset : Object
     {
         readonly byte[] m_bytes;
 
-        public TextAsset() : this("") { }
-        public TextAsset(string text) { m_bytes = Encoding.UTF8.GetBytes(text ?? ""); }
         internal TextAsset(byte[] bytes) { m_bytes = bytes; }
 
         public string text { get { return Encoding.UTF8.GetString(m_bytes); } }
-        public byte[] bytes { get { return m_bytes; } }
-        public override string ToString() { return text; }
     }
 
-    /// <summary>Plays for duration seconds of game time (startLifetime more for its last particles), or on while loop.</summary>
+    /// <summary>Plays from OnEnable for duration seconds of game time (startLifetime more for its last particles), or on while loop.</summary>
     public sealed class ParticleSystem : Component
     {
         public float duration = 5f;
         public float startLifetime = 5f;
         public bool loop = true;
-        public bool playOnAwake = true;
         double m_startTime = double.NaN;
-        double m_stopTime = double.NaN;
 
-        void OnEnable()
-        {
-            if (playOnAwake)
-            {
-                Play();
-            }
-        }
+        void OnEnable() { Play(); }
 
-        public void Play()
-        {
-            m_startTime = Time.time;
-            m_stopTime = double.NaN;
-        }
-
-        public void Stop() { m_stopTime = Math.Min(Time.time, emitEnd); }
-
-        double emitEnd { get { return loop ? double.MaxValue : m_startTime + duration; } }
-
-        public bool isPlaying { get { return !double.IsNaN(m_startTime) && double.IsNaN(m_stopTime) && Time.time < emitEnd; } }
+        public void Play() { m_startTime = Time.time; }
 
         public bool IsAlive()
         {
-            if (double.IsNaN(m_startTime) || !gameObject.activeInHierarchy)
-            {
-                return false;
-            }
-            double end = double.IsNaN(m_stopTime) ? emitEnd : m_stopTime;
-            return Time.time < end + startLifetime;
+            return !double.IsNaN(m_startTime) && gameObject.activeInHierarchy && (loop || Time.time < m_startTime + duration + startLifetime);
         }
     }
 
@@ -284,7 +210,6 @@ namespace UnityEngine
         public int value;
 
         public static implicit operator int(LayerMask mask) { return mask.value; }
-        public static implicit operator LayerMask(int value) { return new LayerMask { value = value }; }
     }
 
     public struct RaycastHit

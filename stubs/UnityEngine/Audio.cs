@@ -9,20 +9,12 @@ namespace UnityEngine
         /// <summary>Seconds; settable so a scene can give a placeholder clip its length.</summary>
         public float length { get; set; }
 
-        public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream)
-        {
-            return new AudioClip { name = name, length = frequency > 0 ? (float)lengthSamples / frequency : 0f };
-        }
-
         /// <summary>A clip of a sound file: its length from a WAV header, else one second.</summary>
         internal static AudioClip FromFile(string name, byte[] data)
         {
             int channels, rate, bits, size;
-            if (ReadWav(data, out channels, out rate, out bits, out size) && rate > 0 && channels > 0 && bits > 0)
-            {
-                return Create(name, size / (channels * bits / 8), channels, rate, false);
-            }
-            return Create(name, 44100, 1, 44100, false);
+            bool wav = ReadWav(data, out channels, out rate, out bits, out size) && rate > 0 && channels > 0 && bits > 0;
+            return new AudioClip { name = name, length = wav ? (float)(size / (channels * bits / 8)) / rate : 1f };
         }
 
         static bool ReadWav(byte[] d, out int channels, out int rate, out int bits, out int size)
@@ -58,14 +50,12 @@ namespace UnityEngine
     {
         public AudioClip clip;
         public bool loop;
-        public bool mute;
         public bool playOnAwake = true;
         float m_volume = 1f;
         float m_pitch = 1f;
         bool m_playing;
         double m_anchorTime;
         float m_anchorPosition;
-        double m_oneShotEnd;
 
         public float volume { get { return m_volume; } set { m_volume = Mathf.Clamp01(value); } }
 
@@ -74,7 +64,8 @@ namespace UnityEngine
             get { return m_pitch; }
             set
             {
-                Anchor();
+                m_anchorPosition = position;
+                m_anchorTime = Time.time;
                 m_pitch = value;
             }
         }
@@ -87,33 +78,11 @@ namespace UnityEngine
                 float pos = position;
                 return clip != null && loop && clip.length > 0f ? pos % clip.length : Math.Min(pos, clip != null ? clip.length : 0f);
             }
-            set
-            {
-                m_anchorPosition = value;
-                m_anchorTime = Time.unscaledTime;
-            }
         }
 
-        public bool isPlaying
-        {
-            get
-            {
-                if (!isActiveAndEnabled)
-                {
-                    return false;
-                }
-                bool clipPlaying = m_playing && clip != null && (loop || position < clip.length);
-                return clipPlaying || Time.unscaledTime < m_oneShotEnd;
-            }
-        }
+        public bool isPlaying { get { return isActiveAndEnabled && m_playing && clip != null && (loop || position < clip.length); } }
 
-        float position { get { return m_playing ? m_anchorPosition + (float)(Time.unscaledTime - m_anchorTime) * m_pitch : m_anchorPosition; } }
-
-        void Anchor()
-        {
-            m_anchorPosition = position;
-            m_anchorTime = Time.unscaledTime;
-        }
+        float position { get { return m_playing ? m_anchorPosition + (float)(Time.time - m_anchorTime) * m_pitch : m_anchorPosition; } }
 
         void OnEnable()
         {
@@ -129,7 +98,7 @@ namespace UnityEngine
         public void Play()
         {
             m_anchorPosition = 0f;
-            m_anchorTime = Time.unscaledTime;
+            m_anchorTime = Time.time;
             m_playing = true;
         }
 
@@ -137,22 +106,6 @@ namespace UnityEngine
         {
             m_playing = false;
             m_anchorPosition = 0f;
-            m_oneShotEnd = 0;
-        }
-
-        public void Pause()
-        {
-            Anchor();
-            m_playing = false;
-        }
-
-        /// <summary>Plays a clip alongside the source's own; isPlaying stays true until it ends.</summary>
-        public void PlayOneShot(AudioClip oneShot, float volumeScale = 1f)
-        {
-            if (oneShot != null && m_pitch > 0f)
-            {
-                m_oneShotEnd = Math.Max(m_oneShotEnd, Time.unscaledTime + oneShot.length / m_pitch);
-            }
         }
     }
 }

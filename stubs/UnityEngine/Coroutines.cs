@@ -5,16 +5,14 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public class YieldInstruction { }
-
-    public sealed class WaitForSeconds : YieldInstruction
+    public sealed class WaitForSeconds
     {
         internal readonly float m_seconds;
 
         public WaitForSeconds(float seconds) { m_seconds = seconds; }
     }
 
-    public sealed class WaitForEndOfFrame : YieldInstruction { }
+    public sealed class WaitForEndOfFrame { }
 
     /// <summary>Yielded, it holds the coroutine while keepWaiting is true (checked once a frame).</summary>
     public abstract class CustomYieldInstruction : IEnumerator
@@ -26,33 +24,27 @@ namespace UnityEngine
     }
 
     /// <summary>Yielded, it holds the coroutine until isDone.</summary>
-    public class AsyncOperation : YieldInstruction
+    public class AsyncOperation
     {
-        internal bool m_isDone;
-
-        public virtual bool isDone { get { return m_isDone; } }
+        public bool isDone { get; internal set; }
     }
 
     /// <summary>
     /// A running coroutine: a stack of enumerators (a yielded IEnumerator runs nested) and what the
     /// top one waits for.
     /// </summary>
-    public sealed class Coroutine : YieldInstruction
+    public sealed class Coroutine
     {
         internal readonly MonoBehaviour m_owner;
-        internal readonly IEnumerator m_routine;
-        internal readonly string m_methodName;
         internal bool m_done;
         readonly Stack<IEnumerator> m_stack = new Stack<IEnumerator>();
         object m_wait;
         double m_until;
         int m_frame;
 
-        internal Coroutine(MonoBehaviour owner, IEnumerator routine, string methodName)
+        internal Coroutine(MonoBehaviour owner, IEnumerator routine)
         {
             m_owner = owner;
-            m_routine = routine;
-            m_methodName = methodName;
             m_stack.Push(routine);
         }
 

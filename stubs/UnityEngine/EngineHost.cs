@@ -19,7 +19,6 @@ namespace UnityEngine
             public MonoBehaviour owner;
             public string method;
             public double time;
-            public float rate;
         }
 
         public static float frameStep = 1f / 30f;
@@ -142,13 +141,7 @@ namespace UnityEngine
         {
             foreach (Invocation i in s_invokes.ToArray())
             {
-                if (i.time > s_time + 1e-6 || !s_invokes.Contains(i))
-                    continue;
-                if (i.owner == null || i.rate <= 0f)
-                    s_invokes.Remove(i);
-                else
-                    i.time += i.rate;
-                if (i.owner == null)
+                if (i.time > s_time + 1e-6 || !s_invokes.Remove(i) || i.owner == null)
                     continue;
                 if (FindMethod(i.owner.GetType(), i.method) == null)
                     Debug.LogError("Trying to Invoke method: " + i.owner.GetType().Name + "." + i.method + " couldn't be called.");
@@ -184,8 +177,8 @@ namespace UnityEngine
                 return;
             if (obj is GameObject go)
             {
-                Disable(go);
-                Kill(go);
+                ForTree(go, Disable);
+                ForTree(go, Kill, g => g.m_destroyed = true);
                 go.transform.siblings.Remove(go.transform);
                 go.transform.m_parent = null;
             }
@@ -200,12 +193,14 @@ namespace UnityEngine
                 obj.m_destroyed = true;
         }
 
-        static void Disable(GameObject go)
+        /// <summary>Each component of the object, then of its children depth first; after(go) once go's subtree is done.</summary>
+        static void ForTree(GameObject go, Action<Component> each, Action<GameObject> after = null)
         {
             foreach (Component c in go.m_components.ToArray())
-                Disable(c);
+                each(c);
             foreach (Transform child in go.transform.m_children.ToArray())
-                Disable(child.gameObject);
+                ForTree(child.gameObject, each, after);
+            after?.Invoke(go);
         }
 
         static void Disable(Component c)
@@ -216,15 +211,6 @@ namespace UnityEngine
                 return;
             c.m_enabledState = false;
             Call(c, "OnDisable");
-        }
-
-        static void Kill(GameObject go)
-        {
-            foreach (Component c in go.m_components.ToArray())
-                Kill(c);
-            foreach (Transform child in go.transform.m_children.ToArray())
-                Kill(child.gameObject);
-            go.m_destroyed = true;
         }
 
         static void Kill(Component c)
@@ -243,12 +229,8 @@ namespace UnityEngine
 
         internal static void RefreshTree(GameObject go)
         {
-            if (s_deferAwake)
-                return;
-            foreach (Component c in go.m_components.ToArray())
-                Refresh(c);
-            foreach (Transform child in go.transform.m_children.ToArray())
-                RefreshTree(child.gameObject);
+            if (!s_deferAwake)
+                ForTree(go, Refresh);
         }
 
         /// <summary>

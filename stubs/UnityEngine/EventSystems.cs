@@ -4,47 +4,17 @@ using UnityEngine.Events;
 
 namespace UnityEngine.EventSystems
 {
-    public class UIBehaviour : MonoBehaviour { }
-
-    public class EventSystem : UIBehaviour
+    public class EventSystem : MonoBehaviour
     {
-        /// <summary>The enabled EventSystem, if the scene has one.</summary>
-        public static EventSystem current { get; set; }
-
-        public GameObject currentSelectedGameObject { get; private set; }
-
-        public void SetSelectedGameObject(GameObject selected) { currentSelectedGameObject = selected; }
-
-        void OnEnable() { current = this; }
-
-        void OnDisable()
-        {
-            if (current == this)
-            {
-                current = null;
-            }
-        }
+        /// <summary>The scene's EventSystem; the scenes here have none.</summary>
+        public static EventSystem current { get { return null; } }
     }
 
     public class BaseEventData
     {
-        readonly EventSystem m_eventSystem;
-        GameObject m_selectedObject;
+        public BaseEventData(EventSystem eventSystem) { }
 
-        public BaseEventData(EventSystem eventSystem) { m_eventSystem = eventSystem; }
-
-        public GameObject selectedObject
-        {
-            get { return m_selectedObject; }
-            set
-            {
-                m_selectedObject = value;
-                if (m_eventSystem != null)
-                {
-                    m_eventSystem.SetSelectedGameObject(value);
-                }
-            }
-        }
+        public GameObject selectedObject;
     }
 
     public class EventTrigger : MonoBehaviour

@@ -10,8 +10,6 @@ namespace UnityEngine
         internal bool m_activeSelf = true;
         internal bool m_dontDestroy;
 
-        public GameObject() : this("New Game Object") { }
-
         /// <summary>A root object with a Transform (a RectTransform when one is in components).</summary>
         public GameObject(string name, params Type[] components) : this(name, false)
         {
@@ -61,16 +59,7 @@ namespace UnityEngine
         /// <summary>Creates and registers a component without sending it any message.</summary>
         internal Component AddNew(Type type)
         {
-            Component.s_pending = this;
-            Component c;
-            try
-            {
-                c = (Component)Activator.CreateInstance(type, true);
-            }
-            finally
-            {
-                Component.s_pending = null;
-            }
+            Component c = (Component)Activator.CreateInstance(type, true);
             c.m_gameObject = this;
             m_components.Add(c);
             EngineHost.s_components.Add(c);

@@ -18,14 +18,7 @@ namespace UnityEngine
         }
     }
 
-    public enum KeyCode
-    {
-        None = 0, Backspace = 8, Tab = 9, Return = 13, Escape = 27, Space = 32,
-        Alpha0 = 48, Alpha1, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, Alpha7, Alpha8, Alpha9,
-        A = 97, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
-        UpArrow = 273, DownArrow, RightArrow, LeftArrow,
-        Mouse0 = 323, Mouse1, Mouse2,
-    }
+    public enum KeyCode { Escape = 27 }
 
     public class Gyroscope
     {
@@ -37,13 +30,15 @@ namespace UnityEngine
     public static class Input
     {
         /// <summary>The accelerometer, in g; the host sets it. Default: the device lying flat, face up.</summary>
-        public static Vector3 acceleration = new Vector3(0f, 0f, -1f);
-        public static Gyroscope gyro = new Gyroscope();
+        public static Vector3 acceleration;
+        public static Gyroscope gyro;
 
         static readonly Dictionary<KeyCode, int> s_keyDownFrames = new Dictionary<KeyCode, int>();
         static readonly Dictionary<string, float> s_axes = new Dictionary<string, float>();
 
-        /// <summary>Presses the key: GetKeyDown and GetKey are true during the next frame only.</summary>
+        static Input() { ResetState(); }
+
+        /// <summary>Presses the key: GetKeyDown is true during the next frame only.</summary>
         public static void SimulateKeyDown(KeyCode key)
         {
             s_keyDownFrames[key] = Time.frameCount + 1;
@@ -54,8 +49,6 @@ namespace UnityEngine
             int frame;
             return s_keyDownFrames.TryGetValue(key, out frame) && frame == Time.frameCount;
         }
-
-        public static bool GetKey(KeyCode key) { return GetKeyDown(key); }
 
         /// <summary>Sets a named axis (e.g. "Mouse ScrollWheel") until the host sets it again.</summary>
         public static void SetAxis(string axisName, float value) { s_axes[axisName] = value; }
@@ -81,10 +74,7 @@ namespace UnityEngine
         public static bool supportsGyroscope;
     }
 
-    public enum ScreenOrientation
-    {
-        Unknown = 0, Portrait = 1, PortraitUpsideDown = 2, LandscapeLeft = 3, LandscapeRight = 4, AutoRotation = 5,
-    }
+    public enum ScreenOrientation { LandscapeLeft = 3, LandscapeRight = 4 }
 
     public static class SleepTimeout
     {
@@ -94,12 +84,12 @@ namespace UnityEngine
 
     public static class Screen
     {
-        public static int width = 1920;
-        public static int height = 1080;
-        public static ScreenOrientation orientation = ScreenOrientation.LandscapeLeft;
-        public static bool autorotateToLandscapeLeft = true;
-        public static bool autorotateToLandscapeRight = true;
-        public static int sleepTimeout = SleepTimeout.SystemSetting;
+        public static ScreenOrientation orientation;
+        public static bool autorotateToLandscapeLeft;
+        public static bool autorotateToLandscapeRight;
+        public static int sleepTimeout;
+
+        static Screen() { ResetState(); }
 
         internal static void ResetState()
         {
@@ -115,18 +105,11 @@ namespace UnityEngine
         NotReachable = 0, ReachableViaCarrierDataNetwork = 1, ReachableViaLocalAreaNetwork = 2,
     }
 
-    public enum RuntimePlatform
-    {
-        OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13,
-    }
-
     public static class Application
     {
         /// <summary>The network state; the host sets it.</summary>
         public static NetworkReachability internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
         public static int targetFrameRate = -1;
-        public static RuntimePlatform platform = RuntimePlatform.Android;
-        public static string version = "1.0";
 
         public static string persistentDataPath
         {
@@ -160,10 +143,7 @@ namespace UnityEngine
         public static void Vibrate() { EngineHost.output("Vibrate"); }
     }
 
-    public enum CursorLockMode
-    {
-        None = 0, Locked = 1, Confined = 2,
-    }
+    public enum CursorLockMode { None = 0 }
 
     public static class Cursor
     {

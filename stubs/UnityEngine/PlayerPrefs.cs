@@ -31,7 +31,7 @@ namespace UnityEngine
         }
 
         /// <summary>Reads the file again (EngineHost.Reset calls it), e.g. after persistentDataPath changed.</summary>
-        public static void Reload()
+        internal static void Reload()
         {
             s_store = File.Exists(filePath) ? JsonSerializer.Deserialize<Store>(File.ReadAllText(filePath)) : new Store();
         }
@@ -45,14 +45,6 @@ namespace UnityEngine
         public static bool HasKey(string key)
         {
             return store.ints.ContainsKey(key) || store.floats.ContainsKey(key) || store.strings.ContainsKey(key);
-        }
-
-        public static void DeleteKey(string key)
-        {
-            store.ints.Remove(key);
-            store.floats.Remove(key);
-            store.strings.Remove(key);
-            Save();
         }
 
         public static void DeleteAll()

@@ -1,6 +1,4 @@
 // Stands in for Unity's engine: Transform and RectTransform, the hierarchy and its positions.
-using System;
-using System.Collections;
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -8,7 +6,7 @@ namespace UnityEngine
     public enum Space { World, Self }
 
     /// <summary>World values are the parent's position, rotation and scale applied to the local ones.</summary>
-    public class Transform : Component, IEnumerable
+    public class Transform : Component
     {
         internal Transform m_parent;
         internal readonly List<Transform> m_children = new List<Transform>();
@@ -16,7 +14,7 @@ namespace UnityEngine
         internal Quaternion m_localRotation = Quaternion.identity;
         internal Vector3 m_localScale = Vector3.one;
 
-        public Transform parent { get { return m_parent; } set { SetParent(value); } }
+        public Transform parent { get { return m_parent; } }
         public int childCount { get { return m_children.Count; } }
         public Transform GetChild(int index) { return m_children[index]; }
 
@@ -35,15 +33,12 @@ namespace UnityEngine
 
         public int GetSiblingIndex() { return siblings.IndexOf(this); }
 
-        public void SetSiblingIndex(int index)
+        public void SetAsLastSibling()
         {
             List<Transform> s = siblings;
             s.Remove(this);
-            s.Insert(Math.Clamp(index, 0, s.Count), this);
+            s.Add(this);
         }
-
-        public void SetAsLastSibling() { SetSiblingIndex(int.MaxValue); }
-        public void SetAsFirstSibling() { SetSiblingIndex(0); }
 
         /// <summary>True for the transform itself too, as in Unity.</summary>
         public bool IsChildOf(Transform parent)
@@ -78,7 +73,6 @@ namespace UnityEngine
         }
 
         public Vector3 localPosition { get { return m_localPosition; } set { m_localPosition = value; } }
-        public Quaternion localRotation { get { return m_localRotation; } set { m_localRotation = value; } }
         public Vector3 localScale { get { return m_localScale; } set { m_localScale = value; } }
 
         public Vector3 position
@@ -119,12 +113,6 @@ namespace UnityEngine
             return new Vector3(b.x != 0f ? a.x / b.x : 0f, b.y != 0f ? a.y / b.y : 0f, b.z != 0f ? a.z / b.z : 0f);
         }
 
-        public IEnumerator GetEnumerator()
-        {
-            for (int i = 0; i < m_children.Count; i++)
-                yield return m_children[i];
-        }
-
         internal virtual void CopyFrom(Transform other)
         {
             m_localPosition = other.m_localPosition;
@@ -133,10 +121,7 @@ namespace UnityEngine
         }
     }
 
-    /// <summary>
-    /// anchoredPosition is the local x and y; rect is sizeDelta plus the anchors' share of the
-    /// parent's rect, placed around the pivot.
-    /// </summary>
+    /// <summary>anchoredPosition is the local x and y; rect is sizeDelta plus the anchors' share of the parent's rect.</summary>
     public sealed class RectTransform : Transform
     {
         public Vector2 anchorMin { get; set; } = new Vector2(0.5f, 0.5f);
@@ -154,13 +139,14 @@ namespace UnityEngine
         {
             get
             {
-                Vector2 size = sizeDelta;
+                Rect r = new Rect(sizeDelta.x, sizeDelta.y);
                 if (m_parent is RectTransform p)
                 {
-                    Vector2 parentSize = p.rect.size;
-                    size += new Vector2((anchorMax.x - anchorMin.x) * parentSize.x, (anchorMax.y - anchorMin.y) * parentSize.y);
+                    Rect parent = p.rect;
+                    r.width += (anchorMax.x - anchorMin.x) * parent.width;
+                    r.height += (anchorMax.y - anchorMin.y) * parent.height;
                 }
-                return new Rect(-pivot.x * size.x, -pivot.y * size.y, size.x, size.y);
+                return r;
             }
         }
 

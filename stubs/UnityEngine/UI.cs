@@ -3,14 +3,10 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine.Events;
-using UnityEngine.EventSystems;
 
 namespace UnityEngine
 {
-    public enum TextAnchor
-    {
-        UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight,
-    }
+    public enum TextAnchor { UpperLeft = 0, MiddleCenter = 4 }
 
     [Serializable]
     public class RectOffset
@@ -22,24 +18,17 @@ namespace UnityEngine
 
         public RectOffset() { }
         public RectOffset(int left, int right, int top, int bottom) { this.left = left; this.right = right; this.top = top; this.bottom = bottom; }
-
-        public int horizontal { get { return left + right; } }
-        public int vertical { get { return top + bottom; } }
     }
 
     public sealed class CanvasGroup : Behaviour
     {
-        float m_alpha = 1f;
-
-        public float alpha { get { return m_alpha; } set { m_alpha = Mathf.Clamp01(value); } }
-        public bool interactable = true;
-        public bool blocksRaycasts = true;
+        public float alpha = 1f;
     }
 }
 
 namespace UnityEngine.UI
 {
-    public abstract class Graphic : UIBehaviour
+    public abstract class Graphic : MonoBehaviour
     {
         static Material s_defaultMaterial;
         Material m_material;
@@ -48,29 +37,24 @@ namespace UnityEngine.UI
 
         public RectTransform rectTransform { get { return RectTransform.Upgrade(transform); } }
 
-        public static Material defaultGraphicMaterial
-        {
-            get { return s_defaultMaterial ?? (s_defaultMaterial = new Material(Shader.Find("UI/Default"))); }
-        }
-
         /// <summary>The material set on it, else the shared default UI material, as in Unity.</summary>
-        public virtual Material material { get { return m_material ?? defaultGraphicMaterial; } set { m_material = value; } }
+        public Material material
+        {
+            get { return m_material ?? s_defaultMaterial ?? (s_defaultMaterial = new Material(Shader.Find("UI/Default"))); }
+            set { m_material = value; }
+        }
     }
 
-    public abstract class MaskableGraphic : Graphic { }
-
-    public class Text : MaskableGraphic
+    public class Text : Graphic
     {
         string m_text = "";
 
         public string text { get { return m_text; } set { m_text = value ?? ""; } }
         public Font font;
-        public int fontSize = 14;
-        public TextAnchor alignment = TextAnchor.UpperLeft;
         public bool resizeTextForBestFit;
     }
 
-    public class Image : MaskableGraphic
+    public class Image : Graphic
     {
         float m_fillAmount = 1f;
 
@@ -78,19 +62,12 @@ namespace UnityEngine.UI
         public float fillAmount { get { return m_fillAmount; } set { m_fillAmount = Mathf.Clamp01(value); } }
     }
 
-    public class RawImage : MaskableGraphic
+    public class RawImage : Graphic
     {
         public Texture texture;
     }
 
-    public class Selectable : UIBehaviour
-    {
-        public bool interactable = true;
-
-        public virtual bool IsInteractable() { return interactable && isActiveAndEnabled; }
-    }
-
-    public class Button : Selectable
+    public class Button : MonoBehaviour
     {
         [Serializable]
         public class ButtonClickedEvent : UnityEvent { }
@@ -99,7 +76,7 @@ namespace UnityEngine.UI
     }
 
     /// <summary>Setting value clamps it and raises onValueChanged when it changes, as the UI does.</summary>
-    public class Slider : Selectable
+    public class Slider : MonoBehaviour
     {
         [Serializable]
         public class SliderEvent : UnityEvent<float> { }
@@ -126,21 +103,17 @@ namespace UnityEngine.UI
         }
     }
 
-    /// <summary>Setting text raises onValueChanged; the host raises onEndEdit when typing ends, as the UI does.</summary>
-    public class InputField : Selectable
+    /// <summary>Setting text shows it in textComponent; the host raises onEndEdit when typing ends, as the UI does.</summary>
+    public class InputField : MonoBehaviour
     {
         [Serializable]
         public class SubmitEvent : UnityEvent<string> { }
-
-        [Serializable]
-        public class OnChangeEvent : UnityEvent<string> { }
 
         string m_text = "";
 
         public Graphic placeholder;
         public Text textComponent;
         public SubmitEvent onEndEdit = new SubmitEvent();
-        public OnChangeEvent onValueChanged = new OnChangeEvent();
 
         public string text
         {
@@ -157,12 +130,11 @@ namespace UnityEngine.UI
                 {
                     textComponent.text = v;
                 }
-                onValueChanged.Invoke(v);
             }
         }
     }
 
-    public class Dropdown : Selectable
+    public class Dropdown : MonoBehaviour
     {
         [Serializable]
         public class DropdownEvent : UnityEvent<int> { }
@@ -171,9 +143,7 @@ namespace UnityEngine.UI
         public class OptionData
         {
             public string text;
-            public Sprite image;
 
-            public OptionData() { }
             public OptionData(string text) { this.text = text; }
         }
 
@@ -209,7 +179,7 @@ namespace UnityEngine.UI
         }
     }
 
-    public abstract class LayoutGroup : UIBehaviour
+    public abstract class LayoutGroup : MonoBehaviour
     {
         public RectOffset padding = new RectOffset();
         public TextAnchor childAlignment = TextAnchor.UpperLeft;
@@ -221,16 +191,9 @@ namespace UnityEngine.UI
         public Vector2 spacing;
     }
 
-    public abstract class HorizontalOrVerticalLayoutGroup : LayoutGroup
-    {
-        public float spacing;
-    }
+    public class VerticalLayoutGroup : LayoutGroup { }
 
-    public class VerticalLayoutGroup : HorizontalOrVerticalLayoutGroup { }
-
-    public class HorizontalLayoutGroup : HorizontalOrVerticalLayoutGroup { }
-
-    public class Shadow : UIBehaviour
+    public class Shadow : MonoBehaviour
     {
         public Color effectColor = new Color(0f, 0f, 0f, 0.5f);
         public Vector2 effectDistance = new Vector2(1f, -1f);
@@ -238,10 +201,8 @@ namespace UnityEngine.UI
 
     public class Outline : Shadow { }
 
-    public class ScrollRect : UIBehaviour
+    public class ScrollRect : MonoBehaviour
     {
         public RectTransform content;
-        public RectTransform viewport;
-        public float verticalNormalizedPosition = 1f;
     }
 }

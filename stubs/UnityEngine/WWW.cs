@@ -17,66 +17,49 @@ namespace UnityEngine
         static readonly HttpClient s_client = new HttpClient { Timeout = TimeSpan.FromSeconds(30) };
 
         readonly CancellationTokenSource m_cancel = new CancellationTokenSource();
+        readonly string m_url;
         volatile bool m_done;
         Task m_fetch;
         byte[] m_bytes;
         string m_error;
         AssetBundle m_assetBundle;
 
-        public string url { get; private set; }
+        public WWW(string url) : this(url, -1) { }
 
-        public WWW(string url) : this(url, null, -1) { }
-
-        WWW(string url, byte[] postData, int cacheVersion)
+        WWW(string url, int cacheVersion)
         {
-            this.url = url;
-            if (Application.internetReachability == NetworkReachability.NotReachable && !IsCached(cacheVersion))
-            {
-                Finish(null, "Cannot resolve destination host");
-                return;
-            }
-            if (IsCached(cacheVersion))
+            m_url = url;
+            if (cacheVersion >= 0 && Caching.IsVersionCached(url, cacheVersion))
             {
                 Finish(File.ReadAllBytes(Caching.PathFor(url, cacheVersion)), null);
-                return;
             }
-            m_fetch = Task.Run(() => Fetch(postData, cacheVersion));
+            else if (Application.internetReachability == NetworkReachability.NotReachable)
+            {
+                Finish(null, "Cannot resolve destination host");
+            }
+            else
+            {
+                m_fetch = Task.Run(() => Fetch(cacheVersion));
+            }
         }
 
         /// <summary>Reads the bundle from the cache when that URL's version is there, else downloads and keeps it.</summary>
-        public static WWW LoadFromCacheOrDownload(string url, int version, uint crc = 0)
-        {
-            return new WWW(url, null, version);
-        }
+        public static WWW LoadFromCacheOrDownload(string url, int version) { return new WWW(url, version); }
 
         public override bool keepWaiting { get { return !isDone; } }
 
         public bool isDone { get { m_fetch?.Wait(); return m_done; } }
-        public float progress { get { return m_done ? 1f : 0f; } }
 
         /// <summary>Null on success; otherwise what went wrong, e.g. "404 Not Found".</summary>
         public string error { get { return m_done ? m_error : null; } }
-
-        public byte[] bytes { get { return m_done && m_bytes != null ? m_bytes : new byte[0]; } }
 
         public string text
         {
             get
             {
-                byte[] b = bytes;
+                byte[] b = m_done && m_bytes != null ? m_bytes : new byte[0];
                 int bom = b.Length >= 3 && b[0] == 0xEF && b[1] == 0xBB && b[2] == 0xBF ? 3 : 0;
                 return Encoding.UTF8.GetString(b, bom, b.Length - bom);
-            }
-        }
-
-        /// <summary>A new texture of the downloaded image each time, as in Unity.</summary>
-        public Texture2D texture
-        {
-            get
-            {
-                Texture2D t = new Texture2D(2, 2);
-                t.LoadImage(bytes);
-                return t;
             }
         }
 
@@ -97,19 +80,11 @@ namespace UnityEngine
             m_cancel.Cancel();
         }
 
-        bool IsCached(int cacheVersion) { return cacheVersion >= 0 && Caching.IsVersionCached(url, cacheVersion); }
-
-        async Task Fetch(byte[] postData, int cacheVersion)
+        async Task Fetch(int cacheVersion)
         {
             try
             {
-                Uri target = Rewrite(new Uri(url));
-                HttpRequestMessage request = new HttpRequestMessage(postData != null ? HttpMethod.Post : HttpMethod.Get, target);
-                if (postData != null)
-                {
-                    request.Content = new ByteArrayContent(postData);
-                }
-                using (HttpResponseMessage response = await s_client.SendAsync(request, m_cancel.Token))
+                using (HttpResponseMessage response = await s_client.GetAsync(Rewrite(new Uri(m_url)), m_cancel.Token))
                 {
                     byte[] body = await response.Content.ReadAsByteArrayAsync(m_cancel.Token);
                     if (!response.IsSuccessStatusCode)
@@ -119,7 +94,7 @@ namespace UnityEngine
                     }
                     if (cacheVersion >= 0)
                     {
-                        string path = Caching.PathFor(url, cacheVersion);
+                        string path = Caching.PathFor(m_url, cacheVersion);
                         Directory.CreateDirectory(Path.GetDirectoryName(path));
                         File.WriteAllBytes(path, body);
                     }

@@ -37,9 +37,7 @@ public class ContentSyncTests : IDisposable
     {
         m_server = new ContentfulServer(m_data, 0, p_pageSize);
         m_server.Start();
-        Environment.SetEnvironmentVariable("WWW_HOSTS", "cdn.contentful.com=127.0.0.1:" + m_server.port + ",bundles.example.com=127.0.0.1:" + m_server.port);
-        Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", m_dir);
-        EngineHost.Reset();
+        TestStart.Reset(m_dir, "cdn.contentful.com=127.0.0.1:" + m_server.port + ",bundles.example.com=127.0.0.1:" + m_server.port);
         // The first game was played before.
         PlayerPrefsUtil.SetInt("_NUM_GAMES_ENDED", 1);
         m_host = new GameHost(false, false);

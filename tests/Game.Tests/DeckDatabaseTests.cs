@@ -1,17 +1,10 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using UnityEngine;
 using Xunit;
 
 public class DeckDatabaseTests
 {
-    private static void FreshData()
-    {
-        string dir = Path.Combine(Path.GetTempPath(), "deckdb-" + Guid.NewGuid().ToString("N"));
-        Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", dir);
-    }
-
     /// <summary>
     /// A start of the game as far as the deck database goes; the data folder is kept.
     /// </summary>
@@ -35,7 +28,7 @@ public class DeckDatabaseTests
     [Fact]
     public void SheetIsSeededAndLegacyIapDecksTurnToLootOnce()
     {
-        FreshData();
+        TestStart.FreshData("deckdb-");
         DeckManager manager = Start();
 
         List<string> ids = manager.GetDeckIds();
@@ -77,7 +70,7 @@ public class DeckDatabaseTests
     [Fact]
     public void DecksAreAddedUpdatedAndRemoved()
     {
-        FreshData();
+        TestStart.FreshData("deckdb-");
         DeckManager manager = Start();
 
         manager.AddDeckData("category_quotes", "Quotes", "Mom's \"Best\" Deck", "It's 'quoted'", "Free", 0.75f, 45, "store_quotes",
@@ -122,7 +115,7 @@ public class DeckDatabaseTests
     [Fact]
     public void ReleaseFlagsDependOnTheBuild()
     {
-        FreshData();
+        TestStart.FreshData("deckdb-");
         DeckManager manager = Start();
         string[] flags = { "published", "published-new", "", "dev-only", "qa", "unfinished", "expired" };
         foreach (string flag in flags)
@@ -161,7 +154,7 @@ public class DeckDatabaseTests
     [Fact]
     public void FiltersFollowUnlocksAndLocks()
     {
-        FreshData();
+        TestStart.FreshData("deckdb-");
         DeckManager manager = Start();
         Add(manager, "category_hidden", "Loot", "", "dev-only");
         manager.UnlockDeck("category_hidden");
@@ -200,7 +193,7 @@ public class DeckDatabaseTests
     [Fact]
     public void DecksAreFoundByTheirLowerCaseUnlockCode()
     {
-        FreshData();
+        TestStart.FreshData("deckdb-");
         DeckManager manager = Start();
         Add(manager, "category_spooky", "Loot", "", "", "SpOoKy");
         Add(manager, "category_irish", "Loot", "", "", "O'Neil");

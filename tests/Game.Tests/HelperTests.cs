@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
-using System.IO;
 using UnityEngine;
 using Xunit;
 
@@ -9,9 +8,7 @@ public class HelperTests
 {
     private static SqliteDatabase NewDatabase()
     {
-        string dir = Path.Combine(Path.GetTempPath(), "helpertests-" + Guid.NewGuid().ToString("N"));
-        Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", dir);
-        EngineHost.Reset();
+        TestStart.FreshData("helpertests-");
         return new SqliteDatabase("helper.db", false);
     }
 

@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -23,10 +22,7 @@ public partial class JobTests
     private GameHost Start(bool p_gyro = false, bool p_offline = true)
     {
         m_dir = m_dir ?? Directory.CreateTempSubdirectory("jobs-").FullName;
-        Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", m_dir);
-        Environment.SetEnvironmentVariable("WWW_HOSTS", "cdn.contentful.com=127.0.0.1:9");
-        EngineHost.Reset();
-        typeof(RoundSetting).GetField("s_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+        TestStart.Reset(m_dir);
         return m_host = new GameHost(p_gyro, p_offline);
     }
 

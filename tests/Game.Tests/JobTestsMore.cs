@@ -277,6 +277,7 @@ public partial class JobTests
         {
             Do("tilt accept");
             lines[i] = sound.GetComponents<AudioSource>().Where(s => s.isPlaying && s.clip.name.StartsWith("VO_Correct")).OrderBy(s => s.time).First().clip.name;
+            Assert.True(Playing("StreakDing"));
             Do("wait 1", "tilt level", "wait 1");
         }
         Assert.All(lines.Skip(1), (l, i) => Assert.NotEqual(lines[i], l));
@@ -294,6 +295,7 @@ public partial class JobTests
         Assert.True(Playing("Countdown15Seconds"));
         WaitFor("ScoreScreen");
         Assert.True(Playing("Stinger_VideoGames"));
+        Assert.True(Playing("GameOverSFX"));
         Assert.Equal(1f, sound.musicSource.pitch);
         // The camera fades the music out, and it comes back after.
         Do("show CameraScreen", "wait 1");

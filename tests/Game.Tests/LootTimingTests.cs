@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -16,8 +15,7 @@ public class LootTimingTests
 
     public LootTimingTests()
     {
-        Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", Directory.CreateTempSubdirectory("loot-").FullName);
-        EngineHost.Reset();
+        TestStart.FreshData("loot-");
     }
 
     private static long Now

@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using UnityEngine;
 using Xunit;
 
@@ -14,9 +13,7 @@ public class RoundSettingTests
     [Fact]
     public void SavedSettingsAreLoadedOnTheNextStart()
     {
-        string dir = Path.Combine(Path.GetTempPath(), "roundsetting-" + Guid.NewGuid().ToString("N"));
-        Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", dir);
-        EngineHost.Reset();
+        TestStart.FreshData("roundsetting-");
 
         RoundSetting fresh = Load();
         Assert.Equal(RoundSetting.TimerType.Round, fresh.timerType);
@@ -44,8 +41,7 @@ public class RoundSettingTests
         Assert.Equal(-10, loaded.passScore);
 
         // A key never saved keeps its default.
-        Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", dir + "-partial");
-        EngineHost.Reset();
+        TestStart.FreshData("roundsetting-");
         PlayerPrefs.SetInt("SETTINGS_Time_Round", 90);
         RoundSetting partial = Load();
         Assert.Equal(90, partial.timePerRound);

@@ -1,7 +1,4 @@
-using System;
-using System.IO;
 using System.Linq;
-using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -17,10 +14,7 @@ public class StreakScoringTests
 
     public StreakScoringTests()
     {
-        Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", Directory.CreateTempSubdirectory("streak-").FullName);
-        Environment.SetEnvironmentVariable("WWW_HOSTS", "cdn.contentful.com=127.0.0.1:9");
-        EngineHost.Reset();
-        typeof(RoundSetting).GetField("s_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+        TestStart.FreshData("streak-");
         m_host = new GameHost(false, true);
         RoundSetting setting = RoundSetting.instance;
         setting.acceptScore = 10;
