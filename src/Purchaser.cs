@@ -1,5 +1,4 @@
 using System;
-using UnityEngine;
 
 /// <summary>
 /// Buys decks from the store. A paid purchase unlocks the deck's storeId in PlayerPrefs, where
@@ -24,8 +23,7 @@ public class Purchaser : M8.SingletonBehaviour<Purchaser>
         {
             return;
         }
-        PlayerPrefsUtil.SetBool(p_storeId, true);
-        PlayerPrefs.Save();
+        DeckManager.instance.UnlockDeck(p_storeId);
 
         CharadesSetData deck = DeckManager.instance.GetDeckByStoreId(p_storeId);
         if (null == deck)

@@ -5,7 +5,7 @@ using System.IO;
 
 namespace UnityEngine
 {
-    /// <summary>What EngineHost.Reset calls: device state back to defaults, PlayerPrefs reloaded.</summary>
+    /// <summary>What EngineHost.Reset calls: device state back to defaults, PlayerPrefs reloaded, no quit listeners.</summary>
     internal static class Peripherals
     {
         internal static void Reset()
@@ -15,6 +15,7 @@ namespace UnityEngine
             Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
             SystemInfo.supportsGyroscope = false;
             PlayerPrefs.Reload();
+            Application.ClearQuitting();
         }
     }
 
@@ -130,6 +131,8 @@ namespace UnityEngine
         public static void OpenURL(string url) { EngineHost.output("OpenURL: " + url); }
         /// <summary>Raised when the player quits; the host ends then.</summary>
         public static event Action quitting;
+
+        internal static void ClearQuitting() { quitting = null; }
 
         public static void Quit()
         {

@@ -1,6 +1,7 @@
 // Stands in for Unity's engine: WWW, a real HTTP request run in the background. The environment
 // variable WWW_HOSTS (host=address pairs, comma-separated, e.g. cdn.contentful.com=127.0.0.1:5055)
-// sends a named host's requests to that address over http, keeping path and query. Game time is
+// sends a named host's requests to that address over http, keeping path and query; other hosts
+// (but loopback) fail, as with no network, so no request leaves the machine. Game time is
 // simulated, so a request counts as done in the frame that first asks (isDone, or a yield of it):
 // that frame waits for the reply.
 using System;
@@ -114,14 +115,10 @@ namespace UnityEngine
             m_done = true;
         }
 
-        /// <summary>The address WWW_HOSTS gives the URL's host, if any, over http; else the URL as it is.</summary>
+        /// <summary>The address WWW_HOSTS gives the URL's host, over http; a loopback URL as it is; else refused.</summary>
         static Uri Rewrite(Uri uri)
         {
-            string hosts = Environment.GetEnvironmentVariable("WWW_HOSTS");
-            if (string.IsNullOrEmpty(hosts))
-            {
-                return uri;
-            }
+            string hosts = Environment.GetEnvironmentVariable("WWW_HOSTS") ?? "";
             foreach (string pair in hosts.Split(',', StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries))
             {
                 string[] parts = pair.Split('=', 2);
@@ -132,7 +129,7 @@ namespace UnityEngine
                     return b.Uri;
                 }
             }
-            return uri;
+            return uri.IsLoopback ? uri : throw new HttpRequestException("Cannot resolve destination host");
         }
     }
 }

@@ -105,7 +105,7 @@ public class HelperTests
     [Fact]
     public void GyroPitchIsLevelOnTheForeheadAndSignedByTilt()
     {
-        EngineHost.Reset();
+        TestStart.FreshData("gyro-");
         Assert.Equal(Quaternion.identity, DeviceRotation.Get());
         SystemInfo.supportsGyroscope = true;
         Assert.True(DeviceRotation.HasGyroscope);

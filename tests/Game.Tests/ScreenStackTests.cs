@@ -28,7 +28,7 @@ public class ScreenStackTests
     /// <summary>Screens A (first), B and C, popup P and fresh F under one manager; A is shown.</summary>
     public ScreenStackTests()
     {
-        EngineHost.Reset();
+        TestStart.FreshData("stack-");
         LoggingScreen.log.Clear();
         EngineHost.BeginScene("ScreenStack");
         GameObject root = new GameObject("Screens");
