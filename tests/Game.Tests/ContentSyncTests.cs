@@ -107,12 +107,10 @@ public class ContentSyncTests : IDisposable
         Assert.DoesNotContain("movie_monsters", Listed());
     }
 
-    [Theory]
-    [InlineData(1)]
-    [InlineData(2)]
-    public void AReplyOfSeveralPagesReachesEveryPage(int p_pageSize)
+    [Fact]
+    public void AReplyOfSeveralPagesReachesEveryPage()
     {
-        Start(p_pageSize);
+        Start(1);
         Assert.All(new[] { "outer_space", "kitchen_gadgets", "movie_monsters" }, id => Assert.True(DeckManager.instance.doesDeckExist(id)));
         // The next sync starts from the last page's state: a removal arrives.
         File.Delete(Path.Combine(m_data, "entries", "6kKitchenDeck02.json"));

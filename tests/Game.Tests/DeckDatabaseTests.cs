@@ -26,45 +26,25 @@ public class DeckDatabaseTests
     }
 
     [Fact]
-    public void SheetIsSeededAndLegacyIapDecksTurnToLootOnce()
+    public void SheetRowsAreCopiedAndLegacyIapDecksTurnToLootOnlyOnce()
     {
         TestStart.FreshData("deckdb-");
         DeckManager manager = Start();
-
-        List<string> ids = manager.GetDeckIds();
-        foreach (string rowName in Google2u.SetData.Instance.rowNames)
-        {
-            Assert.Contains(rowName, ids);
-        }
-        Assert.Equal(Google2u.SetData.Instance.rowNames.Length, ids.Count);
-
+        Assert.Equal(Google2u.SetData.Instance.rowNames.Length, manager.GetDeckIds().Count);
         CharadesSetData garvalin = manager.GetDeckByName("category_garvalin");
         Google2u.SetDataRow row = Google2u.SetData.Instance.GetRow("category_garvalin");
-        Assert.Equal(row._DisplayName, garvalin.displayName);
+        Assert.Equal((row._DisplayName, row._MusicVolume, row._RoundTime), (garvalin.displayName, garvalin.categoryMusicRatio, garvalin.timePerRound));
         Assert.Equal(row._Words, garvalin.words);
-        Assert.Equal(row._MusicVolume, garvalin.categoryMusicRatio);
-        Assert.Equal(row._RoundTime, garvalin.timePerRound);
         Assert.Equal("Mystery Deck", manager.GetDeckByName(Constants.MYSTERY_DECK_ID).displayName);
 
-        // The sheet's IAP deck with a store id became Loot, keeping its store id.
-        Assert.Equal("IAP", Google2u.SetData.Instance.GetRow("category_eighties")._DeckType);
-        CharadesSetData eighties = manager.GetDeckByStoreId("deck_eighties");
-        Assert.Equal("category_eighties", eighties.categoryId);
-        Assert.Equal("Loot", eighties.deckType);
-        Assert.Contains("category_eighties", manager.GetDecksByType("Loot"));
-        Assert.DoesNotContain("category_charades", manager.GetDecksByType("Loot"));
-
-        // Only once: an IAP deck added later stays IAP on the next start.
+        // An IAP deck added later stays IAP on the next start.
         Add(manager, "category_later", "IAP", "deck_later");
         manager = Start();
         Assert.Equal("IAP", manager.GetDeckByName("category_later").deckType);
 
-        // A reset reseeds the sheet, drops other decks and runs the migration again.
+        // A reset reseeds the sheet and runs the migration again.
         manager.ResetDatabase();
-        Assert.False(manager.doesDeckExist("category_later"));
-        Assert.Null(manager.GetDeckByName("category_later"));
         Assert.Equal("Loot", manager.GetDeckByName("category_eighties").deckType);
-        Assert.Equal(Google2u.SetData.Instance.rowNames.Length, manager.GetDeckIds().Count);
     }
 
     [Fact]

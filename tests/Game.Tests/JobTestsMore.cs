@@ -119,12 +119,13 @@ public partial class JobTests
         StartVeteran();
         Do("click Settings", "wait 1", "click RoundSettings", "wait 1", "set TimerType 1");
         Assert.Null(Find("RoundTime"));
-        Assert.DoesNotContain("no field", Do("set CardTime 15", "set AcceptScore 50", "set PassScore abc", "set TimerType 2", "set RoundTime ", "click Accept", "wait 1"));
+        Assert.DoesNotContain("no field", Do("set CardTime 15", "set AcceptScore 50", "set PassScore abc", "set TimerType 2", "set RoundTime ", "set AcceptTime 3", "set PassTime 2", "click Accept", "wait 1"));
         Assert.Equal("Settings", Active);
 
         Start();
         RoundSetting setting = RoundSetting.instance;
         Assert.Equal((15, 50, -75, 60, RoundSetting.TimerType.Combo), (setting.timePerCard, setting.acceptScore, setting.passScore, setting.timePerRound, setting.timerType));
+        Assert.Equal((3, 2), (setting.timeIncreasePerAccept, setting.timeLossPerPass));
         Do("show RoundSettingScreen", "wait 1");
         Assert.Equal("50", Find("AcceptScore").GetComponent<InputField>().text);
         Do("back", "wait 1");

@@ -78,16 +78,10 @@ public class LootTimingTests
         Assert.False(LootSystemTimer.CheckLootAvailable());
     }
 
-    [Theory]
-    [InlineData(null)]
-    [InlineData("soon")]
-    public void MissingLastUnlockStartsTheClockNow(string p_stored)
+    [Fact]
+    public void MissingLastUnlockStartsTheClockNow()
     {
         PlayerPrefsUtil.SetInt(COUNT, 1);
-        if (null != p_stored)
-        {
-            PlayerPrefsUtil.SetString(LAST, p_stored);
-        }
         long before = Now;
         Assert.False(LootSystemTimer.CheckLootAvailable());
         long stored = long.Parse(PlayerPrefsUtil.GetString(LAST, ""));

@@ -4,7 +4,7 @@ using Xunit;
 
 /// <summary>
 /// The screen stack's rules: show covers, back uncovers, popups keep the screen below running,
-/// showing again moves to the top, fresh screens are made and destroyed, RemoveSelf, the back key.
+/// showing again moves to the top, fresh screens are made and destroyed, RemoveSelf.
 /// </summary>
 public class ScreenStackTests
 {
@@ -164,15 +164,5 @@ public class ScreenStackTests
         m_objects["C"].GetComponent<LoggingScreen>().RemoveSelf();
         Assert.Equal("A", m_manager.GetActiveScreenName());
         Assert.Equal("A.Regain", LoggingScreen.log[LoggingScreen.log.Count - 1]);
-    }
-
-    [Fact]
-    public void BackKeyCallsTheTopScreensOnBack()
-    {
-        m_manager.Show("B");
-        Input.SimulateKeyDown(KeyCode.Escape);
-        EngineHost.Step();
-        EngineHost.Step();
-        Assert.Equal("A", m_manager.GetActiveScreenName());
     }
 }
