@@ -439,6 +439,9 @@ public static class Scenes
     {
         CharadesFillRect fill = Widget<CharadesFillRect>("TimerBar", p_parent, p_game, GameViewBase.GameEventType.GameTimer);
         fill.image = Add<Image>(fill.gameObject);
+        // The card's time left, under the Word and Combo timer types.
+        CharadesFillRect cardFill = Widget<CharadesFillRect>("CardTimerBar", p_parent, p_game, GameViewBase.GameEventType.CardTimer);
+        cardFill.image = Add<Image>(cardFill.gameObject);
 
         CharadesAnimation dial = Widget<CharadesAnimation>("TimerDial", p_parent, p_game, GameViewBase.GameEventType.GameTimer);
         dial.anim = Anim(dial.gameObject, ("TimerDial", 1f));

@@ -425,6 +425,8 @@ public class CharadesGame : MonoBehaviour
         if (onCardChange != null) onCardChange(currentCard);
         m_cardStartTime = Time.time;
         m_analyticsDict.Clear();
+        // Under Word and Combo each card has its own time; MoveNextCard stops it on an answer.
+        if (RoundSetting.instance.timerType != RoundSetting.TimerType.Round) m_cardTimerRoutine = StartCoroutine(DoCardTimer());
     }
 
     IEnumerator DoCountdownTimer()
@@ -461,12 +463,9 @@ public class CharadesGame : MonoBehaviour
         if (onGameStartCallback != null) onGameStartCallback();
         ChangeCard();
 
-        // The game timer, and with it the tilt input and EndGame, runs only for Combo and
-        // Round timer types.
-        if (RoundSetting.instance.timerType == RoundSetting.TimerType.Combo || RoundSetting.instance.timerType == RoundSetting.TimerType.Round)
-        {
-            StartCoroutine(DoGameTimer());
-        }
+        // The game timer reads the tilts under every timer type; under Word its clock stands still,
+        // so only the card timer ends the round.
+        StartCoroutine(DoGameTimer());
     }
 
     public float GetPitch()
@@ -483,7 +482,7 @@ public class CharadesGame : MonoBehaviour
         float lastCardMoved = Time.time;
         float lastReadyTime = Time.time;
 
-        while (CheckElapsedTime(ref m_gameTimer, ref lastTime))
+        while (RoundSetting.instance.timerType == RoundSetting.TimerType.Word || CheckElapsedTime(ref m_gameTimer, ref lastTime))
         {
             // Clamped to -0.5 so the display never goes far below zero, and to timePerRound so it
             // never rises above the start value.
@@ -548,6 +547,20 @@ public class CharadesGame : MonoBehaviour
             }
                 
             lastTime = Time.time;
+            yield return null;
+        }
+
+        EndGame();
+    }
+
+    IEnumerator DoCardTimer()
+    {
+        float lastTime = Time.time;
+        float l_cardTimer = RoundSetting.instance.timePerCard;
+
+        while (CheckElapsedTime(ref l_cardTimer, ref lastTime))
+        {
+            if (onCardTimerChange != null) onCardTimerChange(l_cardTimer);
             yield return null;
         }
 

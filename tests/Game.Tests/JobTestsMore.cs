@@ -127,10 +127,20 @@ public partial class JobTests
         Assert.Equal((15, 50, -75, 60, RoundSetting.TimerType.Combo), (setting.timePerCard, setting.acceptScore, setting.passScore, setting.timePerRound, setting.timerType));
         Do("show RoundSettingScreen", "wait 1");
         Assert.Equal("50", Find("AcceptScore").GetComponent<InputField>().text);
-        Do("back", "wait 1");
+
+        // Under Word the round ends when a card's time runs out.
+        Do("set TimerType 1", "set CardTime 5", "click Accept", "wait 1");
         Pick("category_movies");
-        Do("tilt level", "wait 8", "tilt accept", "wait 1", "tilt level", "wait 1", "tilt accept", "wait 1");
-        Assert.Equal(50 + 100, Screen<CharadesGame>().score);
+        CharadesGame game = Screen<CharadesGame>();
+        float shown = 0f, ended = 0f;
+        game.onCardChange += c => shown = Time.time;
+        game.onGameEndCallback += () => ended = Time.time;
+        Do("tilt level", "wait 8", "tilt accept", "wait 1", "tilt level", "wait 3");
+        Assert.Equal(0f, ended);
+        Do("wait 2");
+        Assert.InRange(ended - shown, 4.9f, 5.1f);
+        WaitFor("ScoreScreen", 5);
+        Assert.Equal(50, GameCore.instance.score);
     }
 
     [Fact]
