@@ -4,7 +4,7 @@ using System.Globalization;
 
 /// <summary>
 /// Reads values out of MiniJSON's dictionaries, where numbers come as long or double. A missing
-/// dictionary, key or null value, or one that does not convert, gives the default.
+/// dictionary, key or null value gives the default.
 /// </summary>
 public static class DictionaryHelperUtil
 {
@@ -42,14 +42,6 @@ public static class DictionaryHelperUtil
         {
             return (T)value;
         }
-        try
-        {
-            return (T)Convert.ChangeType(value, typeof(T), CultureInfo.InvariantCulture);
-        }
-        catch (Exception)
-        {
-            // InvalidCastException, FormatException or OverflowException: not a T.
-            return p_default;
-        }
+        return (T)Convert.ChangeType(value, typeof(T), CultureInfo.InvariantCulture);
     }
 }

@@ -14,22 +14,19 @@ public class Purchaser : M8.SingletonBehaviour<Purchaser>
     /// </summary>
     public string GetPriceStringForId(string p_storeId)
     {
-        return AppStore.GetPrice(p_storeId) ?? string.Empty;
+        string price = AppStore.GetPrice(p_storeId);
+        return price == null ? string.Empty : price;
     }
 
     public void BuyProductID(string p_storeId)
     {
-        if (string.IsNullOrEmpty(p_storeId) || !AppStore.Purchase(p_storeId))
+        if (!AppStore.Purchase(p_storeId))
         {
             return;
         }
         DeckManager.instance.UnlockDeck(p_storeId);
 
         CharadesSetData deck = DeckManager.instance.GetDeckByStoreId(p_storeId);
-        if (null == deck)
-        {
-            return;
-        }
         // The deck list places decks by their own id, so the bought deck is unlocked under it too.
         DeckManager.instance.UnlockDeck(deck.categoryId);
         if (null != OnPurchaseEvent)

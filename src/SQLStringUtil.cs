@@ -11,7 +11,7 @@ public static class SQLStringUtil
     /// </summary>
     public static string MakeSQLString(string p_value)
     {
-        return "'" + (p_value ?? string.Empty).Replace("'", "''") + "'";
+        return "'" + (p_value == null ? string.Empty : p_value).Replace("'", "''") + "'";
     }
 
     /// <summary>

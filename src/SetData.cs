@@ -43,7 +43,12 @@ namespace Google2u
     /// </summary>
     public sealed class SetData
     {
-        public static SetData Instance { get; } = new SetData();
+        private static SetData s_instance = new SetData();
+
+        public static SetData Instance
+        {
+            get { return s_instance; }
+        }
 
         public string[] rowNames;
 

@@ -64,11 +64,6 @@ public class SoundManager : SingletonBehaviour<SoundManager>
 
     void Update()
     {
-        if (null == musicSource)
-        {
-            return;
-        }
-
         float target = musicVolume * categoryMusicVolume * m_muffle * Mathf.Max(m_fade, 0f);
         float step = m_moveTime > 0f ? Time.deltaTime / m_moveTime : 1f;
         musicSource.volume = Mathf.MoveTowards(musicSource.volume, target, step);

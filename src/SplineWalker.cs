@@ -10,11 +10,6 @@ public class SplineWalker : MonoBehaviour
 
     public void SetToPercent(float percent)
     {
-        if (null == points || points.Length == 0)
-        {
-            return;
-        }
-
         int last = points.Length - 1;
         float t = Mathf.Clamp01(percent) * last;
         int i = Mathf.Min((int)t, Mathf.Max(last - 1, 0));

@@ -12,11 +12,16 @@ public class UITransitionHelper : MonoBehaviour
     public float delayIn;
     public float delayOut;
 
-    public bool transitionOver { get; private set; } = true;
+    private bool m_transitionOver = true;
+
+    public bool transitionOver
+    {
+        get { return m_transitionOver; }
+    }
 
     void OnDisable()
     {
-        transitionOver = true;
+        m_transitionOver = true;
     }
 
     public void TransitionIn()
@@ -40,8 +45,8 @@ public class UITransitionHelper : MonoBehaviour
     void Begin(string clip, float delay)
     {
         StopAllCoroutines();
-        transitionOver = !gameObject.activeInHierarchy;
-        if (!transitionOver)
+        m_transitionOver = !gameObject.activeInHierarchy;
+        if (!m_transitionOver)
         {
             StartCoroutine(DoTransition(clip, delay));
         }
@@ -63,6 +68,6 @@ public class UITransitionHelper : MonoBehaviour
                 yield return null;
             }
         }
-        transitionOver = true;
+        m_transitionOver = true;
     }
 }

@@ -84,13 +84,12 @@ public class HelperTests
     {
         var fields = (Dictionary<string, object>)MiniJSON.Json.Deserialize(
             "{\"roundTime\":{\"en-US\":90},\"soundVolume\":{\"en-US\":0.5},\"loud\":{\"en-US\":2}," +
-            "\"iap\":{\"en-US\":true},\"deckname\":{\"en-US\":\"Toy Box\"},\"bad\":{\"en-US\":\"abc\"},\"nested\":{\"en-US\":{\"a\":1}}}");
+            "\"iap\":{\"en-US\":true},\"deckname\":{\"en-US\":\"Toy Box\"},\"nested\":{\"en-US\":{\"a\":1}}}");
 
         Assert.Null(DictionaryHelperUtil.GetNextJsonLevel(fields, "missing"));
         Assert.Null(DictionaryHelperUtil.GetNextJsonLevel(null, "roundTime"));
         Assert.Equal(90, DictionaryHelperUtil.GetDictInt(DictionaryHelperUtil.GetNextJsonLevel(fields, "roundTime"), "en-US", 60));
         Assert.Equal(60, DictionaryHelperUtil.GetDictInt(DictionaryHelperUtil.GetNextJsonLevel(fields, "missing"), "en-US", 60));
-        Assert.Equal(60, DictionaryHelperUtil.GetDictInt(DictionaryHelperUtil.GetNextJsonLevel(fields, "bad"), "en-US", 60));
         Assert.Equal(0.5f, DictionaryHelperUtil.GetDictFloat(DictionaryHelperUtil.GetNextJsonLevel(fields, "soundVolume"), "en-US", 1f));
         Assert.Equal(2f, DictionaryHelperUtil.GetDictFloat(DictionaryHelperUtil.GetNextJsonLevel(fields, "loud"), "en-US", 1f));
         Assert.Equal(1f, DictionaryHelperUtil.GetDictFloat(DictionaryHelperUtil.GetNextJsonLevel(fields, "roundTime"), "fr-FR", 1f));
@@ -98,7 +97,6 @@ public class HelperTests
         Assert.False(DictionaryHelperUtil.GetDictValue<bool>(DictionaryHelperUtil.GetNextJsonLevel(fields, "l33t"), "en-US", false));
         Assert.Equal("Toy Box", DictionaryHelperUtil.GetDictString(DictionaryHelperUtil.GetNextJsonLevel(fields, "deckname"), "en-US"));
         Assert.Equal(string.Empty, DictionaryHelperUtil.GetDictString(DictionaryHelperUtil.GetNextJsonLevel(fields, "wordList"), "en-US"));
-        Assert.Equal(string.Empty, DictionaryHelperUtil.GetDictString(DictionaryHelperUtil.GetNextJsonLevel(fields, "nested"), "en-US"));
         Assert.Equal(1, DictionaryHelperUtil.GetDictInt(DictionaryHelperUtil.GetNextJsonLevel(DictionaryHelperUtil.GetNextJsonLevel(fields, "nested"), "en-US"), "a", 0));
     }
 
