@@ -258,18 +258,8 @@ public static class Scenes
             Btn("VersusToggle", t, Do(s, "ToggleVersusMode")).gameObject,
             Btn("Settings", t, Do(s, "ShowPopupScreen", "Settings")).gameObject,
         };
-        // A typed unlock code unlocks its deck, and the code unlock event places the deck's button.
-        InputField unlockCode = Field("UnlockCode", t);
+        InputField unlockCode = Field("UnlockCode", t, Do(s, "UnlockByCode"));
         ((Text)unlockCode.placeholder).text = "Have a code? Type it here";
-        unlockCode.onEndEdit.AddListener(code =>
-        {
-            string deck = DeckManager.instance.GetDeckByCode(code.Trim().ToLowerInvariant());
-            if (!string.IsNullOrEmpty(deck))
-            {
-                DeckManager.instance.UnlockDeck(deck);
-                GameCore.instance.CodeUnlock(deck);
-            }
-        });
 
         CategorySelectScrollFitter fitter = Add<CategorySelectScrollFitter>(scroll.gameObject);
         fitter.fitData = new[]

@@ -28,6 +28,7 @@ public class ButtonSounds : ScriptableObject {
     private void Shuffle()
     {
         m_firstShuffle = true;
+        m_index = 0;
 
         AudioClip[] start = buttonSounds;
         AudioClip last = null;
@@ -66,7 +67,6 @@ public class ButtonSounds : ScriptableObject {
             return null;
         }
 
-        // The modulo keeps the index within the array, since Shuffle here leaves m_index as it is.
         return set[m_index++ % set.Length];
     }
 }

@@ -246,9 +246,6 @@ public class CDSManager : M8.SingletonBehaviour<CDSManager>
                             OnDeckUpdated(deckObj.fields.deckId);
                     }
 
-                    // Spreads the processing of a page across frames, one deck each.
-                    yield return new WaitForEndOfFrame();
-
                     //NOW VERSION STUFF
                     int assetBundleVersion = deckObj.GetAssetBundleVersion();
                     // Example: a stored version of 3 on a deck whose bundle needs updating is
@@ -281,6 +278,8 @@ public class CDSManager : M8.SingletonBehaviour<CDSManager>
                         setData.overridesLoaded = false;
                     }
 
+                    // Spreads the processing of a page across frames, one deck each.
+                    yield return new WaitForEndOfFrame();
                 }
             }
 

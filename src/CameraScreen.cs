@@ -51,6 +51,8 @@ public class CameraScreen : UIScreenManager.UIScreen
         {
             m_viralSetData.DoViralUnlock();
             DeckManager.instance.UnlockDeck(m_viralSetData.categoryId);
+            if (!string.IsNullOrEmpty(m_viralSetData.storeId))
+                DeckManager.instance.UnlockDeck(m_viralSetData.storeId);
         }
 
         // Setting viralShareTarget again signals DoCongrat to show the congratulations screen; it

@@ -242,9 +242,7 @@ public class DeckSpotlightManager : M8.SingletonBehaviour<DeckSpotlightManager>
         }
         if (string.IsNullOrEmpty(eventDateKey))
         {
-            // On first run the key stores endDate, while later runs store startDate. Both are
-            // compared as start moments below.
-            PlayerPrefsUtil.SetString("_EventLocalPopupKey", dt.Rows[0]["endDate"].ToString());
+            PlayerPrefsUtil.SetString("_EventLocalPopupKey", dt.Rows[0]["startDate"].ToString());
             currentEventMessage = dt.Rows[0]["notificationMessage"].ToString();
             return true;
         }

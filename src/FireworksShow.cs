@@ -2,7 +2,7 @@ using UnityEngine;
 using M8;
 
 /// <summary>
-/// Holds a particle system and sounds; Play does nothing.
+/// Plays a particle system and one of its sounds at random.
 /// </summary>
 public class FireworksShow : MonoBehaviour {
     public ParticleSystem particles;
@@ -11,5 +11,7 @@ public class FireworksShow : MonoBehaviour {
 
     public void Play()
     {
+        particles.Play();
+        SoundManager.instance.PlaySound(randomSounds[Random.Range(0, randomSounds.Length)]);
     }
 }

@@ -17,6 +17,12 @@ public class GamePausePopup : UIScreenManager.UIScreen
         AnalyticsManager.instance.TrackEvent(PAUSE_ANALYTICS, true);
     }
 
+    public override void OnBack()
+    {
+        OnBackButton();
+        base.OnBack();
+    }
+
 	public void OnBackButton()
     {
 		// Finds the running game by search, so one CharadesGame must be in the scene.

@@ -21,7 +21,6 @@ public class LootUnlockTimer : MonoBehaviour
             targetText = GetComponent<Text>();
         }
 
-        m_lastUnlockTime = LootSystemTimer.GetNextUnlock();
         // Hides itself when the next unlock is farther off than the cutoff; it never re-shows
         // itself.
         if(LootSystemTimer.GetTicksUntilNextUnlock() > Constants.LOOT_REWARD_HIDE_CUTOFF )
@@ -32,6 +31,7 @@ public class LootUnlockTimer : MonoBehaviour
 
     private void LateUpdate()
     {
+        m_lastUnlockTime = LootSystemTimer.GetNextUnlock();
         // The stored value is read as DateTime ticks and compared with UnbiasedTime's clock.
         var delta = new DateTime( m_lastUnlockTime ) - UnbiasedTime.Instance.Now();
 

@@ -301,12 +301,12 @@ public class ScoreScreen : UIScreenManager.UIScreen
         //Did we unlock a Loot? Check if any loot decks are unlocked, after adding those that we just unlocked in GameCore
         List<string> lootDecks = DeckManager.instance.GetDecksByType("Loot");
         // Passing false keeps only loot decks still locked; any left means there is loot to
-        // reveal.
+        // reveal once the loot timer says the next one is due.
         DeckManager.instance.FilterDecksByUnlocked(lootDecks, false);
         //do we have more loot that we can reveal? Did we just finish a deck?
         if (!GameCore.instance.isVersusMode || GameCore.instance.versusRound == 2)
         {
-            if (lootDecks.Count > 0)
+            if (lootDecks.Count > 0 && LootSystemTimer.CheckLootAvailable())
             {
                 //show loot screen
                 UIScreenManager.Instance.Show("LootSystem");

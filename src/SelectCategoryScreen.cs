@@ -533,4 +533,20 @@ public class SelectCategoryScreen : UITransitionScreen
     {
         GameCore.instance.SelectViralDeck();
     }
+
+    /// <summary>
+    /// Unlocks the deck of a typed unlock code, under its store id too where it has one.
+    /// </summary>
+    public void UnlockByCode(string p_code)
+    {
+        string deck = DeckManager.instance.GetDeckByCode(p_code.Trim().ToLowerInvariant());
+        if (!string.IsNullOrEmpty(deck))
+        {
+            string storeId = DeckManager.instance.GetDeckByName(deck).storeId;
+            if (!string.IsNullOrEmpty(storeId))
+                DeckManager.instance.UnlockDeck(storeId);
+            DeckManager.instance.UnlockDeck(deck);
+            GameCore.instance.CodeUnlock(deck);
+        }
+    }
 }

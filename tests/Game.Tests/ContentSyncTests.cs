@@ -96,10 +96,14 @@ public class ContentSyncTests : IDisposable
         string bundle = Path.Combine(m_data, "bundles", "outer_space");
         File.Copy(Path.Combine(bundle, "GameBackground_outer_space.png"), Path.Combine(bundle, "DeckIcon_outer_space.png"), true);
         File.Delete(Path.Combine(m_data, "entries", "9mMonsterDeck03.json"));
+        // A new entry comes first in the reply, so the updated deck is not the first of its page.
+        string kitchen = File.ReadAllText(Path.Combine(m_data, "entries", "6kKitchenDeck02.json"));
+        File.WriteAllText(Path.Combine(m_data, "entries", "2kToolDeck04.json"), kitchen.Replace("kitchen_gadgets", "kitchen_tools"));
         Sync();
         Assert.Equal("Deep Space", Deck("outer_space").displayName);
         Assert.DoesNotContain("Saturn", Deck("outer_space").words);
         Assert.Equal(32, Deck("outer_space").deckIcon.texture.width);
+        Assert.Equal(1f, UnityEngine.Object.FindObjectOfType<DownloadDataAnimBar>().sliderBar.value);
         Assert.False(DeckManager.instance.doesDeckExist("movie_monsters"));
         Assert.True(DeckManager.instance.doesDeckExist("kitchen_gadgets"));
         Do("show MainMenu", "show CategorySelectScreen");

@@ -44,7 +44,18 @@ public partial class JobTests
         {
             File.Copy(file, Path.Combine(m_dir, Path.GetFileName(file)));
         }
-        return Start(p_gyro, p_offline);
+        GameHost host = Start(p_gyro, p_offline);
+        // The first game's free deck was won an hour ago: the next one is due.
+        LootClockBack(TimeSpan.FromHours(1));
+        return host;
+    }
+
+    /// <summary>
+    /// Moves the saved last free-deck unlock back, as the player's clock would have moved on.
+    /// </summary>
+    private static void LootClockBack(TimeSpan p_by)
+    {
+        PlayerPrefsUtil.SetString("LOOT_LAST_UNLOCK", (LootSystemTimer.GetLastUnlock() - p_by.Ticks).ToString());
     }
 
     private void PlayFirstGame()
@@ -272,6 +283,10 @@ public partial class JobTests
         Do("click Resume", "wait 2");
         Assert.Equal("GameScreen", Active);
         Assert.InRange(int.Parse(Text("Timer")), int.Parse(timer) - 3, int.Parse(timer) - 1);
+        // The back key on the pause popup resumes too.
+        timer = Text("Timer");
+        Do("click Pause", "wait 1", "back", "wait 2");
+        Assert.InRange(int.Parse(Text("Timer")), int.Parse(timer) - 3, int.Parse(timer) - 1);
         Do("wait " + (int.Parse(timer) - 10));
         Assert.NotNull(Find("HurryUp"));
         Do("wait 10");
@@ -295,8 +310,9 @@ public partial class JobTests
         Do("click Slot0", "wait 1", "click Continue", "wait 1", "click No", "wait 1", "click PlayAgain", "wait 1");
         PlayRound(1, 0, 0);
         WaitFor("ScoreScreen", 60);
+        // Within a minute of the free deck the next is not due: no slot machine.
         Do("click Skip", "wait 1");
-        Assert.Equal("LootSystem", Active);
+        Assert.Equal("GameOverScreen", Active);
     }
 
     [Fact]

@@ -42,21 +42,21 @@ public partial class JobTests
         Assert.True(DeckManager.instance.GetDeckUnlocked(slots[0].file));
         Assert.Equal(looted + 1, PlayerPrefsUtil.GetInt("LOOT_NUMLOOTED", 0));
         Assert.InRange(LootSystemTimer.GetTicksUntilNextUnlock(), 1, wait);
+        // The loot screen under it counts down, by the clock, the wait this unlock started.
+        TimeSpan left = TimeSpan.Parse(Text("NextLoot"));
+        Assert.InRange(left.Ticks, 1, wait);
+        LootClockBack(TimeSpan.FromSeconds(2));
+        Do("wait 0.1");
+        Assert.True(TimeSpan.Parse(Text("NextLoot")) < left);
         int maybes = PlayerPrefsUtil.GetInt("_LOOT_NOTIF_MAYBE_COUNT", 0);
         Do("click Continue", "wait 1", "click Maybe", "wait 1");
         Assert.Equal(maybes + 1, PlayerPrefsUtil.GetInt("_LOOT_NOTIF_MAYBE_COUNT", 0));
 
-        // The next loot screen counts down, by the clock, to the next unlock.
+        // After the wait the next round is followed by the slot machine again.
+        LootClockBack(TimeSpan.FromTicks(wait));
         Do("click PlayAgain", "wait 1");
         PlayRound(1, 0, 0);
         WaitFor("LootSystem", 70);
-        Do("wait 0.1");
-        TimeSpan left = TimeSpan.Parse(Text("NextLoot"));
-        Assert.InRange(left.Ticks, 1, wait);
-        System.Threading.Thread.Sleep(1100);
-        Do("wait 0.1");
-        Assert.True(TimeSpan.Parse(Text("NextLoot")) < left);
-
         Do("click " + Screen<SlotMachineBehaviour>().buttons[0].file, "wait 1", "click Continue", "wait 1");
         Assert.Equal("LootNotificationPopup", Active);
         // A coming event of a deck that stays locked, for the notifications.
@@ -154,6 +154,10 @@ public partial class JobTests
     public void Job13_ViralShare()
     {
         StartVeteran();
+        // Every loot deck but the one with a store id is won, so the share wins that one.
+        DeckManager decks = DeckManager.instance;
+        string store = decks.GetDecksByType("Loot").Single(d => !string.IsNullOrEmpty(decks.GetDeckByName(d).storeId));
+        decks.GetDecksByType("Loot").Where(d => d != store).ToList().ForEach(decks.UnlockDeck);
         Do("click Play", "wait 1", "click MysteryDeckDummy", "wait 1", "click Share", "wait 1");
         Assert.Equal("CameraScreen", Active);
         Assert.Contains("CanReceiveRewards=True", Do("click Share", "wait 1"));
@@ -170,6 +174,8 @@ public partial class JobTests
         Do("back", "wait 1", "back", "wait 1");
         Assert.DoesNotContain("MysteryDeckDummy", Section(Screen<SelectCategoryScreen>().whatsHot));
         Assert.Contains(deck, Section(Screen<SelectCategoryScreen>().gridParent));
+        Do("click " + deck, "wait 1");
+        Assert.True(Screen<CategoryDescriptionScreen>().unlockedObject.activeSelf);
     }
 
     [Fact]
@@ -198,7 +204,7 @@ public partial class JobTests
         string iap = Google2u.SetData.Instance.rowNames.First(r => Google2u.SetData.Instance.GetRow(r)._DeckType == "IAP");
         Assert.Equal("Loot", decks.GetDeckByStoreId(Google2u.SetData.Instance.GetRow(iap)._StoreId).deckType);
 
-        decks.AddDeckData("deck_whisk", "Whisk", "Kitchen", "Gadgets.", "Loot", 1f, 60, "", "", "", false, "", "", "",
+        decks.AddDeckData("deck_whisk", "Whisk", "Kitchen", "Gadgets.", "Loot", 1f, 60, "whisk_store", "", "", false, "", "", "",
             new System.Collections.Generic.List<string> { "Whisk", "Ladle" }, "", false, "WHISK");
         decks.AddDeckData("deck_qa", "QA", "QA", "Testing.", "Free", 1f, 60, "", "", "", false, "", "", "",
             new System.Collections.Generic.List<string> { "Bug" }, "qa");
@@ -208,6 +214,8 @@ public partial class JobTests
         Do("set UnlockCode Whisk", "wait 1");
         Assert.True(decks.GetDeckUnlocked("deck_whisk"));
         Assert.Contains("deck_whisk", Section(Screen<SelectCategoryScreen>().gridParent));
+        Do("click deck_whisk", "wait 1");
+        Assert.True(Screen<CategoryDescriptionScreen>().unlockedObject.activeSelf);
 
         decks.ResetDatabase();
         Assert.False(decks.doesDeckExist("deck_whisk"));
@@ -230,6 +238,11 @@ public partial class JobTests
         Assert.StartsWith("WHAT'S HOT!", Text("Message"));
         Do("click Close", "wait 1", "back", "wait 1", "click Play", "wait 1");
         Assert.Equal("CategorySelectScreen", Active);
+        // A new event begun while the first one runs shows its popup.
+        spotlight.AddSpotlight(LockedLootDeck(2), DateTime.Now.AddHours(-1), DateTime.Now.AddDays(1));
+        Do("back", "wait 1", "click Play", "wait 1");
+        Assert.Equal("WhatsHotPopup", Active);
+        Do("click Close", "wait 1");
 
         string log = Do("show LootNotificationPopup", "wait 1", "click Yes", "wait 1");
         Assert.Single(UM_NotificationController.instance.scheduled, n => n.Message.StartsWith("WHAT'S HOT!"));
@@ -266,6 +279,14 @@ public partial class JobTests
         StartVeteran();
         SoundManager sound = SoundManager.instance;
         Assert.Contains("ButtonSound", Do("click Play", "wait 0.1") + string.Join(",", sound.GetComponents<AudioSource>().Select(s => s.clip?.name)));
+        // Twenty clicks never play one button sound twice in a row.
+        string[] clicks = new string[20];
+        for (int i = 0; i < clicks.Length; i++)
+        {
+            Do("click VersusToggle", "wait 0.1");
+            clicks[i] = sound.GetComponents<AudioSource>().Where(s => s.isPlaying && s.clip.name.StartsWith("ButtonSound")).OrderBy(s => s.time).First().clip.name;
+        }
+        Assert.All(clicks.Skip(1), (c, i) => Assert.NotEqual(clicks[i], c));
         // The deck's own music, at its share of the volume, muffled under the round.
         Do("wait 1", "click category_videogames", "wait 1", "click Play", "wait 2");
         Assert.Equal("Music_VideoGames", sound.musicSource.clip.name);
@@ -359,6 +380,7 @@ public partial class JobTests
 
         Do("click OK", "wait 1", "click OpenChest", "wait 1");
         Assert.NotNull(Find("Sparkles"));
+        Assert.True(Playing("Firework"));
         Assert.NotNull(Find("ChestOpenSound"));
         Do("wait 2");
         Assert.Null(Find("Sparkles"));
