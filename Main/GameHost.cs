@@ -89,8 +89,8 @@ public class GameHost
                     PrintScreen();
                     break;
                 case "quit":
-                    quit = true;
-                    return string.Empty;
+                    Application.Quit();
+                    break;
                 default:
                     Print("unknown command: " + words[0]);
                     return m_last.ToString();

@@ -855,7 +855,6 @@ public static class Scenes
     {
         ARBaseScreen ar = NewScreen<ARBaseScreen>("ARBaseScreen");
         Transform t = ar.transform;
-        ar.showScreen = Ui<UIShowScreen>("ShowScreen", t);
         Btn("Back", t, Do(ar, "OnBack"));
         GameObject hint = Label("FindFloor", t, "Point your phone at the floor").gameObject;
         hint.SetActive(false);
@@ -898,7 +897,6 @@ public static class Scenes
         Wire(open.onClick, Do(pick, "setFile"), Show("ARUnlockScreen"));
         open.onClick.AddListener(() =>
         {
-            ar.hasUnlock = true;
             fireworks.Play();
             ParticleSystem sparkles = new GameObject("Sparkles").AddComponent<ParticleSystem>();
             sparkles.loop = false;

@@ -1,6 +1,7 @@
-// Stands in for Contentful's sync API (cdn.contentful.com): a small HTTP server on 127.0.0.1 that
-// serves the entries of a data folder (entries/<entry id>.json, one object of field values each) as
-// initial and delta syncs, and its asset bundles (bundles/<name>/, zipped on request).
+// Stands in for Contentful's sync API (cdn.contentful.com): a small HTTP server (.NET's HttpListener)
+// on 127.0.0.1 that serves the entries of a data folder (entries/<entry id>.json, one object of
+// field values each) as initial and delta syncs, and its asset bundles (bundles/<name>/, zipped on
+// request).
 using System;
 using System.Collections.Generic;
 using System.Collections.Specialized;
@@ -31,7 +32,7 @@ public class ContentfulServer
 
     private string m_dataDir;
     private int m_pageSize;
-    private TcpListener m_listener;
+    private HttpListener m_listener;
     private Thread m_thread;
     /// <summary>Entry id to the content hash last served and its revision, which counts the changes seen.</summary>
     private Dictionary<string, (string hash, int revision)> m_revisions = new Dictionary<string, (string hash, int revision)>();
@@ -72,64 +73,60 @@ public class ContentfulServer
 
     public void Start()
     {
-        m_listener = new TcpListener(IPAddress.Loopback, port);
+        if (port == 0)
+        {
+            // HttpListener takes no port 0, so the system is asked for a free one first.
+            var probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            port = ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+        }
+        m_listener = new HttpListener();
+        m_listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
         m_listener.Start();
-        port = ((IPEndPoint)m_listener.LocalEndpoint).Port;
         m_thread = new Thread(Serve) { IsBackground = true, Name = "Contentful stand-in" };
         m_thread.Start();
     }
 
     public void Stop()
     {
-        m_listener.Stop();
+        m_listener.Close();
         m_thread.Join();
     }
 
-    /// <summary>One request at a time, each on its own connection (Connection: close).</summary>
+    /// <summary>One request at a time.</summary>
     private void Serve()
     {
         while (true)
         {
-            TcpClient client;
+            HttpListenerContext context;
             try
             {
-                client = m_listener.AcceptTcpClient();
+                context = m_listener.GetContext();
             }
-            catch (Exception e) when (e is SocketException || e is ObjectDisposedException || e is InvalidOperationException)
+            catch (Exception e) when (e is HttpListenerException || e is ObjectDisposedException || e is InvalidOperationException)
             {
                 return;
             }
-            using (client)
+            try
             {
-                client.ReceiveTimeout = 5000;
-                try
-                {
-                    Handle(client.GetStream());
-                }
-                catch (IOException)
-                {
-                }
+                Handle(context);
+            }
+            catch (Exception e) when (e is IOException || e is HttpListenerException)
+            {
+                context.Response.Abort();
             }
         }
     }
 
-    private void Handle(NetworkStream p_stream)
+    private void Handle(HttpListenerContext p_context)
     {
-        var reader = new StreamReader(p_stream, Encoding.ASCII);
-        string requestLine = reader.ReadLine();
-        while (!string.IsNullOrEmpty(reader.ReadLine()))
-        {
-        }
-        string[] request = (requestLine ?? string.Empty).Split(' ');
-        if (request.Length < 2 || !request[1].StartsWith("/"))
-            return;
-
         int status = 200;
         string type = "application/vnd.contentful.delivery.v1+json; charset=utf-8";
         byte[] body;
         try
         {
-            var target = new Uri("http://127.0.0.1" + request[1]);
+            var target = new Uri("http://127.0.0.1" + p_context.Request.RawUrl);
             string[] path = target.AbsolutePath.Trim('/').Split('/');
             string bundleDir = path.Length == 2 && path[0] == "bundles" && !path[1].StartsWith(".") ? Path.Combine(m_dataDir, "bundles", path[1]) : null;
             if (path.Length == 3 && path[0] == "spaces" && path[2] == "sync")
@@ -157,17 +154,13 @@ public class ContentfulServer
             type = "application/vnd.contentful.delivery.v1+json; charset=utf-8";
             body = JsonSerializer.SerializeToUtf8Bytes(Error("ServerError", e.Message), s_jsonOptions);
         }
-        Reply(p_stream, requestLine, status, type, body);
-    }
-
-    private static void Reply(Stream p_stream, string p_requestLine, int p_status, string p_type, byte[] p_body)
-    {
-        Console.WriteLine(p_requestLine + " -> " + p_status + ", " + p_body.Length + " bytes");
-        string head = "HTTP/1.1 " + p_status + " " + (HttpStatusCode)p_status + "\r\nContent-Type: " + p_type
-            + "\r\nContent-Length: " + p_body.Length + "\r\nConnection: close\r\n\r\n";
-        byte[] headBytes = Encoding.ASCII.GetBytes(head);
-        p_stream.Write(headBytes, 0, headBytes.Length);
-        p_stream.Write(p_body, 0, p_body.Length);
+        Console.WriteLine(p_context.Request.HttpMethod + " " + p_context.Request.RawUrl + " -> " + status + ", " + body.Length + " bytes");
+        HttpListenerResponse response = p_context.Response;
+        response.StatusCode = status;
+        response.ContentType = type;
+        response.ContentLength64 = body.Length;
+        response.OutputStream.Write(body, 0, body.Length);
+        response.Close();
     }
 
     /// <summary>

@@ -7,9 +7,9 @@ public class IOSNotificationController
     public static IOSNotificationController instance { get; } = new IOSNotificationController();
 
     /// <summary>
-    /// The notification the game was opened from, or null when it was opened otherwise.
+    /// The notification the game was opened from: null, as it is opened from the start here.
     /// </summary>
-    public ISN_LocalNotification LaunchNotification { get; set; }
+    public ISN_LocalNotification LaunchNotification { get; }
 }
 
 public class ISN_LocalNotification

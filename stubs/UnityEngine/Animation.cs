@@ -180,13 +180,11 @@ namespace UnityEngine
 
     public class RuntimeAnimatorController : Object { }
 
-    /// <summary>Keeps the parameters set on it; there is no state machine to run.</summary>
+    /// <summary>There is no state machine to run, so the parameters set on it go nowhere.</summary>
     public class Animator : Behaviour
     {
-        readonly Dictionary<string, int> m_parameters = new Dictionary<string, int>();
-
         public RuntimeAnimatorController runtimeAnimatorController;
 
-        public void SetInteger(string name, int value) { m_parameters[name] = value; }
+        public void SetInteger(string name, int value) { }
     }
 }

@@ -2,7 +2,9 @@
 // particles, the camera and a physics API with no physics world.
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Text;
+using StbImageSharp;
 
 namespace UnityEngine
 {
@@ -20,53 +22,17 @@ namespace UnityEngine
             this.height = height;
         }
 
-        /// <summary>Takes the size from a PNG or JPEG header; false (size kept) for anything else.</summary>
+        /// <summary>Takes the size from a PNG or JPEG, read by StbImageSharp; false (size kept) for anything else.</summary>
         public bool LoadImage(byte[] data)
         {
-            int w, h;
-            if (!ImageSize(data, out w, out h))
+            ImageInfo? info = ImageInfo.FromStream(new MemoryStream(data));
+            if (info == null)
             {
                 return false;
             }
-            width = w;
-            height = h;
+            width = info.Value.Width;
+            height = info.Value.Height;
             return true;
-        }
-
-        static bool ImageSize(byte[] d, out int w, out int h)
-        {
-            w = h = 0;
-            if (d == null || d.Length < 24)
-            {
-                return false;
-            }
-            if (d[0] == 0x89 && d[1] == (byte)'P' && d[2] == (byte)'N' && d[3] == (byte)'G')
-            {
-                w = (d[16] << 24) | (d[17] << 16) | (d[18] << 8) | d[19];
-                h = (d[20] << 24) | (d[21] << 16) | (d[22] << 8) | d[23];
-                return true;
-            }
-            if (d[0] != 0xFF || d[1] != 0xD8)
-            {
-                return false;
-            }
-            for (int i = 2; i + 9 < d.Length;)
-            {
-                if (d[i] != 0xFF)
-                {
-                    return false;
-                }
-                byte marker = d[i + 1];
-                int length = (d[i + 2] << 8) | d[i + 3];
-                if (marker >= 0xC0 && marker <= 0xCF && marker != 0xC4 && marker != 0xC8 && marker != 0xCC)
-                {
-                    h = (d[i + 5] << 8) | d[i + 6];
-                    w = (d[i + 7] << 8) | d[i + 8];
-                    return true;
-                }
-                i += 2 + length;
-            }
-            return false;
         }
     }
 

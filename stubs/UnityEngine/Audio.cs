@@ -1,6 +1,11 @@
-// Stands in for Unity's engine: AudioClip and AudioSource. Nothing is heard; a source plays
-// for its clip's length, worked out from the time on demand.
+// Stands in for Unity's engine: AudioClip and AudioSource. Nothing is heard: each clip that starts
+// is printed at the end of its frame, and a source plays for its clip's length, worked out from the
+// time on demand.
 using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using NAudio.Wave;
 
 namespace UnityEngine
 {
@@ -9,45 +14,28 @@ namespace UnityEngine
         /// <summary>Seconds; settable so a scene can give a placeholder clip its length.</summary>
         public float length { get; set; }
 
-        /// <summary>A clip of a sound file: its length from a WAV header, else one second.</summary>
+        /// <summary>A clip of a sound file: its length read from a WAV file by NAudio, else one second.</summary>
         internal static AudioClip FromFile(string name, byte[] data)
         {
-            int channels, rate, bits, size;
-            bool wav = ReadWav(data, out channels, out rate, out bits, out size) && rate > 0 && channels > 0 && bits > 0;
-            return new AudioClip { name = name, length = wav ? (float)(size / (channels * bits / 8)) / rate : 1f };
-        }
-
-        static bool ReadWav(byte[] d, out int channels, out int rate, out int bits, out int size)
-        {
-            channels = rate = bits = size = 0;
-            if (d == null || d.Length < 12 || Tag(d, 0) != "RIFF" || Tag(d, 8) != "WAVE")
+            float length = 1f;
+            try
             {
-                return false;
+                using (WaveFileReader wav = new WaveFileReader(new MemoryStream(data)))
+                {
+                    length = (float)wav.TotalTime.TotalSeconds;
+                }
             }
-            for (int i = 12; i + 8 <= d.Length;)
+            catch (Exception e) when (e is FormatException || e is EndOfStreamException)
             {
-                int length = BitConverter.ToInt32(d, i + 4);
-                if (Tag(d, i) == "fmt " && i + 24 <= d.Length)
-                {
-                    channels = BitConverter.ToInt16(d, i + 10);
-                    rate = BitConverter.ToInt32(d, i + 12);
-                    bits = BitConverter.ToInt16(d, i + 22);
-                }
-                else if (Tag(d, i) == "data")
-                {
-                    size = Math.Min(length, d.Length - i - 8);
-                    return true;
-                }
-                i += 8 + length + (length & 1);
             }
-            return false;
+            return new AudioClip { name = name, length = length };
         }
-
-        static string Tag(byte[] d, int i) { return System.Text.Encoding.ASCII.GetString(d, i, 4); }
     }
 
     public class AudioSource : Behaviour
     {
+        internal static readonly List<KeyValuePair<AudioSource, AudioClip>> s_started = new List<KeyValuePair<AudioSource, AudioClip>>();
+
         public AudioClip clip;
         public bool loop;
         public bool playOnAwake = true;
@@ -94,9 +82,11 @@ namespace UnityEngine
 
         void OnDisable() { Stop(); }
 
-        /// <summary>Plays the clip from its start.</summary>
+        /// <summary>Plays the clip from its start; it is printed at the end of the frame.</summary>
         public void Play()
         {
+            if (clip != null)
+                s_started.Add(new KeyValuePair<AudioSource, AudioClip>(this, clip));
             m_anchorPosition = 0f;
             m_anchorTime = Time.time;
             m_playing = true;
@@ -106,6 +96,17 @@ namespace UnityEngine
         {
             m_playing = false;
             m_anchorPosition = 0f;
+        }
+
+        /// <summary>Prints each clip started this frame, with the volume and pitch the game has set by its end.</summary>
+        internal static void PrintStarted()
+        {
+            foreach (KeyValuePair<AudioSource, AudioClip> started in s_started)
+            {
+                EngineHost.output("Sound: " + started.Value.name + ", volume " + started.Key.m_volume.ToString("0.##", CultureInfo.InvariantCulture)
+                    + ", pitch " + started.Key.m_pitch.ToString("0.##", CultureInfo.InvariantCulture));
+            }
+            s_started.Clear();
         }
     }
 }

@@ -1,6 +1,5 @@
 // Stands in for Unity's engine: Color and ColorUtility.
 using System;
-using System.Collections.Generic;
 using System.Globalization;
 
 namespace UnityEngine
@@ -17,7 +16,6 @@ namespace UnityEngine
 
         public static Color red { get { return new Color(1f, 0f, 0f); } }
         public static Color green { get { return new Color(0f, 1f, 0f); } }
-        public static Color blue { get { return new Color(0f, 0f, 1f); } }
         public static Color white { get { return new Color(1f, 1f, 1f); } }
         public static Color black { get { return new Color(0f, 0f, 0f); } }
         public static Color yellow { get { return new Color(1f, 0.921568632f, 0.0156862754f); } }
@@ -36,24 +34,13 @@ namespace UnityEngine
 
     public static class ColorUtility
     {
-        static readonly Dictionary<string, Color> s_named = new Dictionary<string, Color>(StringComparer.OrdinalIgnoreCase)
-        {
-            { "red", Color.red }, { "green", Color.green }, { "blue", Color.blue }, { "white", Color.white },
-            { "black", Color.black }, { "yellow", new Color(1f, 1f, 0f) }, { "cyan", new Color(0f, 1f, 1f) },
-            { "magenta", new Color(1f, 0f, 1f) }, { "gray", Color.gray }, { "grey", Color.gray }, { "clear", Color.clear },
-        };
-
-        /// <summary>Reads #RGB, #RGBA, #RRGGBB, #RRGGBBAA or a color name, as Unity does.</summary>
+        /// <summary>Reads #RGB, #RGBA, #RRGGBB or #RRGGBBAA, as Unity does; the game passes no color names.</summary>
         public static bool TryParseHtmlString(string htmlString, out Color color)
         {
             color = new Color(0f, 0f, 0f, 1f);
-            if (string.IsNullOrEmpty(htmlString))
+            if (string.IsNullOrEmpty(htmlString) || htmlString[0] != '#')
             {
                 return false;
-            }
-            if (htmlString[0] != '#')
-            {
-                return s_named.TryGetValue(htmlString.Trim(), out color);
             }
             string hex = htmlString.Substring(1);
             if (hex.Length == 3 || hex.Length == 4)

@@ -89,6 +89,5 @@ namespace UnityEngine
         }
 
         public void CancelInvoke() { EngineHost.s_invokes.RemoveAll(i => ReferenceEquals(i.owner, this)); }
-        public void CancelInvoke(string methodName) { EngineHost.s_invokes.RemoveAll(i => ReferenceEquals(i.owner, this) && i.method == methodName); }
     }
 }

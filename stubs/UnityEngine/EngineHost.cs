@@ -34,12 +34,14 @@ namespace UnityEngine
         static readonly Dictionary<(Type, string), MethodInfo> s_methods = new Dictionary<(Type, string), MethodInfo>();
         internal static double s_time;
         internal static string s_pendingScene;
+        internal static bool s_quitPending;
         static bool s_deferAwake;
 
         /// <summary>Destroys every object and starts time, coroutines, invokes, PlayerPrefs and Input afresh.</summary>
         public static void Reset()
         {
             s_pendingScene = null;
+            s_quitPending = false;
             s_deferAwake = false;
             isLoadingScene = false;
             foreach (Transform root in s_roots.ToArray())
@@ -49,6 +51,7 @@ namespace UnityEngine
             s_coroutines.Clear();
             s_invokes.Clear();
             s_destroyQueue.Clear();
+            AudioSource.s_started.Clear();
             s_time = 0;
             Time.deltaTime = 0f;
             Time.frameCount = 0;
@@ -76,8 +79,8 @@ namespace UnityEngine
         }
 
         /// <summary>
-        /// One frame: Start, Update, coroutines, Invoke, LateUpdate, end-of-frame coroutines, then
-        /// Destroy and a pending LoadScene are carried out.
+        /// One frame: Start, Update, coroutines, Invoke, LateUpdate, end-of-frame coroutines, the
+        /// sounds started printed, then Destroy and a pending Quit or LoadScene are carried out.
         /// </summary>
         public static void Step()
         {
@@ -106,6 +109,7 @@ namespace UnityEngine
                     Call(c, "LateUpdate");
             }
             Resume(true);
+            AudioSource.PrintStarted();
             foreach (KeyValuePair<Object, double> pair in s_destroyQueue.ToArray())
             {
                 if (pair.Value <= s_time + 1e-6)
@@ -115,7 +119,9 @@ namespace UnityEngine
                 }
             }
             s_components.RemoveAll(c => c.m_destroyed);
-            if (s_pendingScene != null)
+            if (s_quitPending)
+                Quit();
+            else if (s_pendingScene != null)
                 LoadPendingScene();
         }
 
@@ -162,6 +168,27 @@ namespace UnityEngine
             s_components.RemoveAll(c => c.m_destroyed);
             SceneManager.s_activeScene = name;
             sceneLoader?.Invoke(name);
+        }
+
+        /// <summary>
+        /// The quit asked for this frame, as Unity ends its scene: OnApplicationQuit, then OnDisable
+        /// over every object, then OnDestroy; then Application.quitting is raised.
+        /// </summary>
+        static void Quit()
+        {
+            s_quitPending = false;
+            foreach (Component c in s_components.ToArray())
+            {
+                if (c.m_awoken && !c.m_destroyed)
+                    Call(c, "OnApplicationQuit");
+            }
+            Transform[] roots = s_roots.ToArray();
+            foreach (Transform root in roots)
+                ForTree(root.gameObject, Disable);
+            foreach (Transform root in roots)
+                DestroyNow(root.gameObject);
+            s_components.RemoveAll(c => c.m_destroyed);
+            Application.RaiseQuitting();
         }
 
         internal static void QueueDestroy(Object obj, float delay)

@@ -93,20 +93,21 @@ namespace UnityEngine
             return found.ToArray();
         }
 
-        /// <summary>This object's component or its children's, depth first; active objects only unless includeInactive.</summary>
+        /// <summary>
+        /// This object's component or its children's, depth first. The object itself is always
+        /// searched, active or not; inactive children are skipped unless includeInactive, as in Unity.
+        /// </summary>
         public T GetComponentInChildren<T>(bool includeInactive = false)
         {
             List<T> found = new List<T>();
-            if (includeInactive || activeInHierarchy)
-                Collect(found, includeInactive, true, true);
+            Collect(found, includeInactive, true, true);
             return found.Count > 0 ? found[0] : default(T);
         }
 
         public T[] GetComponentsInChildren<T>(bool includeInactive = false)
         {
             List<T> found = new List<T>();
-            if (includeInactive || activeInHierarchy)
-                Collect(found, includeInactive, true, false);
+            Collect(found, includeInactive, true, false);
             return found.ToArray();
         }
 
@@ -137,7 +138,7 @@ namespace UnityEngine
                 return;
             foreach (Transform child in transform.m_children)
             {
-                if (includeInactive || child.gameObject.m_activeSelf)
+                if (includeInactive || child.gameObject.activeInHierarchy)
                     child.gameObject.Collect(found, includeInactive, true, first);
                 if (first && found.Count > 0)
                     return;

@@ -35,7 +35,6 @@ namespace UnityEngine
         public static Gyroscope gyro;
 
         static readonly Dictionary<KeyCode, int> s_keyDownFrames = new Dictionary<KeyCode, int>();
-        static readonly Dictionary<string, float> s_axes = new Dictionary<string, float>();
 
         static Input() { ResetState(); }
 
@@ -51,21 +50,14 @@ namespace UnityEngine
             return s_keyDownFrames.TryGetValue(key, out frame) && frame == Time.frameCount;
         }
 
-        /// <summary>Sets a named axis (e.g. "Mouse ScrollWheel") until the host sets it again.</summary>
-        public static void SetAxis(string axisName, float value) { s_axes[axisName] = value; }
-
-        public static float GetAxis(string axisName)
-        {
-            float v;
-            return s_axes.TryGetValue(axisName, out v) ? v : 0f;
-        }
+        /// <summary>A named axis (e.g. "Mouse ScrollWheel"): the device has no mouse or stick, so 0.</summary>
+        public static float GetAxis(string axisName) { return 0f; }
 
         internal static void ResetState()
         {
             acceleration = new Vector3(0f, 0f, -1f);
             gyro = new Gyroscope();
             s_keyDownFrames.Clear();
-            s_axes.Clear();
         }
     }
 
@@ -129,15 +121,18 @@ namespace UnityEngine
         public static string streamingAssetsPath { get { return Path.Combine(AppContext.BaseDirectory, "StreamingAssets"); } }
 
         public static void OpenURL(string url) { EngineHost.output("OpenURL: " + url); }
-        /// <summary>Raised when the player quits; the host ends then.</summary>
+        /// <summary>Raised when the player quits, once the scene has ended; the host ends then.</summary>
         public static event Action quitting;
 
         internal static void ClearQuitting() { quitting = null; }
 
+        internal static void RaiseQuitting() { quitting?.Invoke(); }
+
+        /// <summary>As in Unity, the quit comes at the end of the frame: the scene ends, then quitting is raised.</summary>
         public static void Quit()
         {
             EngineHost.output("Quit");
-            quitting?.Invoke();
+            EngineHost.s_quitPending = true;
         }
     }
 

@@ -150,10 +150,9 @@ namespace UnityEngine.UI
         int m_value;
 
         public List<OptionData> options = new List<OptionData>();
-        public Text captionText;
         public DropdownEvent onValueChanged = new DropdownEvent();
 
-        /// <summary>As in Unity: ignored while there are no options, else clamped to them; a change shows and raises.</summary>
+        /// <summary>As in Unity: ignored while there are no options, else clamped to them; a change raises onValueChanged.</summary>
         public int value
         {
             get { return m_value; }
@@ -164,19 +163,12 @@ namespace UnityEngine.UI
                     return;
                 }
                 m_value = Mathf.Clamp(value, 0, options.Count - 1);
-                RefreshShownValue();
                 onValueChanged.Invoke(m_value);
             }
         }
 
-        /// <summary>Puts the chosen option's text in captionText.</summary>
-        public void RefreshShownValue()
-        {
-            if (captionText != null)
-            {
-                captionText.text = m_value < options.Count ? options[m_value].text : "";
-            }
-        }
+        /// <summary>Would show the chosen option's text; nothing is drawn here.</summary>
+        public void RefreshShownValue() { }
     }
 
     public abstract class LayoutGroup : MonoBehaviour

@@ -170,12 +170,15 @@ public partial class JobTests
     [Fact]
     public void Job03_DeckList()
     {
-        StartVeteran();
+        // The list opens a second time in the first game's run, after the intro hid its What's hot
+        // section and its divider.
+        Start();
+        PlayFirstGame();
         DeckManager decks = DeckManager.instance;
         AddStoreDeck();
         string[] locked = decks.GetDecksByType("Loot").Where(d => !decks.GetDeckUnlocked(d)).OrderBy(d => d).ToArray();
         DeckSpotlightManager.instance.AddSpotlight(locked[0], DateTime.Now.AddDays(-1), DateTime.Now.AddDays(6));
-        Do("click Play", "wait 1");
+        Assert.DoesNotContain("Exception", Do("click NewDeck", "wait 1"));
         Assert.Equal("WhatsHotPopup", Active);
         Do("click Close", "wait 1");
         SelectCategoryScreen list = Screen<SelectCategoryScreen>();
@@ -184,10 +187,14 @@ public partial class JobTests
         string[] grid = Section(list.gridParent);
         Assert.Contains("category_charades", grid);
         Assert.DoesNotContain(locked[1], grid);
-        Do("back", "wait 1", "click Play", "wait 1");
+        // The next start shows the event's popup no more.
+        Start();
+        Do("wait 3", "click Play", "wait 1");
         Assert.Equal("CategorySelectScreen", Active);
 
         // Unlocked by code, and bought on its description over the list, without a restart.
+        list = Screen<SelectCategoryScreen>();
+        decks = DeckManager.instance;
         decks.UnlockDeck(locked[1]);
         GameCore.instance.CodeUnlock(locked[1]);
         AppStore.ApproveNextPurchase("deck_space");

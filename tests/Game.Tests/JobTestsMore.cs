@@ -1,6 +1,8 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Text.RegularExpressions;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -11,11 +13,6 @@ public partial class JobTests
     {
         DeckManager decks = DeckManager.instance;
         return decks.GetDeckIds().Where(d => decks.GetDeckByName(d).isLootItem && !decks.GetDeckUnlocked(d)).OrderBy(d => d).ElementAt(p_index);
-    }
-
-    private static bool Playing(string p_clipPrefix)
-    {
-        return SoundManager.instance.GetComponents<AudioSource>().Any(s => s.isPlaying && s.clip.name.StartsWith(p_clipPrefix));
     }
 
     [Fact]
@@ -102,9 +99,11 @@ public partial class JobTests
         Assert.Contains("OpenURL: http://studio.example/privacy-policy/", log);
         Assert.Contains("OpenURL: http://studio.example/terms-of-service/", log);
         Assert.Equal("MelveRiaMobile.Review.FeedbackController", Active);
-        Do("click OK", "wait 1", "click Quit");
+        // Quit ends the scene: the screen reports its changes as it closes, and the session its rounds.
+        string quit = Do("click OK", "wait 1", "click Quit");
         Assert.True(m_host.quit);
-        Assert.Contains("DidChangeMusic=True, DidChangeSFX=True, DidChangeVO=True, SFX=0.5, Music=0.3, VO=0.7, Vibrate=False", Do("click Close", "wait 1"));
+        Assert.Contains("DidChangeMusic=True, DidChangeSFX=True, DidChangeVO=True, SFX=0.5, Music=0.3, VO=0.7, Vibrate=False", quit);
+        Assert.Contains("Flurry logEvent GameStatistics {numRoundsThisSession=0}", quit);
 
         Start();
         Assert.Equal((0.3f, 0.5f, 0.7f), (SoundManager.instance.musicVolume, SoundManager.instance.sfxVolume, SoundManager.instance.voVolume));
@@ -265,37 +264,39 @@ public partial class JobTests
     {
         StartVeteran();
         SoundManager sound = SoundManager.instance;
-        Assert.Contains("ButtonSound", Do("click Play", "wait 0.1") + string.Join(",", sound.GetComponents<AudioSource>().Select(s => s.clip?.name)));
+        Assert.Matches("Sound: ButtonSound[0-9], volume 1, pitch 1", Do("click Play", "wait 0.1"));
         // The deck's own music, at its share of the volume, muffled under the round.
-        Do("wait 1", "click category_videogames", "wait 1", "click Play", "wait 2");
-        Assert.Equal("Music_VideoGames", sound.musicSource.clip.name);
+        Assert.Contains("Sound: Music_VideoGames", Do("wait 1", "click category_videogames", "wait 1", "click Play", "wait 2"));
         Assert.True(sound.musicSource.isPlaying);
         Assert.Equal(0.8f * 0.5f, sound.musicSource.volume, 2);
         Do("tilt level", "wait 8");
         string[] lines = new string[4];
         for (int i = 0; i < lines.Length; i++)
         {
-            Do("tilt accept");
-            lines[i] = sound.GetComponents<AudioSource>().Where(s => s.isPlaying && s.clip.name.StartsWith("VO_Correct")).OrderBy(s => s.time).First().clip.name;
-            Assert.True(Playing("StreakDing"));
+            // The announcer's line rises in pitch with the streak.
+            Match line = Regex.Match(Do("tilt accept"), "Sound: (VO_Correct[0-9]+), volume 1, pitch ([0-9.]+)\\s+Sound: StreakDing");
+            lines[i] = line.Groups[1].Value;
+            Assert.Equal(1f + i * 0.05f, float.Parse(line.Groups[2].Value, CultureInfo.InvariantCulture), 3);
             Do("wait 1", "tilt level", "wait 1");
         }
         Assert.All(lines.Skip(1), (l, i) => Assert.NotEqual(lines[i], l));
+        string warnings = string.Empty;
         while (Text("Timer") != "29")
         {
-            Do("wait 0.1");
+            warnings += Do("wait 0.1");
         }
         Assert.Equal(1.1f, sound.musicSource.pitch, 3);
-        Assert.True(Playing("VO_ThirtySeconds"));
+        Assert.Contains("Sound: VO_ThirtySeconds", warnings);
         while (Text("Timer") != "14")
         {
-            Do("wait 0.1");
+            warnings += Do("wait 0.1");
         }
         Assert.Equal(1.2f, sound.musicSource.pitch, 3);
-        Assert.True(Playing("Countdown15Seconds"));
+        Assert.Contains("Sound: Countdown15Seconds", warnings);
+        int end = m_host.log.Length;
         WaitFor("ScoreScreen");
-        Assert.True(Playing("Stinger_VideoGames"));
-        Assert.True(Playing("GameOverSFX"));
+        Assert.Contains("Sound: Stinger_VideoGames", m_host.log.Substring(end));
+        Assert.Contains("Sound: GameOverSFX", m_host.log.Substring(end));
         Assert.Equal(1f, sound.musicSource.pitch);
         // The camera fades the music out, and it comes back after.
         Do("show CameraScreen", "wait 1");
