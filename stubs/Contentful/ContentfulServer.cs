@@ -126,7 +126,7 @@ public class ContentfulServer
         byte[] body;
         try
         {
-            var target = new Uri("http://127.0.0.1" + p_context.Request.RawUrl);
+            Uri target = p_context.Request.Url;
             string[] path = target.AbsolutePath.Trim('/').Split('/');
             string bundleDir = path.Length == 2 && path[0] == "bundles" && !path[1].StartsWith(".") ? Path.Combine(m_dataDir, "bundles", path[1]) : null;
             if (path.Length == 3 && path[0] == "spaces" && path[2] == "sync")
