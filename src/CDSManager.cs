@@ -85,6 +85,7 @@ public class CDSManager : M8.SingletonBehaviour<CDSManager>
         if (!string.IsNullOrEmpty(www.error))
         {
             Debug.Log("www error: " + www.error);
+            www.Dispose();
 
             // A failed request while the device reports a network forces the next sync to start
             // over from an initial sync.
@@ -101,25 +102,29 @@ public class CDSManager : M8.SingletonBehaviour<CDSManager>
                 OnDownloadStartEvent();
             }
 
-            // The reset happens only after an initial sync request has succeeded, so a failed one
-            // leaves the stored decks in place.
-            if (m_doResetDB)
-            {
-                m_doResetDB = false;
-                DeckManager.instance.ResetDatabase();
-            }
-
             //Decode text here
             string unidecodedText = UnidecodeSharpFork.Unidecoder.UnidecodeJSON(www.text);
+            www.Dispose();
 
             Debug.Log("Get server data: " + unidecodedText);
 
             Dictionary<string, object> jsonObj = Json.Deserialize(unidecodedText) as Dictionary<string, object>;
 
-            // An unparsable response stores no next sync URL, so the next sync repeats this
-            // request.
+            // An unparsable response stores no next sync URL and keeps the stored decks, so the next
+            // sync repeats this request, an initial one again.
             if (jsonObj == null)
+            {
+                PlayerPrefsUtil.SetBool("_CDSFirstCall", m_doResetDB);
                 yield break;
+            }
+
+            // The reset happens only after an initial sync reply has been read, so a failed or
+            // unparsable one leaves the stored decks in place.
+            if (m_doResetDB)
+            {
+                m_doResetDB = false;
+                DeckManager.instance.ResetDatabase();
+            }
 
             if (jsonObj.ContainsKey("items"))
             {
@@ -286,7 +291,7 @@ public class CDSManager : M8.SingletonBehaviour<CDSManager>
             if (jsonObj.ContainsKey("nextPageUrl"))
             {
                 string nextPageUrl = jsonObj["nextPageUrl"].ToString();
-                StartCoroutine(CheckURLForDecks(nextPageUrl));
+                StartCoroutine(CheckURLForDecks(nextPageUrl + "&access_token=YOUR_CONTENTFUL_ACCESS_TOKEN"));
             }
             else
             {
@@ -434,11 +439,13 @@ public class CDSManager : M8.SingletonBehaviour<CDSManager>
             Debug.Log("Error retrieving asset bundle: " + p_url + " : " + www.error);
 
             m_currentDownloads.Remove(p_url);
+            www.Dispose();
         } 
         else if (www != null && null == www.assetBundle )
         {
             Debug.Log("WWW did not have an asset bundle: " + p_url);
             m_currentDownloads.Remove(p_url);
+            www.Dispose();
         }
         else if(www != null)
         {

@@ -45,8 +45,14 @@ public class CategoryDescriptionScreen : UITransitionScreen
 
         HandleStoreLock();
 
-        // "MysteryDeckDummy" swaps the normal deck widgets for the mystery ones; set is
-        // dereferenced here even though the block above checks it for null.
+        // A deck that is no longer in the deck manager shows no deck details.
+        if (null == set)
+        {
+            TransitionIn();
+            return;
+        }
+
+        // "MysteryDeckDummy" swaps the normal deck widgets for the mystery ones.
         bool mysteryDeckObjectsActive = (set.categoryId == "MysteryDeckDummy");
 		for (int i = 0; i < mysteryDeckObjects.Length; ++i)
 		{

@@ -40,6 +40,11 @@ public class CharadesComboSlider : MonoBehaviour
         game.onGameTimerChange += OnGameTimer;
     }
 
+    private void OnDestroy()
+    {
+        game.onGameTimerChange -= OnGameTimer;
+    }
+
     void Update()
     {
         if (isDebug)

@@ -178,8 +178,10 @@ public class CharadesGame : MonoBehaviour
         m_countdownTimer = 3.0f;
         m_gameTimer = emotionData.timePerRound;
         m_isUpright = true;
-        // No tilt is read until the first card is shown.
+        // No tilt is read until the first card is shown. A card change that the last game's end
+        // or a deactivation stopped leaves no handle behind, so the next answer changes cards.
         m_isReadyForNextCard = false;
+        m_waitNextCardRoutine = null;
         m_ended = false;
         m_roundIndex = -1;
         m_currStreak = 0;
@@ -345,14 +347,14 @@ public class CharadesGame : MonoBehaviour
                 if (SingletonBehaviour<GameCore>.instance.versusRound % 2 == 0)
                 {
                     PlayerPrefsUtil.SetInt("TEAM2_SCORE", score);
-                    PlayerPrefsUtil.SetInt("TEAM1_CORRECT", l_correct);
-                    PlayerPrefsUtil.SetInt("TEAM1_INCORRECT", l_incorrect);
+                    PlayerPrefsUtil.SetInt("TEAM2_CORRECT", l_correct);
+                    PlayerPrefsUtil.SetInt("TEAM2_INCORRECT", l_incorrect);
                 }
                 else
                 {
                     PlayerPrefsUtil.SetInt("TEAM1_SCORE", score);
-                    PlayerPrefsUtil.SetInt("TEAM2_CORRECT", l_correct);
-                    PlayerPrefsUtil.SetInt("TEAM2_INCORRECT", l_incorrect);
+                    PlayerPrefsUtil.SetInt("TEAM1_CORRECT", l_correct);
+                    PlayerPrefsUtil.SetInt("TEAM1_INCORRECT", l_incorrect);
                 }
             }
             
@@ -610,7 +612,7 @@ public class CharadesGame : MonoBehaviour
 
         while (elaspedTime < p_time)
         {
-            if (!m_paused)
+            if (!m_paused && !wasPaused)
             {
                 elaspedTime += Time.time - lastTime;
                 lastTime = Time.time;

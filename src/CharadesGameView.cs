@@ -177,10 +177,6 @@ public class CharadesGameView : MonoBehaviour
     }
     private Animation[] m_animChilds;
     private Animator[] m_animatorChilds;
-    /// <summary>
-    /// onGameEndCallback is subscribed in Awake but not removed here, so the game keeps a reference
-    /// to this view after destruction.
-    /// </summary>
     private void OnDestroy()
     {
         charadesGame.onCardChange -= OnCardChange;
@@ -192,6 +188,7 @@ public class CharadesGameView : MonoBehaviour
         charadesGame.onPlaceOnForeheadChange -= CharadesGame_onPlaceOnForeheadChange;
         charadesGame.onPause -= CharadesGame_onPause;
         charadesGame.onUnpause -= CharadesGame_onUnpause;
+        charadesGame.onGameEndCallback -= CharadesGame_onGameEndCallback;
         charadesGame = null;
         countdownRoot = null;
         countdownText = null;
@@ -257,9 +254,8 @@ public class CharadesGameView : MonoBehaviour
 
         if(GameCore.instance.isVersusMode)
         {
-            // Only versusRound 0 reads team one's name; any other round reads team two's, unlike
-            // the even/odd team choice in Awake.
-            teamNameText.text = PlayerPrefsUtil.GetString(GameCore.instance.versusRound == 0 ? "TEAM_ONE_NAME" : "TEAM_TWO_NAME", string.Empty);
+            // Even rounds read team one's name and odd rounds team two's, as the team choice in Awake.
+            teamNameText.text = PlayerPrefsUtil.GetString(GameCore.instance.versusRound % 2 == 0 ? "TEAM_ONE_NAME" : "TEAM_TWO_NAME", string.Empty);
         }
         else
         {

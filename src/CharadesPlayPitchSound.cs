@@ -33,10 +33,10 @@ public class CharadesPlayPitchSound : GameViewBase
         {
             value -= minValueForIncrease;
 
-            // At the minimum and the step above it, the pitch is 1 + pitchChange. From there each
+            // From the minimum to two steps above it, the pitch is 1 + pitchChange. From there each
             // step adds pitchChange. For example, with a minimum of 3 and a change of 0.05, value
             // 6 gives 1.1.
-            float p = 1f + (value > 0 ? (value - 1) : 1) * pitchChange;
+            float p = 1f + (value > 1 ? (value - 1) : 1) * pitchChange;
             playSound.pitch = p;
         }
     }

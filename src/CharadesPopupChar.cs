@@ -55,6 +55,14 @@ public class CharadesPopupChar : MonoBehaviour
         }
     }
 
+    /// <summary>
+    /// Deactivation stops the check routine, so its handle is cleared for the next popup.
+    /// </summary>
+    private void OnDisable()
+    {
+        m_checkAnimRoutine = null;
+    }
+
     private void OnDestroy()
     {
         playSound = null;
@@ -73,6 +81,8 @@ public class CharadesPopupChar : MonoBehaviour
         if (m_checkAnimRoutine == null)
         {
             PopupCharInfo pChar = GetRandomPopupChar();
+            if (null == pChar)
+                return;
             Sprite oldSprite = targetImage.sprite;
             if (string.IsNullOrEmpty(pChar.anim))
             {
@@ -85,7 +95,7 @@ public class CharadesPopupChar : MonoBehaviour
             m_oldSprite = oldSprite;
             m_currSprite = pChar.spriteImage;
             playSound.randomSounds = pChar.sounds;
-            StartCoroutine(CheckAnimRunning());
+            m_checkAnimRoutine = StartCoroutine(CheckAnimRunning());
         }
     }
 

@@ -155,8 +155,9 @@ public class CharadesSetData
 		}
 
 
-		long ticks = UnbiasedTime.Instance.Now().Ticks;
-		long.TryParse( viralLock, out ticks );
+		long ticks;
+		if( !long.TryParse( viralLock, out ticks ) )
+			ticks = UnbiasedTime.Instance.Now().Ticks;
 		var startTime = new DateTime( ticks );
 		return startTime;
 	}

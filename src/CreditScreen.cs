@@ -43,6 +43,7 @@ public class CreditScreen : UIScreenManager.UIScreen {
 
     void OnDisable()
     {
+        CancelInvoke();
     }
 
     void Update()

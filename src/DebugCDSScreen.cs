@@ -43,6 +43,7 @@ public class DebugCDSScreen : UIScreenManager.UIScreen {
         if (www.error != null)
         {
             Debug.Log("Error downloading from " + assetBundleUrl + " : " + www.error);
+            www.Dispose();
             yield break;
         }
 
@@ -67,6 +68,7 @@ public class DebugCDSScreen : UIScreenManager.UIScreen {
         else
         {
             Debug.Log(assetBundleUrl + " does not contain a valid assetbundle");
+            www.Dispose();
             yield break;
         }
 

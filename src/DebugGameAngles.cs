@@ -19,6 +19,7 @@ public class DebugGameAngles : MonoBehaviour
     {
         acceptField = null;
         passField = null;
+        game.onCardChange -= Game_onCardChange;
         game = null;
     }
 

@@ -261,9 +261,8 @@ public class DeckFieldsDataVO
 		unlockCode = DictionaryHelperUtil.GetDictString( DictionaryHelperUtil.GetNextJsonLevel( fieldsData, "unlockCode" ), "en-US" );
 
 		var contentFulTete = DictionaryHelperUtil.GetDictString( DictionaryHelperUtil.GetNextJsonLevel( fieldsData, "wordList" ), "en-US" );
-		// Splits on '\n' only. "a\r\nb\n" gives "a\r", "b" and a trailing empty word, so carriage
-		// returns and blank lines reach the deck.
-		words = contentFulTete.Split( "\n".ToCharArray() ).ToList();
+		// Splits on line breaks and drops the blank lines, so "a\r\nb\n" gives "a" and "b".
+		words = contentFulTete.Split( "\r\n".ToCharArray(), StringSplitOptions.RemoveEmptyEntries ).ToList();
 
 
 		assetBundle_iOS = DictionaryHelperUtil.GetDictString( DictionaryHelperUtil.GetNextJsonLevel( fieldsData, "assetbundle_ios" ), "en-US" );

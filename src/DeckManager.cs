@@ -2,6 +2,7 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 using System;
+using System.Globalization;
 using M8;
 
 
@@ -42,6 +43,19 @@ public class DeckManager : SingletonBehaviour<DeckManager>
     {
         base.OnInstanceInit();
         m_db = new SqliteDatabase("wordgush.db", false);
+
+        //First populate the deckAssetData dict for fallback, so we can look it up
+        //when asset data cant be loaded
+        for (int itt = 0; itt < deckAssetData.Length; itt++)
+        {
+            // The first entry for a deckId wins; later duplicates in the inspector array are
+            // ignored. Decks listed here take their icon and music from this data and never
+            // download a bundle.
+            if (!m_deckAssetData.ContainsKey(deckAssetData[itt].deckId))
+            {
+                m_deckAssetData.Add(deckAssetData[itt].deckId, deckAssetData[itt]);
+            }
+        }
 
         SetupDB();
 
@@ -114,20 +128,6 @@ public class DeckManager : SingletonBehaviour<DeckManager>
 
     private void AddLegacyDecks()
     {
-        //First populate the deckAssetData dict for fallback, so we can look it up
-        //when asset data cant be loaded
-        for (int itt = 0; itt < deckAssetData.Length; itt++)
-        {
-            // The first entry for a deckId wins; later duplicates in the inspector array are
-            // ignored. Decks listed here take their icon and music from this data and never
-            // download a bundle.
-            if (!m_deckAssetData.ContainsKey(deckAssetData[itt].deckId))
-            {
-                m_deckAssetData.Add(deckAssetData[itt].deckId, deckAssetData[itt]);
-            }
-        }
-
-
         // This is a one-shot migration. On the first run without the flag, IAP decks that have a
         // storeId and are not adult are rewritten as "Loot". The flag is set at the end, so later
         // starts skip the rewrite. ResetDatabase clears the flag so the rewrite runs again on
@@ -207,15 +207,15 @@ public class DeckManager : SingletonBehaviour<DeckManager>
                             string p_unlockCode = "", string p_adURL = "", string p_adStart = "", string p_adEnd = "")
     {
         // Values are built into the SQL text rather than bound as parameters. Strings pass through
-        // MakeSQLString. The floats are concatenated with the current culture's formatting, so a
-        // culture that writes a comma decimal would produce invalid SQL.
+        // MakeSQLString. The floats are written in the invariant culture, so a culture that writes a
+        // comma decimal still gives valid SQL.
         var sql = "INSERT INTO Decks(id,analyticsId,displayName,description,type,musicVolume,timePerRound,storeId,streakSet,isLeet,deckIcon,musicOverride,stingerOverride,assetBundlePath,releaseFlag,unlockCode,isAdult,newsUrl,newsStartDate,newsEndDate) "
                 + "Values(" + SQLStringUtil.MakeSQLString(p_deckId) + ", " +
                  SQLStringUtil.MakeSQLString(p_analyticsId) + ", " +
                  SQLStringUtil.MakeSQLString(p_displayName) + ", " +
                  SQLStringUtil.MakeSQLString(p_description) + ", " +
                  SQLStringUtil.MakeSQLString(p_deckType) + ", " +
-                 p_musicVolume + ", " + p_roundTime + ", " + SQLStringUtil.MakeSQLString(p_storeId) + ", " +
+                 p_musicVolume.ToString(CultureInfo.InvariantCulture) + ", " + p_roundTime.ToString(CultureInfo.InvariantCulture) + ", " + SQLStringUtil.MakeSQLString(p_storeId) + ", " +
                  SQLStringUtil.MakeSQLString(p_streakSet) + ", " + SQLStringUtil.MakeSQLBool(p_isLeet) + ", " +
                  SQLStringUtil.MakeSQLString(p_deckIcon) + ", " + SQLStringUtil.MakeSQLString(p_musicOverride) + ", " +
                  SQLStringUtil.MakeSQLString(p_stingerOverride) + ", " + SQLStringUtil.MakeSQLString(p_assetBundleUrl) + ", " +
@@ -246,10 +246,10 @@ public class DeckManager : SingletonBehaviour<DeckManager>
                         "description=" + SQLStringUtil.MakeSQLString(p_description) + ", " +
                         "displayName=" + SQLStringUtil.MakeSQLString(p_displayName) + ", " +
                         "isLeet=" + SQLStringUtil.MakeSQLBool(p_isLeet) + ", " +
-                        "musicVolume=" + p_musicVolume + ", " +
+                        "musicVolume=" + p_musicVolume.ToString(CultureInfo.InvariantCulture) + ", " +
                         "storeId=" + SQLStringUtil.MakeSQLString(p_storeId) + ", " +
                         "streakSet=" + SQLStringUtil.MakeSQLString(p_streakSet) + ", " +
-                        "timePerRound=" + p_timePerRound + ", " +
+                        "timePerRound=" + p_timePerRound.ToString(CultureInfo.InvariantCulture) + ", " +
                         "words=" + SQLStringUtil.MakeSQLString(string.Join("|", p_words.ToArray())) + ", " +
                         "analyticsId=" + SQLStringUtil.MakeSQLString(p_analyticsId) + ", " +
                         "deckIcon=" + SQLStringUtil.MakeSQLString(p_deckIcon) + ", " +

@@ -69,8 +69,8 @@ public class FTEDookie : UITransitionScreen {
         // always be closed.
         if (allowButtonAdvance || currIndex >= quotes.Length)
         {
-            AdvanceQuote();
             CancelInvoke();
+            AdvanceQuote();
         }
     }
 
@@ -105,7 +105,8 @@ public class FTEDookie : UITransitionScreen {
             textAnim.Play(textBubbleAnimString);
 
         M8.SingletonBehaviour<SoundManager>.instance.PlaySound(wordBubbleSFX);
-        M8.SingletonBehaviour<SoundManager>.instance.PlaySound(dookieSFX);
+        if (useDookieSFXOnAdvance)
+            M8.SingletonBehaviour<SoundManager>.instance.PlaySound(dookieSFX);
 
         if (doAutoAdvance)
         {

@@ -62,8 +62,7 @@ public class GameOverScreen : UIScreenManager.UIScreen
 
             if (null != backgroundOverride)
             {
-                // The background root is only ever switched on here, never off, so a deck without
-                // this override keeps whatever state the root already had.
+                // The background root is on only while the deck has this override.
                 Sprite overrideSprite = deck.GetSpriteOverride("MatchReviewBackground_");
 
                 if (null != overrideSprite)
@@ -74,6 +73,10 @@ public class GameOverScreen : UIScreenManager.UIScreen
                     {
                         backgroundOverrideRoot.gameObject.SetActive(true);
                     }
+                }
+                else if (null != backgroundOverrideRoot)
+                {
+                    backgroundOverrideRoot.gameObject.SetActive(false);
                 }
             }
         }

@@ -26,9 +26,8 @@ public class GameViewBase : MonoBehaviour
         CharadesGame game = charadesGame;
         if (null == game)
         {
-            // The scene lookup result is kept in a local and never written back to charadesGame,
-            // so Cleanup only unsubscribes when the field was assigned in the inspector.
-            game = GameObject.FindObjectOfType<CharadesGame>();
+            // The scene lookup is kept in charadesGame, so Cleanup unsubscribes from the found game too.
+            game = charadesGame = GameObject.FindObjectOfType<CharadesGame>();
         }
 
         switch (eventType)

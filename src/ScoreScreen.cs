@@ -113,10 +113,10 @@ public class ScoreScreen : UIScreenManager.UIScreen
             if (null != spriteBkgda)
             {
                 backgroundOverride.sprite = spriteBkgda;
-                // The root only switches on when the deck has an override sprite and is never
-                // switched off in this method.
+                // The root is on only while the deck has an override sprite.
                 if (null != backgroundOverrideRoot) backgroundOverrideRoot.gameObject.SetActive(true);
             }
+            else if (null != backgroundOverrideRoot) backgroundOverrideRoot.gameObject.SetActive(false);
         }
         if (null != backgroundOverrideColor)
             backgroundOverrideColor.color = dataDeck.matchReviewOverrideColor;
@@ -370,7 +370,7 @@ public class ScoreScreen : UIScreenManager.UIScreen
             CharadesPopupChar.PopupCharInfo[] charArray = p_accpted ? groupData.happyPopups : groupData.sadPopups;
             CharadesPopupChar.PopupCharInfo charInfo = charArray[Random.Range(0, charArray.Length)];
             scoreImg.sprite = charInfo.spriteImage;
-            scoreSound.randomSounds = charInfo.sounds;
+            if (null != scoreSound) scoreSound.randomSounds = charInfo.sounds;
         }
         if (null != scoreSound)
         {

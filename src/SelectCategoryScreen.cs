@@ -56,6 +56,10 @@ public class SelectCategoryScreen : UITransitionScreen
             CDSManager.instance.OnAssetBundleDownloaded -= HandleOnCodeUnlock;
             CDSManager.instance.OnDeckUpdated -= HandleOnCodeUnlock;
         }
+        if (null != DeckManager.instance)
+        {
+            DeckManager.instance.OnAssetBundleReady -= OnDeckManagerResourceLoaded;
+        }
     }
 
     /// <summary>
@@ -136,8 +140,8 @@ public class SelectCategoryScreen : UITransitionScreen
             //see the new decks
             if (GameCore.instance.isFTEFinished)
             {
-                // This handler is added on every Show with FTE finished and never removed in the
-                // code shown, so repeated shows add it again.
+                // Removed first, so repeated shows keep one copy of the handler.
+                DeckManager.instance.OnAssetBundleReady -= OnDeckManagerResourceLoaded;
                 DeckManager.instance.OnAssetBundleReady += OnDeckManagerResourceLoaded;
                 // One new-deck polling loop starts on each such Show, and any earlier loop keeps
                 // running.
@@ -353,9 +357,8 @@ public class SelectCategoryScreen : UITransitionScreen
         }
         if (parent != null)
         {
-            // A pooled button is always spawned, even if a button for this deck already exists and
-            // is reused below.
-            Transform button = PoolController.Spawn("UI", buttonPrefab.name, buttonPrefab.name, null);
+            // A pooled button is spawned only when no button for this deck exists to be reused below.
+            Transform button = m_spawnedDecks.ContainsKey(rowName) ? null : PoolController.Spawn("UI", buttonPrefab.name, buttonPrefab.name, null);
             if (m_spawnedDecks.ContainsKey(rowName))
             {
                 button = m_spawnedDecks[rowName].transform;

@@ -57,6 +57,7 @@ public class SettingsScreen : UITransitionScreen
 		if (doLockCursor)
 		{
 			Cursor.visible = false;
+			Cursor.lockState = CursorLockMode.Locked;
 		}
 		 // Reports change flags and final values on every disable, including when nothing was
 		 // touched; a float compare means any slider move counts as a change.

@@ -164,14 +164,20 @@ public class ContentfulServer
     }
 
     /// <summary>
-    /// A sync token is the state the client holds: "id:hash,..." of the entries it was sent. A page
-    /// token adds the page offset and the state this sync brings it to: "offset|from|to". Entries
-    /// whose hash differs from the held state (or are new) come as Entry, held ids gone from the
-    /// folder as DeletedEntry, ordered by id, m_pageSize to a page.
+    /// Every sync request carries an access token (any value is taken). A sync token is the state the
+    /// client holds: "id:hash,..." of the entries it was sent. A page token adds the page offset and
+    /// the state this sync brings it to: "offset|from|to". Entries whose hash differs from the held
+    /// state (or are new) come as Entry, held ids gone from the folder as DeletedEntry, ordered by
+    /// id, m_pageSize to a page.
     /// </summary>
     private JsonObject Sync(string p_space, NameValueCollection p_query, out int p_status)
     {
         p_status = 200;
+        if (string.IsNullOrEmpty(p_query["access_token"]))
+        {
+            p_status = 401;
+            return Error("AccessTokenInvalid", "A sync request needs an access_token.");
+        }
         int offset = 0;
         string from = string.Empty;
         Dictionary<string, string> held = new Dictionary<string, string>();

@@ -141,7 +141,7 @@ namespace UnityEngine
         public static void Vibrate() { EngineHost.output("Vibrate"); }
     }
 
-    public enum CursorLockMode { None = 0 }
+    public enum CursorLockMode { None = 0, Locked = 1 }
 
     public static class Cursor
     {

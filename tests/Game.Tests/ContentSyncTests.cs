@@ -1,6 +1,11 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading;
 using UnityEngine;
 using Xunit;
 
@@ -14,6 +19,7 @@ public class ContentSyncTests : IDisposable
     private readonly string m_dir = Directory.CreateTempSubdirectory("sync-").FullName;
     private ContentfulServer m_server;
     private GameHost m_host;
+    private CultureInfo m_culture = CultureInfo.CurrentCulture;
 
     public ContentSyncTests()
     {
@@ -28,6 +34,7 @@ public class ContentSyncTests : IDisposable
 
     public void Dispose()
     {
+        CultureInfo.CurrentCulture = m_culture;
         m_server?.Stop();
         Directory.Delete(m_data, true);
         Directory.Delete(m_dir, true);
@@ -57,6 +64,36 @@ public class ContentSyncTests : IDisposable
         return string.Concat(p_lines.Select(m_host.Execute));
     }
 
+    /// <summary>
+    /// A network's sign-in page on a loopback port: every request gets the same HTML page.
+    /// </summary>
+    private static HttpListener SignInPage(out int p_port)
+    {
+        var probe = new TcpListener(IPAddress.Loopback, 0);
+        probe.Start();
+        p_port = ((IPEndPoint)probe.LocalEndpoint).Port;
+        probe.Stop();
+        var page = new HttpListener();
+        page.Prefixes.Add("http://127.0.0.1:" + p_port + "/");
+        page.Start();
+        new Thread(() =>
+        {
+            try
+            {
+                while (true)
+                {
+                    HttpListenerContext context = page.GetContext();
+                    context.Response.OutputStream.Write(Encoding.UTF8.GetBytes("<html>Sign in to use this network</html>"));
+                    context.Response.Close();
+                }
+            }
+            catch (Exception e) when (e is HttpListenerException || e is ObjectDisposedException || e is InvalidOperationException)
+            {
+            }
+        }) { IsBackground = true }.Start();
+        return page;
+    }
+
     private static string[] Listed()
     {
         return UnityEngine.Object.FindObjectsOfType<PickCategoryButton>().Where(b => b.GetComponentInParent<SelectCategoryScreen>() != null).Select(b => b.file).ToArray();
@@ -70,8 +107,13 @@ public class ContentSyncTests : IDisposable
     [Fact]
     public void NewDecksArriveAndTheFreeOneIsUnlocked()
     {
+        // The device writes numbers with a decimal comma.
+        CultureInfo comma = (CultureInfo)CultureInfo.InvariantCulture.Clone();
+        comma.NumberFormat.NumberDecimalSeparator = ",";
+        CultureInfo.CurrentCulture = comma;
         Start();
         Assert.Equal("Outer Space", Deck("outer_space").displayName);
+        Assert.Equal(0.8f, Deck("outer_space").categoryMusicRatio);
         Assert.Equal(10, Deck("outer_space").words.Count);
         Assert.Equal("Loot", Deck("kitchen_gadgets").deckType);
         Assert.Equal(45, Deck("kitchen_gadgets").timePerRound);
@@ -121,6 +163,41 @@ public class ContentSyncTests : IDisposable
         Sync();
         Assert.False(DeckManager.instance.doesDeckExist("kitchen_gadgets"));
         Assert.True(DeckManager.instance.doesDeckExist("movie_monsters"));
+    }
+
+    [Fact]
+    public void AnInitialSyncAnsweredWithAPageKeepsTheDecksAndIsTriedAgain()
+    {
+        Start();
+        // With the server down, the next sync starts over from an initial sync.
+        m_server.Stop();
+        Sync();
+        using (HttpListener page = SignInPage(out int port))
+        {
+            Environment.SetEnvironmentVariable("WWW_HOSTS", "cdn.contentful.com=127.0.0.1:" + port);
+            Sync();
+        }
+        Assert.True(DeckManager.instance.doesDeckExist("outer_space"));
+        Assert.True(DeckManager.instance.GetDeckUnlocked("outer_space"));
+
+        string space = Path.Combine(m_data, "entries", "4hSpaceDeck01.json");
+        File.WriteAllText(space, File.ReadAllText(space).Replace("Outer Space", "Deep Space"));
+        m_server = new ContentfulServer(m_data);
+        m_server.Start();
+        Environment.SetEnvironmentVariable("WWW_HOSTS", "cdn.contentful.com=127.0.0.1:" + m_server.port + ",bundles.example.com=127.0.0.1:" + m_server.port);
+        Sync();
+        Assert.Equal("Deep Space", Deck("outer_space").displayName);
+    }
+
+    [Fact]
+    public void ARemovedDecksButtonStillOpensTheDescription()
+    {
+        Start();
+        File.Delete(Path.Combine(m_data, "entries", "9mMonsterDeck03.json"));
+        Sync();
+        Assert.False(DeckManager.instance.doesDeckExist("movie_monsters"));
+        Assert.DoesNotContain("Exception", Do("click movie_monsters", "wait 1"));
+        Assert.Equal("CategoryDescriptionScreen", UIScreenManager.Instance.GetActiveScreenName());
     }
 
     [Fact]

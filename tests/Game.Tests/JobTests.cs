@@ -216,6 +216,8 @@ public partial class JobTests
         Assert.Contains(locked[1], Section(list.gridParent));
         Assert.Contains("deck_space", Section(list.gridParent));
         Assert.DoesNotContain("deck_space", Section(list.divider));
+        // Setting the list up again reuses each deck's button: no spare pooled button is left out.
+        Assert.DoesNotContain(UnityEngine.Object.FindObjectsOfType<PickCategoryButton>(), b => b.transform.parent == null);
     }
 
     [Fact]

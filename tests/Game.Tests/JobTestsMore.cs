@@ -82,6 +82,7 @@ public partial class JobTests
         Do("click Slot0", "wait 1", "click Continue", "wait 1", "click No", "wait 1");
         Assert.Equal("VersusGameOver", Active);
         Assert.Equal((300, -75), (PlayerPrefsUtil.GetInt("TEAM1_SCORE", 0), PlayerPrefsUtil.GetInt("TEAM2_SCORE", 0)));
+        Assert.Equal((2, 0), (PlayerPrefsUtil.GetInt("TEAM1_CORRECT", 0), PlayerPrefsUtil.GetInt("TEAM2_CORRECT", 0)));
         Assert.NotNull(Find("Team1Wins"));
         Assert.Null(Find("Team2Wins"));
         Assert.Equal(("Red", "Blue"), (PlayerPrefsUtil.GetString("TEAM_ONE_NAME", ""), PlayerPrefsUtil.GetString("TEAM_TWO_NAME", "")));
@@ -158,6 +159,15 @@ public partial class JobTests
         Do("wait 1");
         Assert.Equal(360f, lines.anchoredPosition.y - y, 0);
         WaitFor("Settings");
+        // Leaving during the wait after the end takes no second step back later.
+        Do("click Credits", "wait 1", "click SpeedUp");
+        for (float last = float.NaN; last != lines.anchoredPosition.y; )
+        {
+            last = lines.anchoredPosition.y;
+            Do("wait 0.1");
+        }
+        Do("back", "wait 4");
+        Assert.Equal("Settings", Active);
     }
 
     [Fact]
