@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 using System;
-using System.Globalization;
 using M8;
 
 
@@ -207,15 +206,15 @@ public class DeckManager : SingletonBehaviour<DeckManager>
                             string p_unlockCode = "", string p_adURL = "", string p_adStart = "", string p_adEnd = "")
     {
         // Values are built into the SQL text rather than bound as parameters. Strings pass through
-        // MakeSQLString. The floats are written in the invariant culture, so a culture that writes a
-        // comma decimal still gives valid SQL.
+        // MakeSQLString, the floats through MakeSQLFloat, so a culture that writes a comma decimal
+        // still gives valid SQL.
         var sql = "INSERT INTO Decks(id,analyticsId,displayName,description,type,musicVolume,timePerRound,storeId,streakSet,isLeet,deckIcon,musicOverride,stingerOverride,assetBundlePath,releaseFlag,unlockCode,isAdult,newsUrl,newsStartDate,newsEndDate) "
                 + "Values(" + SQLStringUtil.MakeSQLString(p_deckId) + ", " +
                  SQLStringUtil.MakeSQLString(p_analyticsId) + ", " +
                  SQLStringUtil.MakeSQLString(p_displayName) + ", " +
                  SQLStringUtil.MakeSQLString(p_description) + ", " +
                  SQLStringUtil.MakeSQLString(p_deckType) + ", " +
-                 p_musicVolume.ToString(CultureInfo.InvariantCulture) + ", " + p_roundTime.ToString(CultureInfo.InvariantCulture) + ", " + SQLStringUtil.MakeSQLString(p_storeId) + ", " +
+                 SQLStringUtil.MakeSQLFloat(p_musicVolume) + ", " + SQLStringUtil.MakeSQLFloat(p_roundTime) + ", " + SQLStringUtil.MakeSQLString(p_storeId) + ", " +
                  SQLStringUtil.MakeSQLString(p_streakSet) + ", " + SQLStringUtil.MakeSQLBool(p_isLeet) + ", " +
                  SQLStringUtil.MakeSQLString(p_deckIcon) + ", " + SQLStringUtil.MakeSQLString(p_musicOverride) + ", " +
                  SQLStringUtil.MakeSQLString(p_stingerOverride) + ", " + SQLStringUtil.MakeSQLString(p_assetBundleUrl) + ", " +
@@ -246,10 +245,10 @@ public class DeckManager : SingletonBehaviour<DeckManager>
                         "description=" + SQLStringUtil.MakeSQLString(p_description) + ", " +
                         "displayName=" + SQLStringUtil.MakeSQLString(p_displayName) + ", " +
                         "isLeet=" + SQLStringUtil.MakeSQLBool(p_isLeet) + ", " +
-                        "musicVolume=" + p_musicVolume.ToString(CultureInfo.InvariantCulture) + ", " +
+                        "musicVolume=" + SQLStringUtil.MakeSQLFloat(p_musicVolume) + ", " +
                         "storeId=" + SQLStringUtil.MakeSQLString(p_storeId) + ", " +
                         "streakSet=" + SQLStringUtil.MakeSQLString(p_streakSet) + ", " +
-                        "timePerRound=" + p_timePerRound.ToString(CultureInfo.InvariantCulture) + ", " +
+                        "timePerRound=" + SQLStringUtil.MakeSQLFloat(p_timePerRound) + ", " +
                         "words=" + SQLStringUtil.MakeSQLString(string.Join("|", p_words.ToArray())) + ", " +
                         "analyticsId=" + SQLStringUtil.MakeSQLString(p_analyticsId) + ", " +
                         "deckIcon=" + SQLStringUtil.MakeSQLString(p_deckIcon) + ", " +

@@ -23,6 +23,14 @@ public static class SQLStringUtil
     }
 
     /// <summary>
+    /// A number with a decimal point whatever the device's culture, e.g. 0.8 stays 0.8, not 0,8.
+    /// </summary>
+    public static string MakeSQLFloat(float p_value)
+    {
+        return p_value.ToString(CultureInfo.InvariantCulture);
+    }
+
+    /// <summary>
     /// The column's text; NULL reads as empty.
     /// </summary>
     public static string GetSQLString(object p_value)

@@ -76,16 +76,25 @@ public class ContentfulServer
         if (port == 0)
         {
             // HttpListener takes no port 0, so the system is asked for a free one first.
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
+            port = FreePort();
         }
         m_listener = new HttpListener();
         m_listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
         m_listener.Start();
         m_thread = new Thread(Serve) { IsBackground = true, Name = "Contentful stand-in" };
         m_thread.Start();
+    }
+
+    /// <summary>
+    /// A loopback port that no one listens on now.
+    /// </summary>
+    public static int FreePort()
+    {
+        var probe = new TcpListener(IPAddress.Loopback, 0);
+        probe.Start();
+        int free = ((IPEndPoint)probe.LocalEndpoint).Port;
+        probe.Stop();
+        return free;
     }
 
     public void Stop()

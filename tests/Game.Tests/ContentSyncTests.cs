@@ -3,7 +3,6 @@ using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Net;
-using System.Net.Sockets;
 using System.Text;
 using System.Threading;
 using UnityEngine;
@@ -44,11 +43,19 @@ public class ContentSyncTests : IDisposable
     {
         m_server = new ContentfulServer(m_data, 0, p_pageSize);
         m_server.Start();
-        TestStart.Reset(m_dir, "cdn.contentful.com=127.0.0.1:" + m_server.port + ",bundles.example.com=127.0.0.1:" + m_server.port);
+        TestStart.Reset(m_dir, ServerHosts());
         // The first game was played before.
         PlayerPrefsUtil.SetInt("_NUM_GAMES_ENDED", 1);
         m_host = new GameHost(false, false);
         Sync();
+    }
+
+    /// <summary>
+    /// WWW_HOSTS sending the content and bundle hosts to the stand-in.
+    /// </summary>
+    private string ServerHosts()
+    {
+        return "cdn.contentful.com=127.0.0.1:" + m_server.port + ",bundles.example.com=127.0.0.1:" + m_server.port;
     }
 
     /// <summary>
@@ -69,10 +76,7 @@ public class ContentSyncTests : IDisposable
     /// </summary>
     private static HttpListener SignInPage(out int p_port)
     {
-        var probe = new TcpListener(IPAddress.Loopback, 0);
-        probe.Start();
-        p_port = ((IPEndPoint)probe.LocalEndpoint).Port;
-        probe.Stop();
+        p_port = ContentfulServer.FreePort();
         var page = new HttpListener();
         page.Prefixes.Add("http://127.0.0.1:" + p_port + "/");
         page.Start();
@@ -184,7 +188,7 @@ public class ContentSyncTests : IDisposable
         File.WriteAllText(space, File.ReadAllText(space).Replace("Outer Space", "Deep Space"));
         m_server = new ContentfulServer(m_data);
         m_server.Start();
-        Environment.SetEnvironmentVariable("WWW_HOSTS", "cdn.contentful.com=127.0.0.1:" + m_server.port + ",bundles.example.com=127.0.0.1:" + m_server.port);
+        Environment.SetEnvironmentVariable("WWW_HOSTS", ServerHosts());
         Sync();
         Assert.Equal("Deep Space", Deck("outer_space").displayName);
     }
