@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine.UI;
-using M8;
 
 public class CharadesGame : MonoBehaviour
 {   
@@ -69,9 +68,9 @@ public class CharadesGame : MonoBehaviour
     // Use this for initialization
     void Start()
     {
-        if (!SingletonBehaviour<GameCore>.instance.isFTEFinished)
+        if (!GameCore.instance.isFTEFinished)
         {
-            SingletonBehaviour<AnalyticsManager>.instance.TrackUserFlow(SingletonBehaviour<GameCore>.instance.GetCategoryAsset());
+            AnalyticsManager.instance.TrackUserFlow(GameCore.instance.GetCategoryAsset());
         }
     }
 
@@ -97,7 +96,7 @@ public class CharadesGame : MonoBehaviour
 
         // Restores the music volume that Reset lowered to the category ratio.
         Input.gyro.enabled = false;
-        SingletonBehaviour<SoundManager>.instance.categoryMusicVolume = 1.0f;
+        SoundManager.instance.categoryMusicVolume = 1.0f;
     }
 
     /// <summary>
@@ -118,14 +117,14 @@ public class CharadesGame : MonoBehaviour
 
     IEnumerator _Pause()
     {
-        SingletonBehaviour<SoundManager>.instance.muffleMusic(.2f);
+        SoundManager.instance.muffleMusic(.2f);
         yield return new WaitForSeconds(.25f);
         if (onPause != null) onPause();
     }
 
     IEnumerator _Unpause()
     {
-        SingletonBehaviour<SoundManager>.instance.muffleMusic(1f);
+        SoundManager.instance.muffleMusic(1f);
         yield return new WaitForSeconds(.25f);
         if (onUnpause != null) onUnpause();
     }
@@ -169,10 +168,10 @@ public class CharadesGame : MonoBehaviour
             Screen.autorotateToLandscapeLeft = false;
         }
 
-        CharadesSetData emotionData = SingletonBehaviour<DeckManager>.instance.GetDeckByName(SingletonBehaviour<GameCore>.instance.GetCategoryAsset());
-        SingletonBehaviour<SoundManager>.instance.categoryMusicVolume = emotionData.categoryMusicRatio;
+        CharadesSetData emotionData = DeckManager.instance.GetDeckByName(GameCore.instance.GetCategoryAsset());
+        SoundManager.instance.categoryMusicVolume = emotionData.categoryMusicRatio;
 
-        SingletonBehaviour<SoundManager>.instance.PlayMusic(emotionData.musicOverride == null ? SingletonBehaviour<SoundManager>.instance.defaultMusic : emotionData.musicOverride, -1f);
+        SoundManager.instance.PlayMusic(emotionData.musicOverride == null ? SoundManager.instance.defaultMusic : emotionData.musicOverride, -1f);
 
         // m_roundIndex -1 makes the first ChangeCard show cards[0].
         m_countdownTimer = 3.0f;
@@ -189,7 +188,7 @@ public class CharadesGame : MonoBehaviour
         m_scoreDict = new Dictionary<string, bool>();
 
         // We're doing countdown timer coroutine in versus mode after intro animation is finished
-        if (SingletonBehaviour<GameCore>.instance.isVersusMode)
+        if (GameCore.instance.isVersusMode)
         {
         }
         else
@@ -271,14 +270,14 @@ public class CharadesGame : MonoBehaviour
         
         score += l_currScore;
 
-        if (SingletonBehaviour<GameCore>.instance.doVibrate && !p_accepted)
+        if (GameCore.instance.doVibrate && !p_accepted)
         {
             Handheld.Vibrate();
         }
 
         if (onCardAction != null) onCardAction(p_accepted);
 
-        if (SingletonBehaviour<GameCore>.instance.isFTEFinished)
+        if (GameCore.instance.isFTEFinished)
         {
             Dictionary<string, string> l_dict = new Dictionary<string, string>();
             if (p_accepted)
@@ -289,7 +288,7 @@ public class CharadesGame : MonoBehaviour
             {
                 l_dict.Add("WordLoss", currentCard);
             }
-            SingletonBehaviour<AnalyticsManager>.instance.TrackEvent("Category_" + m_setData.titleName, false, l_dict);
+            AnalyticsManager.instance.TrackEvent("Category_" + m_setData.titleName, false, l_dict);
         }
 
         MoveNextCard();
@@ -317,16 +316,16 @@ public class CharadesGame : MonoBehaviour
 
             // The dictionary is handed over, not copied; Reset creates a new one for the next
             // round.
-            SingletonBehaviour<GameCore>.instance.currRoundScoring = m_scoreDict;
-            SingletonBehaviour<GameCore>.instance.score = score;
-            SingletonBehaviour<GameCore>.instance.cardList = cards;
-            SingletonBehaviour<GameCore>.instance.previousCategoryAsset = SingletonBehaviour<GameCore>.instance.GetCategoryAsset();
+            GameCore.instance.currRoundScoring = m_scoreDict;
+            GameCore.instance.score = score;
+            GameCore.instance.cardList = cards;
+            GameCore.instance.previousCategoryAsset = GameCore.instance.GetCategoryAsset();
 
             // Calculations for versus mode
-            if (SingletonBehaviour<GameCore>.instance.isVersusMode)
+            if (GameCore.instance.isVersusMode)
             {
                 // Increment round, because there is no play again button
-                SingletonBehaviour<GameCore>.instance.versusRound++;
+                GameCore.instance.versusRound++;
 
                 int l_correct = 0;
                 int l_incorrect = 0;
@@ -344,7 +343,7 @@ public class CharadesGame : MonoBehaviour
                 }
 
                 // If it's an even round, then Team2
-                if (SingletonBehaviour<GameCore>.instance.versusRound % 2 == 0)
+                if (GameCore.instance.versusRound % 2 == 0)
                 {
                     PlayerPrefsUtil.SetInt("TEAM2_SCORE", score);
                     PlayerPrefsUtil.SetInt("TEAM2_CORRECT", l_correct);
@@ -360,22 +359,22 @@ public class CharadesGame : MonoBehaviour
             
             if (onGameEndCallback != null) onGameEndCallback();
 
-            SingletonBehaviour<UIScreenTransition>.instance.Play(default(Color));
-            SingletonBehaviour<SoundManager>.instance.musicSource.pitch = 1.0f;
+            UIScreenTransition.instance.Play(default(Color));
+            SoundManager.instance.musicSource.pitch = 1.0f;
             
             // StopAllCoroutines ends the game timer and any pending card change. The delayed
             // screen move must start after it, or it would be stopped too.
             StopAllCoroutines();
             StartCoroutine(DelayMoveNextScrren());
 
-            if (SingletonBehaviour<GameCore>.instance.isFTEFinished)
+            if (GameCore.instance.isFTEFinished)
             {
                 // The ended-game counter only counts after the first-time flow is finished.
                 int l_numGames = PlayerPrefsUtil.GetInt("_NUM_GAMES_ENDED", 0);
                 PlayerPrefsUtil.SetInt("_NUM_GAMES_ENDED", l_numGames + 1);
             }
 
-            SingletonBehaviour<GameCore>.instance.numRoundsThisSession++;
+            GameCore.instance.numRoundsThisSession++;
 
             // Set last; the !m_ended guard makes repeat calls no-ops, and HandleCard ignores input
             // from here on.
@@ -651,7 +650,7 @@ public class CharadesGame : MonoBehaviour
 
     void SetupCards()
     {
-        m_setData = SingletonBehaviour<DeckManager>.instance.GetDeckByName(SingletonBehaviour<GameCore>.instance.GetCategoryAsset());
+        m_setData = DeckManager.instance.GetDeckByName(GameCore.instance.GetCategoryAsset());
         cards = m_setData.GetShuffledStringArray();
     }
 }

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-using M8;
 
 //this matches an entry received from contenful, that's up in charadesWeb
 public class CharadesSetData
@@ -151,7 +150,7 @@ public class CharadesSetData
 		string viralLock = PlayerPrefsUtil.GetString("_ViralLock" + p_key);
 		if(string.IsNullOrEmpty(viralLock))
 		{
-			viralLock = PlayerPrefsUtil.GetString( "_ViralLock" + SingletonBehaviour<DeckManager>.instance.GetDeckByName( p_key ).displayName );
+			viralLock = PlayerPrefsUtil.GetString( "_ViralLock" + DeckManager.instance.GetDeckByName( p_key ).displayName );
 		}
 
 
@@ -171,7 +170,7 @@ public class CharadesSetData
 		string viralLock = PlayerPrefsUtil.GetString("_ViralLock" + p_key);
 		if(string.IsNullOrEmpty(viralLock))
 		{
-			viralLock = PlayerPrefsUtil.GetString( "_ViralLock" + SingletonBehaviour<DeckManager>.instance.GetDeckByName( p_key ).displayName );
+			viralLock = PlayerPrefsUtil.GetString( "_ViralLock" + DeckManager.instance.GetDeckByName( p_key ).displayName );
 		}
 
 		if( string.IsNullOrEmpty(viralLock) )

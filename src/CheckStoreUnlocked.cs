@@ -1,5 +1,4 @@
 using UnityEngine;
-using M8;
 
 /// <summary>
 /// Moves this object under one of two parents depending on whether the deck for storeKey is
@@ -18,7 +17,7 @@ public class CheckStoreUnlocked : MonoBehaviour
 
 	public void CheckUnlocked()
 	{
-		bool unlocked = SingletonBehaviour<DeckManager>.instance.GetDeckUnlocked(storeKey);
+		bool unlocked = DeckManager.instance.GetDeckUnlocked(storeKey);
 
 		if (!unlocked)
 		{

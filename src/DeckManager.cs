@@ -577,14 +577,14 @@ public class DeckManager : SingletonBehaviour<DeckManager>
         { 
             if (!string.IsNullOrEmpty(setData.assetBundlePath))
             {
-                if (null == SingletonBehaviour<CDSManager>.instance.GetAssetBundleForUrl(setData.assetBundlePath))
+                if (null == CDSManager.instance.GetAssetBundleForUrl(setData.assetBundlePath))
                 {
-                    yield return StartCoroutine(SingletonBehaviour<CDSManager>.instance.DoDownloadAssetBundle(setData.assetBundlePath, p_version, setData));
+                    yield return StartCoroutine(CDSManager.instance.DoDownloadAssetBundle(setData.assetBundlePath, p_version, setData));
                 }
 
-                if (null != SingletonBehaviour<CDSManager>.instance.GetAssetBundleForUrl(setData.assetBundlePath))
+                if (null != CDSManager.instance.GetAssetBundleForUrl(setData.assetBundlePath))
                 {
-                    var bundle = SingletonBehaviour<CDSManager>.instance.GetAssetBundleForUrl(setData.assetBundlePath);
+                    var bundle = CDSManager.instance.GetAssetBundleForUrl(setData.assetBundlePath);
                     // These are all asset names in the bundle, kept for the fallback below.
                     var test = bundle.GetAllAssetNames();
                     // With no icon path set, the icon name is "DeckIcon_" followed by the
@@ -665,14 +665,14 @@ public class DeckManager : SingletonBehaviour<DeckManager>
         {
             if (!string.IsNullOrEmpty(setData.assetBundlePath))
             {
-                if (null == SingletonBehaviour<CDSManager>.instance.GetAssetBundleForUrl(setData.assetBundlePath))
+                if (null == CDSManager.instance.GetAssetBundleForUrl(setData.assetBundlePath))
                 {
-                    yield return StartCoroutine(SingletonBehaviour<CDSManager>.instance.DoDownloadAssetBundle(setData.assetBundlePath, p_version, setData));
+                    yield return StartCoroutine(CDSManager.instance.DoDownloadAssetBundle(setData.assetBundlePath, p_version, setData));
                 }
 
-                if (null != SingletonBehaviour<CDSManager>.instance.GetAssetBundleForUrl(setData.assetBundlePath))
+                if (null != CDSManager.instance.GetAssetBundleForUrl(setData.assetBundlePath))
                 {
-                    var bundle = SingletonBehaviour<CDSManager>.instance.GetAssetBundleForUrl(setData.assetBundlePath);
+                    var bundle = CDSManager.instance.GetAssetBundleForUrl(setData.assetBundlePath);
 
                     // Load Ad
                     var adImagePath = "NewsImage_" + setData.categoryId;
@@ -761,7 +761,7 @@ public class DeckManager : SingletonBehaviour<DeckManager>
                     }
 
                     // Unload the assetBundle to release memory (Otherwise this thing will always be in memory, even if not used.)
-                    SingletonBehaviour<CDSManager>.instance.UnloadAndRemoveAssetBundle(setData.assetBundlePath);
+                    CDSManager.instance.UnloadAndRemoveAssetBundle(setData.assetBundlePath);
                 }
             }
         }

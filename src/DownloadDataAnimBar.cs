@@ -32,20 +32,20 @@ public class DownloadDataAnimBar : MonoBehaviour {
 
     public void Start()
     {
-        M8.SingletonBehaviour<CDSManager>.instance.OnDownloadStartEvent += OnDownloadStart;
-        M8.SingletonBehaviour<CDSManager>.instance.OnDownloadNumEvent += OnDownloadNum;
-        M8.SingletonBehaviour<CDSManager>.instance.OnAssetBundleDownloaded += OnBundleDownloaded;
+        CDSManager.instance.OnDownloadStartEvent += OnDownloadStart;
+        CDSManager.instance.OnDownloadNumEvent += OnDownloadNum;
+        CDSManager.instance.OnAssetBundleDownloaded += OnBundleDownloaded;
     }
 
     void OnDestroy()
     {
         // The manager may already be destroyed at shutdown, so unsubscribing is skipped then.
-        if (null == M8.SingletonBehaviour<CDSManager>.instance)
+        if (null == CDSManager.instance)
             return;
 
-        M8.SingletonBehaviour<CDSManager>.instance.OnDownloadStartEvent -= OnDownloadStart;
-        M8.SingletonBehaviour<CDSManager>.instance.OnDownloadNumEvent -= OnDownloadNum;
-        M8.SingletonBehaviour<CDSManager>.instance.OnAssetBundleDownloaded -= OnBundleDownloaded;
+        CDSManager.instance.OnDownloadStartEvent -= OnDownloadStart;
+        CDSManager.instance.OnDownloadNumEvent -= OnDownloadNum;
+        CDSManager.instance.OnAssetBundleDownloaded -= OnBundleDownloaded;
     }
 
     void OnDownloadStart()

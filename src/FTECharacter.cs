@@ -31,7 +31,7 @@ public class FTECharacter : MonoBehaviour {
         animator.SetInteger("state", 1);
         text.text = p_text;
         textAnim.Play(textAnimIn);
-        M8.SingletonBehaviour<SoundManager>.instance.PlaySound(wordBubbleSFX);
+        SoundManager.instance.PlaySound(wordBubbleSFX);
         if (null != textBubbleTransform) {
             textBubbleTransform.localScale = new Vector3(p_scale, p_scale, p_scale);
         }

@@ -85,8 +85,8 @@ public class FTEDookie : UITransitionScreen {
 
                 if (!string.IsNullOrEmpty(analyticsEventString))
                 {
-                    M8.SingletonBehaviour<AnalyticsManager>.instance.TrackEvent(analyticsEventString);
-                    M8.SingletonBehaviour<AnalyticsManager>.instance.TrackUserFlow(analyticsEventString);
+                    AnalyticsManager.instance.TrackEvent(analyticsEventString);
+                    AnalyticsManager.instance.TrackUserFlow(analyticsEventString);
                 }
                 else
                 {
@@ -104,9 +104,9 @@ public class FTEDookie : UITransitionScreen {
         else
             textAnim.Play(textBubbleAnimString);
 
-        M8.SingletonBehaviour<SoundManager>.instance.PlaySound(wordBubbleSFX);
+        SoundManager.instance.PlaySound(wordBubbleSFX);
         if (useDookieSFXOnAdvance)
-            M8.SingletonBehaviour<SoundManager>.instance.PlaySound(dookieSFX);
+            SoundManager.instance.PlaySound(dookieSFX);
 
         if (doAutoAdvance)
         {

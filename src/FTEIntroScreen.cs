@@ -51,9 +51,9 @@ public class FTEIntroScreen : UIScreenManager.UIScreen {
 
         System.Collections.Generic.Dictionary<string, string> fteParams = new System.Collections.Generic.Dictionary<string, string>();
         fteParams.Add("FTEIntro", "true");
-        M8.SingletonBehaviour<AnalyticsManager>.instance.TrackEvent("FTEIntro", false, fteParams);
+        AnalyticsManager.instance.TrackEvent("FTEIntro", false, fteParams);
 
-        M8.SingletonBehaviour<SoundManager>.instance.PlayMusic(fteMusic, -1);
+        SoundManager.instance.PlayMusic(fteMusic, -1);
      
         StartCoroutine(DoAdvanceNewFTE());
     }
@@ -63,7 +63,7 @@ public class FTEIntroScreen : UIScreenManager.UIScreen {
         yield return null;
 
         logoAnim.Play("PopInLegacy");
-        M8.SingletonBehaviour<SoundManager>.instance.PlaySound(swooshSound);
+        SoundManager.instance.PlaySound(swooshSound);
         yield return new WaitForSeconds(0.2f);
         letsPlayAnim.Play("PopInLegacy");
 
@@ -83,27 +83,27 @@ public class FTEIntroScreen : UIScreenManager.UIScreen {
         // Bubble hold times have textAnimDuration taken off so each full bubble lasts the given
         // time, e.g. 1.5 s total.
         kawaiiChar.CharacterTalk("It's treasure for Geeks", 1.5f - kawaiiChar.textAnimDuration, 1f, true);
-        M8.SingletonBehaviour<SoundManager>.instance.PlaySound(kawaiiQuoteSFX);
+        SoundManager.instance.PlaySound(kawaiiQuoteSFX);
 
         yield return new WaitForSeconds(1.6f);
 
         cyboChar.CharacterTalk("Let me guess...", 1f - cyboChar.textAnimDuration, 0.5f, false);
-        M8.SingletonBehaviour<SoundManager>.instance.PlaySound(cyboGotItSFX);
+        SoundManager.instance.PlaySound(cyboGotItSFX);
 
         yield return new WaitForSeconds(1f);
         yield return new WaitForSeconds(0.8f);
         cyboChar.CharacterTalk("LOOT!", 1.5f - cyboChar.textAnimDuration, 1f, true);
 
         yield return new WaitForSeconds(1f);
-         M8.SingletonBehaviour<SoundManager>.instance.PlaySound(cheerSFX);
+         SoundManager.instance.PlaySound(cheerSFX);
         yield return new WaitForSeconds(1f);
 
         // Zero hold time: the bubble shows only for its in and out clips.
         shyloChar.CharacterTalk("You got it!", 0, 1f, true);
         kawaiiChar.animator.SetInteger("state", 2); // pass over
-        M8.SingletonBehaviour<SoundManager>.instance.PlaySound(cyboMelveRiaSFX);
-        M8.SingletonBehaviour<SoundManager>.instance.PlaySound(vikingMelveRiaSFX);
-        M8.SingletonBehaviour<SoundManager>.instance.PlaySound(kawaiiMelveRiaSFX);
+        SoundManager.instance.PlaySound(cyboMelveRiaSFX);
+        SoundManager.instance.PlaySound(vikingMelveRiaSFX);
+        SoundManager.instance.PlaySound(kawaiiMelveRiaSFX);
 
         yield return new WaitForSeconds(shyloChar.textAnimDuration);
 
@@ -113,7 +113,7 @@ public class FTEIntroScreen : UIScreenManager.UIScreen {
         yield return new WaitForSeconds(2.5f - shyloChar.textAnimDuration);
 
         cyboImage.sprite = acceptSprite;
-        M8.SingletonBehaviour<SoundManager>.instance.PlaySound(correctSFX);
+        SoundManager.instance.PlaySound(correctSFX);
 
         yield return new WaitForSeconds(0.5f);
 
@@ -143,7 +143,7 @@ public class FTEIntroScreen : UIScreenManager.UIScreen {
         fteScreen.SetQuotes(new string[] { "Time for you and your friends to play!" });
         fteScreen.ShowAdvanceButton("Play");
         fteScreen.analyticsEventString = "FTEIntroDookie";
-        M8.SingletonBehaviour<SoundManager>.instance.PlayMusic(mainGameMusic, -1);
+        SoundManager.instance.PlayMusic(mainGameMusic, -1);
     }
 
     /// <summary>
@@ -154,7 +154,7 @@ public class FTEIntroScreen : UIScreenManager.UIScreen {
         yield return new WaitForEndOfFrame();
 
         logoAnim.Play("PopInLegacy");
-        M8.SingletonBehaviour<SoundManager>.instance.PlaySound(swooshSound);
+        SoundManager.instance.PlaySound(swooshSound);
         yield return new WaitForSeconds(2f);
         logoAnim.Play("PopOutLegacy");
 
@@ -163,12 +163,12 @@ public class FTEIntroScreen : UIScreenManager.UIScreen {
         cyboChar.animator.gameObject.SetActive(true);
         kawaiiChar.animator.gameObject.SetActive(true);
         shyloChar.animator.gameObject.SetActive(true);
-        M8.SingletonBehaviour<SoundManager>.instance.PlaySound(swooshSound);
+        SoundManager.instance.PlaySound(swooshSound);
 
         yield return new WaitForSeconds(1.2f);
 
         kawaiiChar.CharacterTalk("Awesome things in a box!", 0.2f, 1f, true);
-        M8.SingletonBehaviour<SoundManager>.instance.PlaySound(kawaiiQuoteSFX);
+        SoundManager.instance.PlaySound(kawaiiQuoteSFX);
 
         yield return new WaitForSeconds(0.5f);
 
@@ -176,38 +176,38 @@ public class FTEIntroScreen : UIScreenManager.UIScreen {
         yield return new WaitForSeconds(0.2f); 
 
         cyboChar.CharacterTalk("Birthday Present?", 0.6f, 1f, true);
-        M8.SingletonBehaviour<SoundManager>.instance.PlaySound(cyboGuessSFX);
+        SoundManager.instance.PlaySound(cyboGuessSFX);
 
         yield return new WaitForSeconds(cyboChar.textAnimDuration);
         yield return new WaitForSeconds(1.5f);
         shyloChar.CharacterTalk("NO! It’s a monthly box of geeky goodness!", 2f, 1f, true);
-        M8.SingletonBehaviour<SoundManager>.instance.PlaySound(vikingGuessSFX);
+        SoundManager.instance.PlaySound(vikingGuessSFX);
 
         yield return new WaitForSeconds(1.9f);
 
         yield return new WaitForSeconds(shyloChar.textAnimDuration);
         
         cyboChar.CharacterTalk("I GOT IT!", 1f, 0.5f, true);
-        M8.SingletonBehaviour<SoundManager>.instance.PlaySound(cyboGotItSFX);
+        SoundManager.instance.PlaySound(cyboGotItSFX);
 
         yield return new WaitForSeconds(1f);
 
         yield return new WaitForSeconds(cyboChar.textAnimDuration);
 
         cyboChar.CharacterTalk("MELVERIA!", 2f, 1f, true);
-        M8.SingletonBehaviour<SoundManager>.instance.PlaySound(cyboMelveRiaSFX);
-        M8.SingletonBehaviour<SoundManager>.instance.PlaySound(vikingMelveRiaSFX);
-        M8.SingletonBehaviour<SoundManager>.instance.PlaySound(kawaiiMelveRiaSFX);
+        SoundManager.instance.PlaySound(cyboMelveRiaSFX);
+        SoundManager.instance.PlaySound(vikingMelveRiaSFX);
+        SoundManager.instance.PlaySound(kawaiiMelveRiaSFX);
 
         yield return new WaitForSeconds(1f);
 
         cyboImage.sprite = acceptSprite;
-        M8.SingletonBehaviour<SoundManager>.instance.PlaySound(correctSFX);
+        SoundManager.instance.PlaySound(correctSFX);
 
         yield return new WaitForSeconds(0.5f);
 
         cyboImage.sprite = normalSprite;
-        M8.SingletonBehaviour<SoundManager>.instance.PlaySound(cheerSFX);
+        SoundManager.instance.PlaySound(cheerSFX);
 
         yield return new WaitForSeconds(3f);
 
@@ -216,7 +216,7 @@ public class FTEIntroScreen : UIScreenManager.UIScreen {
         fteScreen.useDookieSFXOnAdvance = true;
         fteScreen.SetQuotes(new string[] { "Time for you and your friends to play!" });
         fteScreen.ShowAdvanceButton("Play");
-        M8.SingletonBehaviour<SoundManager>.instance.PlayMusic(mainGameMusic, -1);
+        SoundManager.instance.PlayMusic(mainGameMusic, -1);
     }
 
     public override void OnRegainActive()
@@ -232,7 +232,7 @@ public class FTEIntroScreen : UIScreenManager.UIScreen {
         // one is shown.
         yield return new WaitForEndOfFrame();
 
-        M8.SingletonBehaviour<GameCore>.instance.fteIntroShown = true;
+        GameCore.instance.fteIntroShown = true;
         UIScreenManager.Instance.Show("CategorySelectScreen");
     }
 }

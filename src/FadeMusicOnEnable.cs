@@ -12,15 +12,15 @@ public class FadeMusicOnEnable : MonoBehaviour
 		// The clip is captured before the fade starts, so OnDisable can resume whatever music was
 		// playing.
 		if(usePreviousClip) {
-			resumeClip = M8.SingletonBehaviour<SoundManager>.instance.musicSource.clip;
+			resumeClip = SoundManager.instance.musicSource.clip;
 		}
 
-        M8.SingletonBehaviour<SoundManager>.instance.fadeMusic(-1, -0.1f);
+        SoundManager.instance.fadeMusic(-1, -0.1f);
     }
 
 	void OnDisable() {
 		if(doResumeMusic) {
-			M8.SingletonBehaviour<SoundManager>.instance.PlayMusic(resumeClip, -1);
+			SoundManager.instance.PlayMusic(resumeClip, -1);
 		}
 	}
 }

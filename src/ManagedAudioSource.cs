@@ -27,13 +27,13 @@ public class ManagedAudioSource : MonoBehaviour {
         switch (type)
         {
             case SoundType.Music:
-                M8.SingletonBehaviour<SoundManager>.instance.onMusicVolumeChange += onVolumeChange;
+                SoundManager.instance.onMusicVolumeChange += onVolumeChange;
                 // Applies the current volume at once since the event only fires on later changes.
-                m_audioSource.volume = M8.SingletonBehaviour<SoundManager>.instance.musicVolume * muffleFactor;
+                m_audioSource.volume = SoundManager.instance.musicVolume * muffleFactor;
                 break;
             case SoundType.SFX:
-                M8.SingletonBehaviour<SoundManager>.instance.onSFXVolumeChange += onVolumeChange;
-                m_audioSource.volume = M8.SingletonBehaviour<SoundManager>.instance.sfxVolume * muffleFactor;
+                SoundManager.instance.onSFXVolumeChange += onVolumeChange;
+                m_audioSource.volume = SoundManager.instance.sfxVolume * muffleFactor;
                 break;
         }
     }
@@ -41,7 +41,7 @@ public class ManagedAudioSource : MonoBehaviour {
     void OnDisable()
     {
         // The manager may already be destroyed during shutdown or scene unload.
-        if (null == M8.SingletonBehaviour<SoundManager>.instance)
+        if (null == SoundManager.instance)
         {
             return;
         }
@@ -49,10 +49,10 @@ public class ManagedAudioSource : MonoBehaviour {
         switch (type)
         {
             case SoundType.Music:
-                M8.SingletonBehaviour<SoundManager>.instance.onMusicVolumeChange -= onVolumeChange;
+                SoundManager.instance.onMusicVolumeChange -= onVolumeChange;
                 break;
             case SoundType.SFX:
-                M8.SingletonBehaviour<SoundManager>.instance.onSFXVolumeChange -= onVolumeChange;
+                SoundManager.instance.onSFXVolumeChange -= onVolumeChange;
                 break;
         }
     }

@@ -42,9 +42,9 @@ public class SettingsScreen : UITransitionScreen
 		}
 		// Setting slider values here can fire the slider move callbacks, which only write the same
 		// volumes back.
-		sfxSlider.value = M8.SingletonBehaviour<SoundManager>.instance.sfxVolume;
-		musicSlider.value= M8.SingletonBehaviour<SoundManager>.instance.musicVolume;
-		voSlider.value = M8.SingletonBehaviour<SoundManager>.instance.voVolume;
+		sfxSlider.value = SoundManager.instance.sfxVolume;
+		musicSlider.value= SoundManager.instance.musicVolume;
+		voSlider.value = SoundManager.instance.voVolume;
 		// Start values are read after the sliders are filled so OnDisable can tell whether the
 		// player moved each one during this visit.
 		m_sfxStartValue = sfxSlider.value;
@@ -70,15 +70,15 @@ public class SettingsScreen : UITransitionScreen
 		eventData.Add("VO",voSlider.value.ToString());
 		// Vibrate is reported as its current state, not as changed, since no start value is kept
 		// for it.
-		eventData.Add("Vibrate",M8.SingletonBehaviour<GameCore>.instance.doVibrate.ToString());
-		M8.SingletonBehaviour<AnalyticsManager>.instance.TrackEvent(ANALYTICS_SETTINGS_BUTTONS, false, eventData);
+		eventData.Add("Vibrate",GameCore.instance.doVibrate.ToString());
+		AnalyticsManager.instance.TrackEvent(ANALYTICS_SETTINGS_BUTTONS, false, eventData);
 	}
 
 	public void OnPrivacy()
 	{
 		 Dictionary<string, string> eventData = new Dictionary<string, string>();
 		eventData.Add("ButtonPressed","Privacy");
-		M8.SingletonBehaviour<AnalyticsManager>.instance.TrackEvent(ANALYTICS_SETTINGS_BUTTONS, false, eventData);
+		AnalyticsManager.instance.TrackEvent(ANALYTICS_SETTINGS_BUTTONS, false, eventData);
 		Application.OpenURL(privacyURL);
 	}
 
@@ -86,7 +86,7 @@ public class SettingsScreen : UITransitionScreen
 	{
 		 Dictionary<string, string> eventData = new Dictionary<string, string>();
 		eventData.Add("ButtonPressed","TermsOfService");
-		M8.SingletonBehaviour<AnalyticsManager>.instance.TrackEvent(ANALYTICS_SETTINGS_BUTTONS, false, eventData);
+		AnalyticsManager.instance.TrackEvent(ANALYTICS_SETTINGS_BUTTONS, false, eventData);
 		Application.OpenURL(tosURL);
 	}
 
@@ -96,24 +96,24 @@ public class SettingsScreen : UITransitionScreen
 	/// </summary>
 	public void OnSFXMove(float value)
 	{
-		M8.SingletonBehaviour<SoundManager>.instance.sfxVolume = sfxSlider.value;
+		SoundManager.instance.sfxVolume = sfxSlider.value;
 	}
 
 	public void OnMusicMove(float value)
 	{
-		M8.SingletonBehaviour<SoundManager>.instance.musicVolume = musicSlider.value;
+		SoundManager.instance.musicVolume = musicSlider.value;
 	}
 
 	public void OnVOMove(float value)
 	{
-		M8.SingletonBehaviour<SoundManager>.instance.voVolume = voSlider.value;
+		SoundManager.instance.voVolume = voSlider.value;
 	}
 
 	public void OnFeedback()
 	{
 		 Dictionary<string, string> eventData = new Dictionary<string, string>();
 		eventData.Add("ButtonPressed","Feedback");
-		M8.SingletonBehaviour<AnalyticsManager>.instance.TrackEvent(ANALYTICS_SETTINGS_BUTTONS, false, eventData);
+		AnalyticsManager.instance.TrackEvent(ANALYTICS_SETTINGS_BUTTONS, false, eventData);
 		// The screen is looked up by this exact name string, so renaming the registered feedback
 		// screen breaks this button.
 		UIScreenManager.Instance.Show("MelveRiaMobile.Review.FeedbackController");
@@ -127,28 +127,28 @@ public class SettingsScreen : UITransitionScreen
 	{
 		 Dictionary<string, string> eventData = new Dictionary<string, string>();
 		eventData.Add("ButtonPressed","Credits");
-		M8.SingletonBehaviour<AnalyticsManager>.instance.TrackEvent(ANALYTICS_SETTINGS_BUTTONS, false, eventData);
+		AnalyticsManager.instance.TrackEvent(ANALYTICS_SETTINGS_BUTTONS, false, eventData);
 	}
 
 	public void OnRestorePurchase()
 	{
 		 Dictionary<string, string> eventData = new Dictionary<string, string>();
 		eventData.Add("ButtonPressed","RestorePurchase");
-		M8.SingletonBehaviour<AnalyticsManager>.instance.TrackEvent(ANALYTICS_SETTINGS_BUTTONS, false, eventData);
+		AnalyticsManager.instance.TrackEvent(ANALYTICS_SETTINGS_BUTTONS, false, eventData);
 	}
 
 	public void OnHelp()
 	{
 		 Dictionary<string, string> eventData = new Dictionary<string, string>();
 		eventData.Add("ButtonPressed","Help");
-		M8.SingletonBehaviour<AnalyticsManager>.instance.TrackEvent(ANALYTICS_SETTINGS_BUTTONS, false, eventData);
+		AnalyticsManager.instance.TrackEvent(ANALYTICS_SETTINGS_BUTTONS, false, eventData);
 	}
 
 	public void OnQuit()
 	{
 		 Dictionary<string, string> eventData = new Dictionary<string, string>();
 		eventData.Add("ButtonPressed","Quit");
-		M8.SingletonBehaviour<AnalyticsManager>.instance.TrackEvent(ANALYTICS_SETTINGS_BUTTONS, false, eventData);
+		AnalyticsManager.instance.TrackEvent(ANALYTICS_SETTINGS_BUTTONS, false, eventData);
 		Application.Quit();
 	}
 
@@ -160,10 +160,10 @@ public class SettingsScreen : UITransitionScreen
 	{
 		 Dictionary<string, string> eventData = new Dictionary<string, string>();
 		eventData.Add("ButtonPressed","Vibrate");
-		M8.SingletonBehaviour<AnalyticsManager>.instance.TrackEvent(ANALYTICS_SETTINGS_BUTTONS, false, eventData);
+		AnalyticsManager.instance.TrackEvent(ANALYTICS_SETTINGS_BUTTONS, false, eventData);
 
 
-		M8.SingletonBehaviour<GameCore>.instance.doVibrate = !M8.SingletonBehaviour<GameCore>.instance.doVibrate;
+		GameCore.instance.doVibrate = !GameCore.instance.doVibrate;
 	}
 
 	public void Close()

@@ -24,14 +24,14 @@ public class VersusGameOverScreen : UIScreenManager.UIScreen {
 			team1WinnerOff[i].SetActive(!didTeam1Win);
 		}
 
-		if(M8.SingletonBehaviour<GameCore>.instance.doShowNotificationPopup) 
+		if(GameCore.instance.doShowNotificationPopup) 
 		{
 			// The popup flag is cleared after showing, so it appears at most once per setting.
 			UIScreenManager.Instance.Show("LootNotificationPopup");
-			M8.SingletonBehaviour<GameCore>.instance.doShowNotificationPopup = false;
+			GameCore.instance.doShowNotificationPopup = false;
 		}
 
-		if(M8.SingletonBehaviour<GameCore>.instance.viralShareTarget != null) 
+		if(GameCore.instance.viralShareTarget != null) 
 		{
 			// viralShareTarget is not cleared here; ViralUnlockScreen clears it when it is shown.
 			UIScreenManager.Instance.Show("CongratsScreen");
@@ -40,6 +40,6 @@ public class VersusGameOverScreen : UIScreenManager.UIScreen {
 
 	public void GoToViralShareCamera()
 	{
-		M8.SingletonBehaviour<GameCore>.instance.SelectViralDeck();
+		GameCore.instance.SelectViralDeck();
 	}
 }

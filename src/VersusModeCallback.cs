@@ -14,7 +14,7 @@ public class VersusModeCallback : MonoBehaviour
 	{
 		BaseEventData eventData = new BaseEventData(EventSystem.current);
 		eventData.selectedObject = gameObject;
-		if(M8.SingletonBehaviour<GameCore>.instance.isVersusMode)
+		if(GameCore.instance.isVersusMode)
 		{
 			versusCallback.Invoke(eventData);
 		}

@@ -11,14 +11,14 @@ public class ViralUnlockScreen : UIScreenManager.UIScreen
 
 		// Needs viralShareTarget to be set before Show; it is cleared afterwards, so showing this
 		// screen again fails.
-		buttonSetup.file = M8.SingletonBehaviour<GameCore>.instance.viralShareTarget.categoryId;
+		buttonSetup.file = GameCore.instance.viralShareTarget.categoryId;
 		buttonSetup.Init();
 
 		UITransitionHelper transHelper = GetComponentInChildren<UITransitionHelper>();
 		// Only the first UITransitionHelper found under this screen is played.
 		transHelper.TransitionIn();
 
-		M8.SingletonBehaviour<GameCore>.instance.viralShareTarget = null;
+		GameCore.instance.viralShareTarget = null;
 
 
 	}

@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using M8;
 
 public class WhatsHotPopup : UITransitionScreen
 {
@@ -10,6 +9,6 @@ public class WhatsHotPopup : UITransitionScreen
 		base.Show();
 		// Reads the message each time the popup is shown, so it reflects the current spotlight
 		// event.
-		text.text = SingletonBehaviour<DeckSpotlightManager>.instance.currentEventMessage;
+		text.text = DeckSpotlightManager.instance.currentEventMessage;
 	}
 }
