@@ -6,10 +6,10 @@ using UnityEngine.UI;
 using Xunit;
 
 /// <summary>
-/// The jobs of JOBS.md, one test each, played from the Main scene the start builds and driven with
+/// The game's parts, one test each, played from the Main scene the start builds and driven with
 /// the start's own commands. Each start gets its own data folder.
 /// </summary>
-public partial class JobTests
+public partial class GameTests
 {
     private static string s_veteran;
     private GameHost m_host;
@@ -21,7 +21,7 @@ public partial class JobTests
     /// </summary>
     private GameHost Start(bool p_gyro = false, bool p_offline = true)
     {
-        m_dir = m_dir ?? Directory.CreateTempSubdirectory("jobs-").FullName;
+        m_dir = m_dir ?? Directory.CreateTempSubdirectory("game-").FullName;
         TestStart.Reset(m_dir);
         return m_host = new GameHost(p_gyro, p_offline);
     }
@@ -39,7 +39,7 @@ public partial class JobTests
             PlayFirstGame();
             s_veteran = m_dir;
         }
-        m_dir = Directory.CreateTempSubdirectory("jobs-").FullName;
+        m_dir = Directory.CreateTempSubdirectory("game-").FullName;
         foreach (string file in Directory.GetFiles(s_veteran))
         {
             File.Copy(file, Path.Combine(m_dir, Path.GetFileName(file)));
@@ -142,7 +142,7 @@ public partial class JobTests
     }
 
     [Fact]
-    public void Job01_StartAndMainMenu()
+    public void StartAndMainMenu()
     {
         Start();
         Assert.Equal("FTEIntro", Active);
@@ -157,7 +157,7 @@ public partial class JobTests
     }
 
     [Fact]
-    public void Job02_FirstTimeIntro()
+    public void FirstTimeIntro()
     {
         Start();
         string log = Do("wait 15");
@@ -179,7 +179,7 @@ public partial class JobTests
     }
 
     [Fact]
-    public void Job03_DeckList()
+    public void DeckList()
     {
         // The list opens a second time in the first game's run, after the intro hid its What's hot
         // section and its divider.
@@ -221,7 +221,7 @@ public partial class JobTests
     }
 
     [Fact]
-    public void Job04_DeckDescriptionAndPurchase()
+    public void DeckDescriptionAndPurchase()
     {
         StartVeteran();
         AddStoreDeck();
@@ -262,7 +262,7 @@ public partial class JobTests
     [Theory]
     [InlineData(false)]
     [InlineData(true)]
-    public void Job05_PlayARound(bool p_gyro)
+    public void PlayARound(bool p_gyro)
     {
         StartVeteran(p_gyro);
         Pick("category_movies");
@@ -303,7 +303,7 @@ public partial class JobTests
     }
 
     [Fact]
-    public void Job06_ScoreTally()
+    public void ScoreTally()
     {
         StartVeteran();
         Pick("category_movies");
@@ -325,7 +325,7 @@ public partial class JobTests
     }
 
     [Fact]
-    public void Job07_GameOver()
+    public void GameOver()
     {
         // A first game with every loot deck already won goes straight to the game over screen.
         Start();

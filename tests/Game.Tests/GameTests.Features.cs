@@ -7,7 +7,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-public partial class JobTests
+public partial class GameTests
 {
     private static string LockedLootDeck(int p_index = 0)
     {
@@ -16,7 +16,7 @@ public partial class JobTests
     }
 
     [Fact]
-    public void Job08_LootReward()
+    public void LootReward()
     {
         StartVeteran();
         Pick("category_movies");
@@ -65,7 +65,7 @@ public partial class JobTests
     }
 
     [Fact]
-    public void Job09_Versus()
+    public void Versus()
     {
         StartVeteran();
         Pick("category_movies", "Versus");
@@ -90,7 +90,7 @@ public partial class JobTests
     }
 
     [Fact]
-    public void Job10_Settings()
+    public void Settings()
     {
         StartVeteran();
         Do("click Settings", "wait 1", "set Music 0.3", "set SFX 0.5", "set VO 0.7", "wait 1");
@@ -114,7 +114,7 @@ public partial class JobTests
     }
 
     [Fact]
-    public void Job11_RoundSettings()
+    public void RoundSettings()
     {
         StartVeteran();
         Do("click Settings", "wait 1", "click RoundSettings", "wait 1", "set TimerType 1");
@@ -145,7 +145,7 @@ public partial class JobTests
     }
 
     [Fact]
-    public void Job12_Credits()
+    public void Credits()
     {
         StartVeteran();
         Do("click Settings", "wait 1", "click Credits", "wait 1");
@@ -171,7 +171,7 @@ public partial class JobTests
     }
 
     [Fact]
-    public void Job13_ViralShare()
+    public void ViralShare()
     {
         StartVeteran();
         // Every loot deck but the one with a store id is won, so the share wins that one.
@@ -199,7 +199,7 @@ public partial class JobTests
     }
 
     [Fact]
-    public void Job14_ARUnlock()
+    public void ARUnlock()
     {
         StartVeteran();
         string deck = Google2u.SetData.Instance.rowNames.First(r => Google2u.SetData.Instance.GetRow(r)._DeckType == "AR");
@@ -216,7 +216,7 @@ public partial class JobTests
     }
 
     [Fact]
-    public void Job16_DeckDatabase()
+    public void DeckDatabase()
     {
         StartVeteran();
         DeckManager decks = DeckManager.instance;
@@ -243,7 +243,7 @@ public partial class JobTests
     }
 
     [Fact]
-    public void Job17_SpotlightEvents()
+    public void SpotlightEvents()
     {
         StartVeteran();
         DeckSpotlightManager spotlight = DeckSpotlightManager.instance;
@@ -275,7 +275,7 @@ public partial class JobTests
     }
 
     [Fact]
-    public void Job18_Analytics()
+    public void Analytics()
     {
         Start();
         Do("wait 15", "click Advance", "wait 1", "click category_movies", "wait 1", "click Play", "wait 1", "tilt level", "wait 8",
@@ -294,7 +294,7 @@ public partial class JobTests
     }
 
     [Fact]
-    public void Job19_Sound()
+    public void Sound()
     {
         StartVeteran();
         SoundManager sound = SoundManager.instance;
@@ -343,7 +343,7 @@ public partial class JobTests
     }
 
     [Fact]
-    public void Job20_DebugTools()
+    public void DebugTools()
     {
         StartVeteran();
         Pick("category_movies");
@@ -375,7 +375,7 @@ public partial class JobTests
     }
 
     [Fact]
-    public void Job21_SceneHelpers()
+    public void SceneHelpers()
     {
         StartVeteran();
         GameCore core = GameCore.instance;
