@@ -29,14 +29,14 @@ public class DeckManager : SingletonBehaviour<DeckManager>
         }
     }
 
-    private System.Collections.Generic.Dictionary<string, CharadesSetData> m_deckDict = new System.Collections.Generic.Dictionary<string, CharadesSetData>();
+    private Dictionary<string, CharadesSetData> m_deckDict = new Dictionary<string, CharadesSetData>();
     private Dictionary<string, DeckAssetData> m_deckAssetData = new Dictionary<string, DeckAssetData>();
     private SqliteDatabase m_db;
 
     public Sprite defaultDeckIcon;
     public bool debugBuild = false;
 
-    public DeckManager.DeckAssetData[] deckAssetData;
+    public DeckAssetData[] deckAssetData;
 
     protected override void OnInstanceInit()
     {
@@ -302,7 +302,7 @@ public class DeckManager : SingletonBehaviour<DeckManager>
             // example, "cat| dog||" becomes ["cat","dog"].
             string wordValues = row["words"] == null ? string.Empty : row["words"].ToString();
 
-            var wordArr = wordValues.Split("|".ToCharArray(), System.StringSplitOptions.RemoveEmptyEntries);
+            var wordArr = wordValues.Split("|".ToCharArray(), StringSplitOptions.RemoveEmptyEntries);
             for (int wordItt = 0; wordItt < wordArr.Length; wordItt++)
             {
                 words.Add(wordArr[wordItt].Trim());
@@ -423,7 +423,7 @@ public class DeckManager : SingletonBehaviour<DeckManager>
                 bool deckIsUnlocked = GetDeckUnlocked(p_list[itt]);
                 // A deck is also removed when its release flag is not valid for this build,
                 // whatever the unlock state.
-                if (deckIsUnlocked != p_availability || isDeckReleaseFlagValid(p_list[itt]) != true)
+                if (deckIsUnlocked != p_availability || !isDeckReleaseFlagValid(p_list[itt]))
                 {
                     p_list.RemoveAt(itt);
                     itt--;
@@ -463,7 +463,7 @@ public class DeckManager : SingletonBehaviour<DeckManager>
 
     public string GetDeckByCode(string p_code)
     {
-        if (System.String.IsNullOrEmpty(p_code))
+        if (string.IsNullOrEmpty(p_code))
         {
             return string.Empty;
         }
