@@ -586,7 +586,7 @@ public class DeckManager : SingletonBehaviour<DeckManager>
                 {
                     var bundle = CDSManager.instance.GetAssetBundleForUrl(setData.assetBundlePath);
                     // These are all asset names in the bundle, kept for the fallback below.
-                    var test = bundle.GetAllAssetNames();
+                    var assetNames = bundle.GetAllAssetNames();
                     // With no icon path set, the icon name is "DeckIcon_" followed by the
                     // categoryId. For example, id "animals" gives "DeckIcon_animals".
                     var deckIconPath = string.IsNullOrEmpty(setData.deckIconPath) ? "DeckIcon_" + setData.categoryId : setData.deckIconPath;
@@ -599,7 +599,7 @@ public class DeckManager : SingletonBehaviour<DeckManager>
                     {
                         // The fallback loads the first asset in the bundle. Its file name is taken
                         // without folder or extension, so "assets/x/icon.png" becomes "icon".
-                        var split = test[0].Split("/".ToCharArray());
+                        var split = assetNames[0].Split("/".ToCharArray());
                         var PNGName = split[split.Length - 1].Split(".".ToCharArray())[0];
                         Debug.Log("did not find deck icon path: " + deckIconPath + ", using " + PNGName + " instead");
                         iconRequest = bundle.LoadAssetAsync(PNGName);
