@@ -183,7 +183,7 @@ public class GameOverScreen : UIScreenManager.UIScreen
             DestroyImmediate( gridLayoutRoot.transform.GetChild(0).gameObject );
         }
 
-        int numKeysInt = 0;
+        int numCorrect = 0;
         // One-based position, so it equals Count on the final key.
         int numKeysCurr = 1;
         if( null != GameCore.instance.currRoundScoring )
@@ -208,18 +208,18 @@ public class GameOverScreen : UIScreenManager.UIScreen
                 // Check to see if the card was scored correctly or not
                 if( GameCore.instance.currRoundScoring[key] )
                 {
-                    numKeysInt++;
+                    numCorrect++;
                 }
 
                 numKeysCurr++;
             }
 
             // We are deducting the bonus card from the scoring since that is not incorrect
-            numWrongText.text = ( GameCore.instance.currRoundScoring.Keys.Count - numKeysInt - 1 ).ToString();
+            numWrongText.text = ( GameCore.instance.currRoundScoring.Keys.Count - numCorrect - 1 ).ToString();
         }
         
         scoreText.text = GameCore.instance.score.ToString();
-        numCorrectText.text = numKeysInt.ToString();
+        numCorrectText.text = numCorrect.ToString();
     }
 
     public void OnAdClicked()
