@@ -65,7 +65,7 @@ public class SlotUnlockPopup : UITransitionScreen
         int maybeCount = PlayerPrefsUtil.GetInt("_LOOT_NOTIF_MAYBE_COUNT", 0);
         // The notification popup is offered when no option was saved or the option was "MAYBE"
         // chosen fewer than three times.
-        GameCore.instance.doShowNotificationPopup = (isUndecided || isMaybe) && (maybeCount < 3);
+        GameCore.instance.doShowNotificationPopup = (isUndecided || isMaybe) && (maybeCount < Constants.LOOT_NOTIFICATION_MAYBE_NOSHOW_LIMIT);
 
         StartCoroutine(DelayShowNextScreen());
     }
@@ -78,7 +78,7 @@ public class SlotUnlockPopup : UITransitionScreen
         {
             // After the second versus round, the round counter resets so the next match starts
             // again.
-            if (GameCore.instance.versusRound == 2)
+            if (GameCore.instance.versusRound == Constants.VERSUS_NUM_ROUNDS)
             {
                 UIScreenManager.Instance.Show("VersusGameOver");
                 GameCore.instance.versusRound = 0;
