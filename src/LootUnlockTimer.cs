@@ -7,7 +7,7 @@ using System;
 /// </summary>
 public class LootUnlockTimer : MonoBehaviour
 {
-    private long m_lastUnlockTime;
+    private long m_nextUnlockTime;
     public Text targetText;
     public string readyCopyText = "Play one more round!";
     public GameObject timerOnObject;
@@ -31,9 +31,9 @@ public class LootUnlockTimer : MonoBehaviour
 
     private void LateUpdate()
     {
-        m_lastUnlockTime = LootSystemTimer.GetNextUnlock();
+        m_nextUnlockTime = LootSystemTimer.GetNextUnlock();
         // The stored value is read as DateTime ticks and compared with UnbiasedTime's clock.
-        var delta = new DateTime( m_lastUnlockTime ) - UnbiasedTime.Instance.Now();
+        var delta = new DateTime( m_nextUnlockTime ) - UnbiasedTime.Instance.Now();
 
         if (delta.Ticks > 0)
         {
