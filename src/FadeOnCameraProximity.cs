@@ -63,7 +63,7 @@ public class FadeOnCameraProximity : MonoBehaviour
         m_hasInit = false;
     }
 
-    System.Collections.IEnumerator DoFading() {
+    IEnumerator DoFading() {
         while(true) {
             if(null != Camera.main) {
                 //Gets distance between camera and self
