@@ -35,7 +35,7 @@ public class MinMaxRange {
 	}
 	
 	public float GetLerpValue (float p_percent) {
-		return p_percent * this.GetRange () + rangeStart;
+		return p_percent * GetRange () + rangeStart;
 	}
 	
 	public float GetRange () {
