@@ -9,7 +9,7 @@ public class ARUnlockScreen : UITransitionScreen
     {
         base.Show();
 
-        var parms1 = new Dictionary<string, string>();
+        var parms = new Dictionary<string, string>();
         string unlockTarget = GameCore.instance.categoryAsset;
         // The first unlock of a deck is tagged with "FirstUnlock" in analytics so it can be told
         // apart from repeats.
@@ -18,8 +18,8 @@ public class ARUnlockScreen : UITransitionScreen
             unlockTarget = unlockTarget + "FirstUnlock";
         }
 
-        parms1.Add("unlockTarget", unlockTarget);
-        AnalyticsManager.instance.TrackEvent("ARUnlock", false, parms1);
+        parms.Add("unlockTarget", unlockTarget);
+        AnalyticsManager.instance.TrackEvent("ARUnlock", false, parms);
 
         CharadesSetData set = DeckManager.instance.GetDeckByName(GameCore.instance.GetCategoryAsset());
         buttonSetup.file = GameCore.instance.GetCategoryAsset();
