@@ -29,14 +29,14 @@ public class DeckManager : SingletonBehaviour<DeckManager>
         }
     }
 
-    private System.Collections.Generic.Dictionary<string, CharadesSetData> m_deckDict = new System.Collections.Generic.Dictionary<string, CharadesSetData>();
+    private Dictionary<string, CharadesSetData> m_deckDict = new Dictionary<string, CharadesSetData>();
     private Dictionary<string, DeckAssetData> m_deckAssetData = new Dictionary<string, DeckAssetData>();
     private SqliteDatabase m_db;
 
     public Sprite defaultDeckIcon;
     public bool debugBuild = false;
 
-    public DeckManager.DeckAssetData[] deckAssetData;
+    public DeckAssetData[] deckAssetData;
 
     protected override void OnInstanceInit()
     {
@@ -302,7 +302,7 @@ public class DeckManager : SingletonBehaviour<DeckManager>
             // example, "cat| dog||" becomes ["cat","dog"].
             string wordValues = row["words"] == null ? string.Empty : row["words"].ToString();
 
-            var wordArr = wordValues.Split("|".ToCharArray(), System.StringSplitOptions.RemoveEmptyEntries);
+            var wordArr = wordValues.Split("|".ToCharArray(), StringSplitOptions.RemoveEmptyEntries);
             for (int wordItt = 0; wordItt < wordArr.Length; wordItt++)
             {
                 words.Add(wordArr[wordItt].Trim());
@@ -423,7 +423,7 @@ public class DeckManager : SingletonBehaviour<DeckManager>
                 bool deckIsUnlocked = GetDeckUnlocked(p_list[itt]);
                 // A deck is also removed when its release flag is not valid for this build,
                 // whatever the unlock state.
-                if (deckIsUnlocked != p_availability || isDeckReleaseFlagValid(p_list[itt]) != true)
+                if (deckIsUnlocked != p_availability || !isDeckReleaseFlagValid(p_list[itt]))
                 {
                     p_list.RemoveAt(itt);
                     itt--;
@@ -463,7 +463,7 @@ public class DeckManager : SingletonBehaviour<DeckManager>
 
     public string GetDeckByCode(string p_code)
     {
-        if (System.String.IsNullOrEmpty(p_code))
+        if (string.IsNullOrEmpty(p_code))
         {
             return string.Empty;
         }
@@ -586,7 +586,7 @@ public class DeckManager : SingletonBehaviour<DeckManager>
                 {
                     var bundle = CDSManager.instance.GetAssetBundleForUrl(setData.assetBundlePath);
                     // These are all asset names in the bundle, kept for the fallback below.
-                    var test = bundle.GetAllAssetNames();
+                    var assetNames = bundle.GetAllAssetNames();
                     // With no icon path set, the icon name is "DeckIcon_" followed by the
                     // categoryId. For example, id "animals" gives "DeckIcon_animals".
                     var deckIconPath = string.IsNullOrEmpty(setData.deckIconPath) ? "DeckIcon_" + setData.categoryId : setData.deckIconPath;
@@ -599,7 +599,7 @@ public class DeckManager : SingletonBehaviour<DeckManager>
                     {
                         // The fallback loads the first asset in the bundle. Its file name is taken
                         // without folder or extension, so "assets/x/icon.png" becomes "icon".
-                        var split = test[0].Split("/".ToCharArray());
+                        var split = assetNames[0].Split("/".ToCharArray());
                         var PNGName = split[split.Length - 1].Split(".".ToCharArray())[0];
                         Debug.Log("did not find deck icon path: " + deckIconPath + ", using " + PNGName + " instead");
                         iconRequest = bundle.LoadAssetAsync(PNGName);
