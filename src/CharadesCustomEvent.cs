@@ -63,7 +63,7 @@ public class CharadesCustomEvent : GameViewBase
     private void DoTriggerEvent()
     {
         BaseEventData eventData = new BaseEventData(EventSystem.current);
-        eventData.selectedObject = base.gameObject;
+        eventData.selectedObject = gameObject;
         onTrigger.Invoke(eventData);
     }
 }
