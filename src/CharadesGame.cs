@@ -238,7 +238,6 @@ public class CharadesGame : MonoBehaviour
 
         m_setData.AddWord(currentCard);
 
-        RoundSetting roundSetting = RoundSetting.instance;
         // The sign of m_currStreak tracks the run direction. A change of direction restarts the
         // run at 1 or -1; otherwise the run grows by one in its direction.
         if(p_accepted && m_currStreak < 0)
