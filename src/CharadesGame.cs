@@ -174,7 +174,7 @@ public class CharadesGame : MonoBehaviour
         SoundManager.instance.PlayMusic(emotionData.musicOverride == null ? SoundManager.instance.defaultMusic : emotionData.musicOverride, -1f);
 
         // m_roundIndex -1 makes the first ChangeCard show cards[0].
-        m_countdownTimer = 3.0f;
+        m_countdownTimer = Constants.GAME_START_COUNTDOWN_MAX;
         m_gameTimer = emotionData.timePerRound;
         m_isUpright = true;
         // No tilt is read until the first card is shown. A card change that the last game's end
@@ -383,7 +383,7 @@ public class CharadesGame : MonoBehaviour
 
     IEnumerator DelayMoveNextScrren()
     {
-        yield return StartCoroutine(WaitTime(0.5f));
+        yield return StartCoroutine(WaitTime(Constants.GAME_END_DELAY));
         MoveNextScreen();
     }
 
@@ -412,7 +412,7 @@ public class CharadesGame : MonoBehaviour
     IEnumerator DoWaitChangeCard()
     {
         // Uses the pause-aware wait, so a pause during the gap delays the next card.
-        yield return StartCoroutine(WaitTime(.35f));
+        yield return StartCoroutine(WaitTime(Constants.GAME_SHOW_NEXT_CARD_DELAY));
         ChangeCard();
         m_waitNextCardRoutine = null;
     }
@@ -432,7 +432,7 @@ public class CharadesGame : MonoBehaviour
     IEnumerator DoCountdownTimer()
     {
         float lastTime = Time.time;
-        float l_placeOnForeheadTime = 3.0f;
+        float l_placeOnForeheadTime = Constants.GAME_PLACE_ON_FOREHEAD_TIME;
         // Keeps looping while any of the 3 s forehead time is left, and after it runs out keeps
         // waiting until the device is held in the neutral position. CheckOutOfPosition returns
         // true when the device is in position.
@@ -452,7 +452,7 @@ public class CharadesGame : MonoBehaviour
         lastTime = Time.time;
         while (CheckElapsedTime(ref m_countdownTimer, ref lastTime))
         {
-            m_countdownTimer = Mathf.Clamp(m_countdownTimer, 0.0f, 3.0f);
+            m_countdownTimer = Mathf.Clamp(m_countdownTimer, 0.0f, Constants.GAME_START_COUNTDOWN_MAX);
             if (onCountdownChange != null) onCountdownChange(m_countdownTimer);
             lastTime = Time.time;
             yield return new WaitForEndOfFrame();
@@ -497,10 +497,10 @@ public class CharadesGame : MonoBehaviour
             }
 
             // Reported only after 6 s outside the neutral position, not at once.
-            if (onOutOfPosition != null) onOutOfPosition(!isUpright && (Time.time - lastReadyTime) > 6.0f);
+            if (onOutOfPosition != null) onOutOfPosition(!isUpright && (Time.time - lastReadyTime) > Constants.GAME_OUT_OF_POSITION_WARNING_TIME);
 
             // Check if moved back to center
-            if (Time.time - lastCardMoved > 0.5f && m_isReadyForNextCard)
+            if (Time.time - lastCardMoved > Constants.GAME_CARD_COOLDOWN && m_isReadyForNextCard)
             {
                 if (!m_isUpright)
                 {
