@@ -434,15 +434,14 @@ public class CharadesGame : MonoBehaviour
         float lastTime = Time.time;
         float l_placeOnForeheadTime = Constants.GAME_PLACE_ON_FOREHEAD_TIME;
         // Keeps looping while any of the 3 s forehead time is left, and after it runs out keeps
-        // waiting until the device is held in the neutral position. CheckOutOfPosition returns
-        // true when the device is in position.
-        while (CheckElapsedTime(ref l_placeOnForeheadTime, ref lastTime) || !CheckOutOfPosition())
+        // waiting until the device is held in the neutral position.
+        while (CheckElapsedTime(ref l_placeOnForeheadTime, ref lastTime) || !IsInPosition())
         {
             float deltaTime = Time.time - lastTime;
 
             // In position, listeners get the seconds left; out of position they get 1.0, so the
             // display holds full while the device is not placed.
-            if (onPlaceOnForeheadChange != null) onPlaceOnForeheadChange(CheckOutOfPosition() ? l_placeOnForeheadTime - deltaTime : 1.0f);
+            if (onPlaceOnForeheadChange != null) onPlaceOnForeheadChange(IsInPosition() ? l_placeOnForeheadTime - deltaTime : 1.0f);
             yield return null;
         }
         if (onPlaceOnForeheadChange != null) onPlaceOnForeheadChange(0.0f);
@@ -490,7 +489,7 @@ public class CharadesGame : MonoBehaviour
 
             if (onGameTimerChange != null) onGameTimerChange(m_gameTimer);
 
-            bool isUpright = CheckOutOfPosition();
+            bool isUpright = IsInPosition();
             if (isUpright)
             {
                 lastReadyTime = Time.time;
@@ -572,7 +571,7 @@ public class CharadesGame : MonoBehaviour
         return DeviceRotation.HasGyroscope;
     }
 
-    bool CheckOutOfPosition()
+    bool IsInPosition()
     {
         bool l_isReady;
         if (IsGyro())
