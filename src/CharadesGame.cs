@@ -168,14 +168,14 @@ public class CharadesGame : MonoBehaviour
             Screen.autorotateToLandscapeLeft = false;
         }
 
-        CharadesSetData emotionData = DeckManager.instance.GetDeckByName(GameCore.instance.GetCategoryAsset());
-        SoundManager.instance.categoryMusicVolume = emotionData.categoryMusicRatio;
+        CharadesSetData deckData = DeckManager.instance.GetDeckByName(GameCore.instance.GetCategoryAsset());
+        SoundManager.instance.categoryMusicVolume = deckData.categoryMusicRatio;
 
-        SoundManager.instance.PlayMusic(emotionData.musicOverride == null ? SoundManager.instance.defaultMusic : emotionData.musicOverride, -1f);
+        SoundManager.instance.PlayMusic(deckData.musicOverride == null ? SoundManager.instance.defaultMusic : deckData.musicOverride, -1f);
 
         // m_roundIndex -1 makes the first ChangeCard show cards[0].
         m_countdownTimer = Constants.GAME_START_COUNTDOWN_MAX;
-        m_gameTimer = emotionData.timePerRound;
+        m_gameTimer = deckData.timePerRound;
         m_isUpright = true;
         // No tilt is read until the first card is shown. A card change that the last game's end
         // or a deactivation stopped leaves no handle behind, so the next answer changes cards.
