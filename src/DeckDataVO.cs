@@ -61,7 +61,6 @@ public class DeckDataVO
 	public bool AssetBundleNeedsUpdate()
 	{
 		bool dowNeedToUpdateBasedOnDate = fields.modDateDateTime.Ticks > GetLastUpdateTicks ();
-		bool isEntry = sys.type == "Entry";
 		string platformAsset = string.Empty;
 		bool assetExists = !string.IsNullOrEmpty( fields.assetBundle_Android );
 		platformAsset = fields.assetBundle_Android;
