@@ -168,14 +168,14 @@ public class CharadesGame : MonoBehaviour
             Screen.autorotateToLandscapeLeft = false;
         }
 
-        CharadesSetData emotionData = DeckManager.instance.GetDeckByName(GameCore.instance.GetCategoryAsset());
-        SoundManager.instance.categoryMusicVolume = emotionData.categoryMusicRatio;
+        CharadesSetData deckData = DeckManager.instance.GetDeckByName(GameCore.instance.GetCategoryAsset());
+        SoundManager.instance.categoryMusicVolume = deckData.categoryMusicRatio;
 
-        SoundManager.instance.PlayMusic(emotionData.musicOverride == null ? SoundManager.instance.defaultMusic : emotionData.musicOverride, -1f);
+        SoundManager.instance.PlayMusic(deckData.musicOverride == null ? SoundManager.instance.defaultMusic : deckData.musicOverride, -1f);
 
         // m_roundIndex -1 makes the first ChangeCard show cards[0].
-        m_countdownTimer = 3.0f;
-        m_gameTimer = emotionData.timePerRound;
+        m_countdownTimer = Constants.GAME_START_COUNTDOWN_MAX;
+        m_gameTimer = deckData.timePerRound;
         m_isUpright = true;
         // No tilt is read until the first card is shown. A card change that the last game's end
         // or a deactivation stopped leaves no handle behind, so the next answer changes cards.
@@ -238,7 +238,6 @@ public class CharadesGame : MonoBehaviour
 
         m_setData.AddWord(currentCard);
 
-        RoundSetting roundSetting = RoundSetting.instance;
         // The sign of m_currStreak tracks the run direction. A change of direction restarts the
         // run at 1 or -1; otherwise the run grows by one in its direction.
         if(p_accepted && m_currStreak < 0)
@@ -384,7 +383,7 @@ public class CharadesGame : MonoBehaviour
 
     IEnumerator DelayMoveNextScrren()
     {
-        yield return StartCoroutine(WaitTime(0.5f));
+        yield return StartCoroutine(WaitTime(Constants.GAME_END_DELAY));
         MoveNextScreen();
     }
 
@@ -413,7 +412,7 @@ public class CharadesGame : MonoBehaviour
     IEnumerator DoWaitChangeCard()
     {
         // Uses the pause-aware wait, so a pause during the gap delays the next card.
-        yield return StartCoroutine(WaitTime(.35f));
+        yield return StartCoroutine(WaitTime(Constants.GAME_SHOW_NEXT_CARD_DELAY));
         ChangeCard();
         m_waitNextCardRoutine = null;
     }
@@ -433,17 +432,16 @@ public class CharadesGame : MonoBehaviour
     IEnumerator DoCountdownTimer()
     {
         float lastTime = Time.time;
-        float l_placeOnForeheadTime = 3.0f;
+        float l_placeOnForeheadTime = Constants.GAME_PLACE_ON_FOREHEAD_TIME;
         // Keeps looping while any of the 3 s forehead time is left, and after it runs out keeps
-        // waiting until the device is held in the neutral position. CheckOutOfPosition returns
-        // true when the device is in position.
-        while (CheckElapsedTime(ref l_placeOnForeheadTime, ref lastTime) || !CheckOutOfPosition())
+        // waiting until the device is held in the neutral position.
+        while (CheckElapsedTime(ref l_placeOnForeheadTime, ref lastTime) || !IsInPosition())
         {
             float deltaTime = Time.time - lastTime;
 
             // In position, listeners get the seconds left; out of position they get 1.0, so the
             // display holds full while the device is not placed.
-            if (onPlaceOnForeheadChange != null) onPlaceOnForeheadChange(CheckOutOfPosition() ? l_placeOnForeheadTime - deltaTime : 1.0f);
+            if (onPlaceOnForeheadChange != null) onPlaceOnForeheadChange(IsInPosition() ? l_placeOnForeheadTime - deltaTime : 1.0f);
             yield return null;
         }
         if (onPlaceOnForeheadChange != null) onPlaceOnForeheadChange(0.0f);
@@ -453,7 +451,7 @@ public class CharadesGame : MonoBehaviour
         lastTime = Time.time;
         while (CheckElapsedTime(ref m_countdownTimer, ref lastTime))
         {
-            m_countdownTimer = Mathf.Clamp(m_countdownTimer, 0.0f, 3.0f);
+            m_countdownTimer = Mathf.Clamp(m_countdownTimer, 0.0f, Constants.GAME_START_COUNTDOWN_MAX);
             if (onCountdownChange != null) onCountdownChange(m_countdownTimer);
             lastTime = Time.time;
             yield return new WaitForEndOfFrame();
@@ -491,17 +489,17 @@ public class CharadesGame : MonoBehaviour
 
             if (onGameTimerChange != null) onGameTimerChange(m_gameTimer);
 
-            bool isUpright = CheckOutOfPosition();
+            bool isUpright = IsInPosition();
             if (isUpright)
             {
                 lastReadyTime = Time.time;
             }
 
             // Reported only after 6 s outside the neutral position, not at once.
-            if (onOutOfPosition != null) onOutOfPosition(!isUpright && (Time.time - lastReadyTime) > 6.0f);
+            if (onOutOfPosition != null) onOutOfPosition(!isUpright && (Time.time - lastReadyTime) > Constants.GAME_OUT_OF_POSITION_WARNING_TIME);
 
             // Check if moved back to center
-            if (Time.time - lastCardMoved > 0.5f && m_isReadyForNextCard)
+            if (Time.time - lastCardMoved > Constants.GAME_CARD_COOLDOWN && m_isReadyForNextCard)
             {
                 if (!m_isUpright)
                 {
@@ -573,7 +571,7 @@ public class CharadesGame : MonoBehaviour
         return DeviceRotation.HasGyroscope;
     }
 
-    bool CheckOutOfPosition()
+    bool IsInPosition()
     {
         bool l_isReady;
         if (IsGyro())
