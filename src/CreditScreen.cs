@@ -27,7 +27,7 @@ public class CreditScreen : UIScreenManager.UIScreen {
     public float moveRate;
     public float extraMoveDist;
 
-    private bool m_hasSteup = false;
+    private bool m_hasSetup = false;
     float m_totalHeight = 0;
     float m_scrolledHeight = 0;
     bool m_queueClose = false;
@@ -137,10 +137,10 @@ public class CreditScreen : UIScreenManager.UIScreen {
 
         // Lines are instantiated only once; later enables only reset the scroll state and
         // position.
-        if (m_hasSteup)
+        if (m_hasSetup)
             return;
 
-        m_hasSteup = true;
+        m_hasSetup = true;
         RectTransform lastTransform = null;
 
 		for(int i=0; i<creditItems.Length; ++i )

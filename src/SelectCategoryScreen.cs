@@ -267,14 +267,14 @@ public class SelectCategoryScreen : UITransitionScreen
         bool hasWhatsHot = (m_spotlightDecks.Length > 0) && GameCore.instance.isFTEFinished; //Hide this window if we have no spotlight decks, or FTE isn't completed
         // With two or more spotlight decks the grid uses the smaller cell size in the top-left
         // layout; with exactly one, the larger centered cell is used.
-        bool hasMuspelheim = m_spotlightDecks.Length > 1;
+        bool hasMultipleSpotlights = m_spotlightDecks.Length > 1;
         whatsHotContent.gameObject.SetActive(hasWhatsHot);
         GridLayoutGroup whatsHotGrid = whatsHot.GetComponent<GridLayoutGroup>();
         if (null != whatsHotGrid)
         {
             whatsHotGrid.enabled = hasWhatsHot;
-            whatsHotGrid.cellSize = (hasMuspelheim) ? (whatsHotMultipleSize) : (whatsHotSingleSize);
-            whatsHotGrid.childAlignment = (hasMuspelheim) ? (TextAnchor.UpperLeft) : (TextAnchor.MiddleCenter);
+            whatsHotGrid.cellSize = (hasMultipleSpotlights) ? (whatsHotMultipleSize) : (whatsHotSingleSize);
+            whatsHotGrid.childAlignment = (hasMultipleSpotlights) ? (TextAnchor.UpperLeft) : (TextAnchor.MiddleCenter);
         }
         divider.SetAsLastSibling();
         // The divider is set active for FTE here but then switched by whether it has buttons, so
@@ -514,10 +514,10 @@ public class SelectCategoryScreen : UITransitionScreen
 
     private void OnDeckManagerResourceLoaded(string deckId)
     {
-        bool decktExists = m_spawnedDecks.ContainsKey(deckId);
+        bool deckExists = m_spawnedDecks.ContainsKey(deckId);
         bool released = DeckManager.instance.isDeckReleaseFlagValid(deckId);
 		//Don't bother adding it change, if it already exists
-        if (!decktExists && released)
+        if (!deckExists && released)
         {
             GameObject go = AddDeckButton(deckId);
 
