@@ -73,8 +73,8 @@ public class AnalyticsManager : M8.SingletonBehaviour<AnalyticsManager>
 
 		FlurryAnalytics.startSession(flurryId, false);
 #else
-		this.isDev = false;
-		this.doSendMessages = false;
+		isDev = false;
+		doSendMessages = false;
 #endif
 	}
 }

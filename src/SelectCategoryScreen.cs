@@ -399,8 +399,8 @@ public class SelectCategoryScreen : UITransitionScreen
             helper.delayOut = (siblingId / 2 % 2 == 0 ? .1f : 0) + Random.Range(0, .4f);
 
             Button but = button.gameObject.GetComponentInChildren<Button>();
-            but.onClick.RemoveListener(this.ShowDescription);
-            but.onClick.AddListener(this.ShowDescription);
+            but.onClick.RemoveListener(ShowDescription);
+            but.onClick.AddListener(ShowDescription);
 
             if (!m_spawnedDecks.ContainsKey(rowName))
             {
