@@ -38,7 +38,7 @@ public class CharadesAnimation : GameViewBase
 
         // The remaining time maps to a position in the clip. For example, 30 seconds left of 60
         // samples the clip at 0.5.
-        float timePercent = value / (((float)RoundSetting.instance.timePerRound));
+        float timePercent = value / RoundSetting.instance.timePerRound;
         anim[stateName].normalizedTime = reverse ? (1f - timePercent) : timePercent;
 
         // Sample() applies the pose at once. The low weight and speed keep normal playback from

@@ -65,7 +65,7 @@ public class CharadesComboSlider : MonoBehaviour
         float startTime = Time.time;
         while (Time.time - 10 < startTime)
         {
-            float percent = (10 - (Time.time - startTime)) / ((float)10);
+            float percent = (10 - (Time.time - startTime)) / 10;
             OnGameTimer(percent);
             yield return null;
         }
@@ -122,6 +122,6 @@ public class CharadesComboSlider : MonoBehaviour
 
     private float GetGameTimePercent(float value)
     {
-        return ((float)value) / (((float)game.setData.timePerRound));
+        return value / game.setData.timePerRound;
     }
 }
