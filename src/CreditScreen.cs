@@ -149,7 +149,7 @@ public class CreditScreen : UIScreenManager.UIScreen {
 
             GameObject prefab = item.isTitle ? titlePrefab.gameObject : linePrefab.gameObject;
 
-            GameObject creditObj = GameObject.Instantiate(prefab) as GameObject;
+            GameObject creditObj = GameObject.Instantiate(prefab);
 
             CreditLine line = creditObj.GetComponent<CreditLine>();
 
@@ -162,7 +162,7 @@ public class CreditScreen : UIScreenManager.UIScreen {
 
         if(null != endPrefab)
         {
-            GameObject endObj = GameObject.Instantiate(endPrefab.gameObject) as GameObject;
+            GameObject endObj = GameObject.Instantiate(endPrefab.gameObject);
             endObj.transform.SetParent(grid.transform);
             endObj.transform.localScale = Vector3.one;
 
