@@ -79,7 +79,7 @@ public class LootSystemTimer
 
     public static void SetNotificationForNextUnlock()
     {
-        System.DateTime dt = new System.DateTime(GetNextUnlock());
+        DateTime dt = new DateTime(GetNextUnlock());
 
         int groupId = 0;
         if(!PlayerPrefsUtil.HasKey("_EventLocalNotificationGroupId"))
