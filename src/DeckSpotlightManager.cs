@@ -265,9 +265,7 @@ public class DeckSpotlightManager : M8.SingletonBehaviour<DeckSpotlightManager>
     private DateTime ParseDate(string p_string)
     {
         // Throws FormatException for any text that is not exactly "yyyy-MM-dd HH:mm".
-        DateTime result = DateTime.ParseExact(p_string, "yyyy-MM-dd HH:mm", CultureInfo.InvariantCulture);
-
-        return result;
+        return DateTime.ParseExact(p_string, "yyyy-MM-dd HH:mm", CultureInfo.InvariantCulture);
     }
 
     private DataTable GetCurrentEventsDatatable()
@@ -275,9 +273,7 @@ public class DeckSpotlightManager : M8.SingletonBehaviour<DeckSpotlightManager>
         string sqlTime = SQLStringUtil.GetSQLDateTimeString(UnbiasedTime.Instance.Now());
         string query = "SELECT * FROM events WHERE startDate <= " + sqlTime + " AND endDate >= " + sqlTime; 
 
-        DataTable dt = m_db.ExecuteQuery(query);
-
-        return dt;
+        return m_db.ExecuteQuery(query);
     }
     private void HandleOnLocalNotificationReceived(ISN_LocalNotification notification)
     {
