@@ -67,8 +67,8 @@ public class DeckSpotlightManager : M8.SingletonBehaviour<DeckSpotlightManager>
         string prevNotifs = PlayerPrefsUtil.GetString("EventsLocalNotificationId", string.Empty);
         if (!string.IsNullOrEmpty(prevNotifs))
         {
-            // Ids are stored comma-separated. An entry that fails to parse is left at -1 and
-            // skipped.
+            // Ids are stored comma-separated. An entry that fails to parse comes back as 0, not
+            // -1, so it is cancelled as id 0.
             string[] split = prevNotifs.Split(",".ToCharArray());
             for(var i = 0; i < split.Length; i ++)
             {

@@ -387,8 +387,8 @@ public class SelectCategoryScreen : UITransitionScreen
             UITransitionHelper helper = button.gameObject.GetComponentInChildren<UITransitionHelper>();
             int siblingId = button.GetSiblingIndex();
             // The index is shifted by one so neighbouring buttons slide in from opposite sides;
-            // e.g. sibling 3 gives 2: even, from the top, with the extra 0.1s delay since 2/2 is
-            // odd... 2/2 = 1, so no extra delay.
+            // e.g. sibling 3 gives 2: even, so from the top, and 2/2 = 1 is odd, so no extra 0.1s
+            // delay.
             siblingId -= 1;
             bool isEven = siblingId % 2 == 0;
             string animIn = isEven ? "SlideInTop" : "SlideInBottom";
