@@ -67,8 +67,8 @@ public class DeckSpotlightManager : M8.SingletonBehaviour<DeckSpotlightManager>
         string prevNotifs = PlayerPrefsUtil.GetString("EventsLocalNotificationId", string.Empty);
         if (!string.IsNullOrEmpty(prevNotifs))
         {
-            // Ids are stored comma-separated. An entry that fails to parse is left at -1 and
-            // skipped.
+            // Ids are stored comma-separated. An entry that fails to parse comes back as 0, not
+            // -1, so it is cancelled as id 0.
             string[] split = prevNotifs.Split(",".ToCharArray());
             for(var i = 0; i < split.Length; i ++)
             {
@@ -265,9 +265,7 @@ public class DeckSpotlightManager : M8.SingletonBehaviour<DeckSpotlightManager>
     private DateTime ParseDate(string p_string)
     {
         // Throws FormatException for any text that is not exactly "yyyy-MM-dd HH:mm".
-        DateTime result = DateTime.ParseExact(p_string, "yyyy-MM-dd HH:mm", CultureInfo.InvariantCulture);
-
-        return result;
+        return DateTime.ParseExact(p_string, "yyyy-MM-dd HH:mm", CultureInfo.InvariantCulture);
     }
 
     private DataTable GetCurrentEventsDatatable()
@@ -275,9 +273,7 @@ public class DeckSpotlightManager : M8.SingletonBehaviour<DeckSpotlightManager>
         string sqlTime = SQLStringUtil.GetSQLDateTimeString(UnbiasedTime.Instance.Now());
         string query = "SELECT * FROM events WHERE startDate <= " + sqlTime + " AND endDate >= " + sqlTime; 
 
-        DataTable dt = m_db.ExecuteQuery(query);
-
-        return dt;
+        return m_db.ExecuteQuery(query);
     }
     private void HandleOnLocalNotificationReceived(ISN_LocalNotification notification)
     {
