@@ -59,7 +59,7 @@ public class CDSManager : M8.SingletonBehaviour<CDSManager>
 #endregion
 
 #region contentful
-    public System.Collections.IEnumerator CheckServerForDecks()
+    public IEnumerator CheckServerForDecks()
     {
         // Waits one frame before the sync URL is built.
         yield return null;  //hacky way to let isFirstCall be evaluated.  Quick coding
@@ -72,7 +72,7 @@ public class CDSManager : M8.SingletonBehaviour<CDSManager>
     /// <summary>
     /// Handles a single page. A following page runs as its own coroutine while this one goes on.
     /// </summary>
-    private System.Collections.IEnumerator CheckURLForDecks(string p_url)
+    private IEnumerator CheckURLForDecks(string p_url)
     {
         yield return null;  //hacky way to let isFirstCall be evaluated.  Quick coding
 
@@ -351,7 +351,7 @@ public class CDSManager : M8.SingletonBehaviour<CDSManager>
     /// <returns>The asset bundle.</returns>
     /// <param name="p_url">URL of the asset bundle.</param>
     /// <param name="p_version">P_version new asset bundle version to cache</param>
-    public System.Collections.IEnumerator DoDownloadAssetBundle(string p_url, int p_version = 0, CharadesSetData setData = null)
+    public IEnumerator DoDownloadAssetBundle(string p_url, int p_version = 0, CharadesSetData setData = null)
     {   
         //delete existing asset bundle from memory
         if (m_assetBundles.ContainsKey(p_url) && !string.IsNullOrEmpty(p_url))
