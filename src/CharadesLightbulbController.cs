@@ -27,7 +27,7 @@ public class CharadesLightbulbController : MonoBehaviour
     {
         if (null == targetImage)
         {
-            targetImage = GetComponent<UnityEngine.UI.Image>();
+            targetImage = GetComponent<Image>();
         }
 
         if (null == game)

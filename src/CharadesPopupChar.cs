@@ -41,7 +41,7 @@ public class CharadesPopupChar : MonoBehaviour
 
         if (null == targetImage)
         {
-            targetImage = GetComponent<UnityEngine.UI.Image>();
+            targetImage = GetComponent<Image>();
         }
 
         if (null == targetAnim)
