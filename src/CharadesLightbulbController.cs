@@ -157,7 +157,7 @@ public class CharadesLightbulbController : MonoBehaviour
 
     private float GetGameTimePercent()
     {
-        return ((float)m_lastGameTime) / (((float)game.setData.timePerRound));
+        return m_lastGameTime / game.setData.timePerRound;
     }
 
     void SetTargetSprite(Sprite nextSprite)
