@@ -61,7 +61,7 @@ public class DownloadDataAnimBar : MonoBehaviour {
         downloadsCompleted++;
         // numberOfDownloads is zero until OnDownloadNum arrives; float division then gives
         // infinity and the bar just moves toward 1.
-        OnDownloadProgress((float)downloadsCompleted / ((float)numberOfDownloads));
+        OnDownloadProgress((float)downloadsCompleted / numberOfDownloads);
     }
 
     void OnDownloadNum(int number)
