@@ -102,11 +102,11 @@ public class CharadesGameView : MonoBehaviour
         }
         // A deck forehead sprite replaces the default image and hides every object in
         // turnPlaceOnForheadOffIfOverride; null entries in that array are skipped.
-        var healthLabelOverride = setData.GetSpriteOverride("PlaceOnForeheadSprite_");
+        var foreheadOverride = setData.GetSpriteOverride("PlaceOnForeheadSprite_");
 
-        placeOnForeheadImage.sprite = healthLabelOverride == null ? placeOnForeheadImage.sprite : healthLabelOverride;
+        placeOnForeheadImage.sprite = foreheadOverride == null ? placeOnForeheadImage.sprite : foreheadOverride;
 
-        if(null != healthLabelOverride)
+        if(null != foreheadOverride)
         {
             for(int i = 0;i < turnPlaceOnForheadOffIfOverride.Length;i++)
             {
@@ -231,9 +231,9 @@ public class CharadesGameView : MonoBehaviour
             voiceOver = setData.GetAudioOverride("PassSFX_") == null ? GameCore.instance.GetAnnouncerData().GetPassSound() : setData.GetAudioOverride("PassSFX_");
         }
 
-        AudioSource del = SoundManager.instance.PlaySound(voiceOver);
+        AudioSource source = SoundManager.instance.PlaySound(voiceOver);
         float pitch = 1f + (value > 0 ? value - 1 : 1) * dingPitchIncrease;
-        del.pitch = pitch;
+        source.pitch = pitch;
 
         // Restarts the idle timer at the current whole second, so the idle voiceover waits for
         // idleVoiceoverTime after the last card action.
@@ -279,10 +279,10 @@ public class CharadesGameView : MonoBehaviour
 
             AudioClip voiceOver = setData.GetAudioOverride("CountdownSFX_") == null ? GameCore.instance.GetAnnouncerData().GetCountdown() : setData.GetAudioOverride("CountdownSFX_");
 
-            AudioSource del = SoundManager.instance.PlaySound(voiceOver);
-            if (null != del)
+            AudioSource source = SoundManager.instance.PlaySound(voiceOver);
+            if (null != source)
             {
-                del.volume = SoundManager.instance.voVolume;
+                source.volume = SoundManager.instance.voVolume;
             }
             m_countdownIndex++;
         }
