@@ -364,11 +364,11 @@ public class CharadesGameView : MonoBehaviour
         Color endTimerColor = Color.green;
 
         // endTimerColor is computed but not applied anywhere here.
-        if (t < 5f)
+        if (t < redTime)
         {
             endTimerColor = Color.red;
         }
-        else if (t < 15f)
+        else if (t < yellowTime)
         {
             endTimerColor = Color.yellow;
         }
