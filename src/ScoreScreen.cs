@@ -109,10 +109,10 @@ public class ScoreScreen : UIScreenManager.UIScreen
         CharadesSetData dataDeck = DeckManager.instance.GetDeckByName(GameCore.instance.GetCategoryAsset());
         if (null != backgroundOverride)
         {
-            Sprite spriteBkgda = dataDeck.GetSpriteOverride("MatchReviewBackground_");
-            if (null != spriteBkgda)
+            Sprite backgroundSprite = dataDeck.GetSpriteOverride("MatchReviewBackground_");
+            if (null != backgroundSprite)
             {
-                backgroundOverride.sprite = spriteBkgda;
+                backgroundOverride.sprite = backgroundSprite;
                 // The root is on only while the deck has an override sprite.
                 if (null != backgroundOverrideRoot) backgroundOverrideRoot.gameObject.SetActive(true);
             }
@@ -269,11 +269,11 @@ public class ScoreScreen : UIScreenManager.UIScreen
         }
         yield return new WaitForSeconds(changeScreenDelay);
         /*We need to do some cleanup when this view ends*/
-        Dictionary<string, string> param2 = new Dictionary<string, string>();
-        param2.Add("EndMethod", "TimeOut");
+        Dictionary<string, string> param = new Dictionary<string, string>();
+        param.Add("EndMethod", "TimeOut");
         // Reached only when the tally runs to the end; OnSkipButton sends the same event with
         // EndMethod "SkipButton".
-        AnalyticsManager.instance.TrackEvent("ScoreTallyScreen", false, param2);
+        AnalyticsManager.instance.TrackEvent("ScoreTallyScreen", false, param);
         EndScreen();
     }
     /// <summary>
@@ -346,11 +346,11 @@ public class ScoreScreen : UIScreenManager.UIScreen
     /// <summary>
     /// Gets the Score food and throws it at chewbacca.
     /// </summary>
-    /// <param name="p_accpted"></param>
+    /// <param name="p_accepted"></param>
     /// <param name="p_pitch"></param>
-    private void SpawnChewbacca(bool p_accpted, float p_pitch)
+    private void SpawnChewbacca(bool p_accepted, float p_pitch)
     {
-        GameObject prefab = GetRandomScorePrefab(p_accpted);
+        GameObject prefab = GetRandomScorePrefab(p_accepted);
         // The pool must already hold this prefab type, which Reset adds for every happy and sad
         // prefab.
         Transform scoreFood = PoolController.Spawn("ScorePrefabs", prefab.name, prefab.name, chewbaccaParent);
@@ -367,7 +367,7 @@ public class ScoreScreen : UIScreenManager.UIScreen
         // defines its own "_score" popups.
         if (groupData != null && groupData != StreakPopupData.instance.defaultGroup)
         {
-            CharadesPopupChar.PopupCharInfo[] charArray = p_accpted ? groupData.happyPopups : groupData.sadPopups;
+            CharadesPopupChar.PopupCharInfo[] charArray = p_accepted ? groupData.happyPopups : groupData.sadPopups;
             CharadesPopupChar.PopupCharInfo charInfo = charArray[Random.Range(0, charArray.Length)];
             scoreImg.sprite = charInfo.spriteImage;
             if (null != scoreSound) scoreSound.randomSounds = charInfo.sounds;
