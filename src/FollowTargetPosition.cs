@@ -53,7 +53,7 @@ public class FollowTargetPosition : MonoBehaviour
 
             if (snapToGround)
             {
-                RaycastHit ray = new RaycastHit();
+                RaycastHit hit = new RaycastHit();
                 bool bHit = true;
                 Vector3 rayOffset = Vector3.zero;
                 var basePos = targetTransform.position;
@@ -63,20 +63,20 @@ public class FollowTargetPosition : MonoBehaviour
                 // nothing is hit.
                 while (bHit)
                 {
-                    Physics.Raycast(basePos + rayOffset, Vector3.down, out ray, float.MaxValue, (int)layerMask);
+                    Physics.Raycast(basePos + rayOffset, Vector3.down, out hit, float.MaxValue, (int)layerMask);
 
-                    if (null != ray.collider)
+                    if (null != hit.collider)
                     {
-                        if (ray.collider.transform.IsChildOf(transformToMove))
+                        if (hit.collider.transform.IsChildOf(transformToMove))
                         {
                             bHit = true;
-                            basePos = ray.collider.transform.position;
+                            basePos = hit.collider.transform.position;
                             rayOffset += new Vector3(0, -0.001f, 0);
                             Debug.Log(rayOffset);
                         }
                         else
                         {
-                            pos = ray.point;
+                            pos = hit.point;
                             bHit = false;
                         }
                     }
@@ -117,10 +117,10 @@ public class FollowTargetPosition : MonoBehaviour
             targetZoom = Mathf.Clamp01(target);
         }
 
-        var s = Time.deltaTime * zoomSpeed;
+        var step = Time.deltaTime * zoomSpeed;
         // Moves at most zoomSpeed per second, so with zoomSpeed 1 going from 0 to 1 takes one
         // second.
-        currZoom = Mathf.Clamp01(Mathf.MoveTowards(currZoom, targetZoom, s));
+        currZoom = Mathf.Clamp01(Mathf.MoveTowards(currZoom, targetZoom, step));
         // Overwrites offset, so any value set in the inspector is lost once zooming runs.
         offset = Vector3.Lerp(zoomMin, zoomMax, currZoom);
     }
