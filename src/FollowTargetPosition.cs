@@ -113,7 +113,7 @@ public class FollowTargetPosition : MonoBehaviour
         // Target only changes on wheel input; currZoom keeps easing toward it every frame.
         if (Mathf.Abs(zoomAxis) > 0f)
         {
-            var target = targetZoom * 1.0f + zoomAxis * inputZoomMult;
+            var target = targetZoom + zoomAxis * inputZoomMult;
             targetZoom = Mathf.Clamp01(target);
         }
 
