@@ -63,7 +63,7 @@ public class FollowTargetPosition : MonoBehaviour
                 // nothing is hit.
                 while (bHit)
                 {
-                    Physics.Raycast(basePos + rayOffset, Vector3.down, out hit, float.MaxValue, (int)layerMask);
+                    Physics.Raycast(basePos + rayOffset, Vector3.down, out hit, float.MaxValue, layerMask);
 
                     if (null != hit.collider)
                     {

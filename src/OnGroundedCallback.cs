@@ -26,7 +26,7 @@ public class OnGroundedCallback : MonoBehaviour {
         {
             Debug.DrawRay(transform.position, (Vector3.down * distanceCheck), Color.red, 0.5f);
             // Only hits within distanceCheck below the pivot on layerMask count as grounded.
-            if (Physics.Raycast(transform.position, Vector3.down, distanceCheck, (int)layerMask))
+            if (Physics.Raycast(transform.position, Vector3.down, distanceCheck, layerMask))
             {
                 BaseEventData eventData = new BaseEventData(EventSystem.current);
                 eventData.selectedObject = gameObject;
