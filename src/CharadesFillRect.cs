@@ -41,7 +41,7 @@ public class CharadesFillRect : GameViewBase
         {
             // A reverse bar empties as time runs out. For example, 15 left of 60 gives 0.25
             // normally or 0.75 reversed.
-            float timePercent = value / (((float)RoundSetting.instance.timePerRound));
+            float timePercent = value / RoundSetting.instance.timePerRound;
             image.fillAmount = (reverse ? (1f - timePercent) : timePercent);
         }
     }
