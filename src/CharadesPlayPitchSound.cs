@@ -36,8 +36,8 @@ public class CharadesPlayPitchSound : GameViewBase
             // From the minimum to two steps above it, the pitch is 1 + pitchChange. From there each
             // step adds pitchChange. For example, with a minimum of 3 and a change of 0.05, value
             // 6 gives 1.1.
-            float p = 1f + (value > 1 ? (value - 1) : 1) * pitchChange;
-            playSound.pitch = p;
+            float pitch = 1f + (value > 1 ? (value - 1) : 1) * pitchChange;
+            playSound.pitch = pitch;
         }
     }
 }
