@@ -17,9 +17,7 @@ public class CharadesSplineWalker : GameViewBase
 
     protected override void OnFloatChange(float value)
     {
-        // The round length is multiplied by 1f so the division stays in floating point even if
-        // timePerRound is an integer.
-        float percentage = value / (RoundSetting.instance.timePerRound * 1f);
+        float percentage = value / RoundSetting.instance.timePerRound;
         base.OnFloatChange(value);
         // With reverse set, the walker runs from the end of the spline back toward the start as
         // the value grows.

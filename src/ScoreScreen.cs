@@ -304,7 +304,7 @@ public class ScoreScreen : UIScreenManager.UIScreen
         // reveal once the loot timer says the next one is due.
         DeckManager.instance.FilterDecksByUnlocked(lootDecks, false);
         //do we have more loot that we can reveal? Did we just finish a deck?
-        if (!GameCore.instance.isVersusMode || GameCore.instance.versusRound == 2)
+        if (!GameCore.instance.isVersusMode || GameCore.instance.versusRound == Constants.VERSUS_NUM_ROUNDS)
         {
             if (lootDecks.Count > 0 && LootSystemTimer.CheckLootAvailable())
             {
@@ -315,7 +315,7 @@ public class ScoreScreen : UIScreenManager.UIScreen
         }
         if (GameCore.instance.isVersusMode)
         {
-            if (GameCore.instance.versusRound == 2)
+            if (GameCore.instance.versusRound == Constants.VERSUS_NUM_ROUNDS)
             {
                 UIScreenManager.Instance.Show("VersusGameOver");
                 // Clearing versusRound here means the next versus match starts from round 0.

@@ -69,9 +69,9 @@ public class SlotMachineBehaviour : MonoBehaviour
             }
         }
 
-        var parms1 = new Dictionary<string, string>();
-        parms1.Add("EnterExit", "Enter");
-        AnalyticsManager.instance.TrackEvent("SlotMachine", false, parms1);
+        var enterParms = new Dictionary<string, string>();
+        enterParms.Add("EnterExit", "Enter");
+        AnalyticsManager.instance.TrackEvent("SlotMachine", false, enterParms);
     }
 
     public void StartAnim()
